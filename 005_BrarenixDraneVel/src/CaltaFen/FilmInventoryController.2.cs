@@ -1,0 +1,8 @@
+using Newtonsoft.Json.Linq;
+
+namespace Brarenix.DraneVel.CaltaFen
+{
+    partial class FilmInventoryController
+    {
+    }
+}

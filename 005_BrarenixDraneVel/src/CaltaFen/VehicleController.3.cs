@@ -1,0 +1,480 @@
+using ClrInterface;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Data;
+using System.Data.SQLite;
+using System.Windows;
+using System.Net;
+using System.IO;
+using System.Web.Script.Serialization;
+using System.IO.Ports;
+using System.Web;
+using System.Runtime.Serialization.Json;
+using Brarenix.Cut.Utilities;
+using static Brarenix.Cut.Utilities.EnumUtils;
+using System.Windows.Controls;
+using System.Windows.Media;
+using Brarenix.DraneVel.CaltaFen;
+using PaintingNet;
+using System.Windows.Documents;
+using System.Windows.Controls.Primitives;
+using Brarenix.DraneVel.Production;
+using Brarenix.Cut;
+using Brarenix.Cut.Clipping;
+using Brarenix.DraneVel.Classes;
+using CalleNia.Controller;
+
+namespace Brarenix.DraneVel.CaltaFen
+{
+    internal partial class VehicleController
+    {
+
+        public VehicleAddResult import_vehicles_Part1(string msn, string pin, string remote_url, bool is_trial)
+        {
+            // The local database is opened with trial_pass, but both remote requests always send
+            // the caller's pin. In trial mode these two values differ.
+            string trial_pass = pin;
+            if (is_trial == true)
+            {
+                trial_pass = Connection.GetDefaultPassword();
+            }
+
+            int index_ds = 0;
+            VehicleLibraryController vehicle_library_controller = new VehicleLibraryController();
+            VehicleDownloadController vehicle_download_controller = new VehicleDownloadController();
+            VehicleLoadLogController vehicle_load_log_controller = new VehicleLoadLogController();
+
+            VehicleAddResult result = new VehicleAddResult();
+
+
+            List<VehicleLoadLog> createLog = new List<VehicleLoadLog>();
+
+            using (SQLiteConnection conn = Connection.GetVehicleConnection(trial_pass))
+            {
+                SQLiteTransaction transaction = null;
+                
+                List<VehicleDownload> downloads = new List<VehicleDownload>();
+                List<VehicleLoadLog> load_logs = new List<VehicleLoadLog>();
+
+                try
+                {
+                    conn.Open();
+                    // Stays empty if params has no database_setup_date row. If several rows match,
+                    // the last non-null value read wins.
+                    string currect_date = "";
+                    string param_date = "";
+                    string command_text = "select value from params where name = 'database_setup_date'";
+                    using (SQLiteCommand cmd = new SQLiteCommand(command_text, conn))
+                    {
+                        using (SQLiteDataReader dr = cmd.ExecuteReader())
+                        {
+                            while (dr.Read())
+                            {
+                                if (!dr.IsDBNull(dr.GetOrdinal("value")))
+                                {
+                                    currect_date = dr.GetString(dr.GetOrdinal("value"));
+                                    // Colons become underscores, so "12:30:05" is stored as
+                                    // "12_30_05" before it is used as a fallback date.
+                                    currect_date = currect_date.Replace(":", "_");
+                                }
+                            }
+                        }
+                    }
+
+                    string my_url = remote_url;
+
+                    HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(my_url + "/export_for_signlab_libraries/");
+                    httpWebRequest.ContentType = "application/json";
+                    httpWebRequest.Method = "POST";
+
+                    using (var streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
+                    {
+
+                        List<KeyValuePair<string, string>> post_data = new List<KeyValuePair<string, string>>();
+                        post_data.Add(new KeyValuePair<string, string>("machine_sn", msn));
+                        post_data.Add(new KeyValuePair<string, string>("pin", pin));
+                        JavaScriptSerializer serializer = new JavaScriptSerializer();
+                        string json = serializer.Serialize(post_data);
+                        streamWriter.Write(json);
+                        streamWriter.Flush();
+                        streamWriter.Close();
+                    }
+
+                    HttpWebResponse httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                    using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
+                    {
+                        string result_data = streamReader.ReadToEnd();
+
+                        JavaScriptSerializer ser = new JavaScriptSerializer();
+                        ser.MaxJsonLength = int.MaxValue;
+                        dynamic res = ser.DeserializeObject(result_data);
+                     
+
+                        // This check runs before BeginTransaction, so an error reported by the
+                        // service leaves the database untouched and there is nothing to roll back.
+                        if (res["message"] != "")
+                        {
+                            throw new VehicleException("Error occured importing vehicles: " + res["message"], false);
+                        }
+
+                        transaction = conn.BeginTransaction();
+
+                        // The oldest library date is read before any library from this response is
+                        // added, so it reflects the state from before this run.
+                        var oldest_date = vehicle_library_controller.GetOldestDate(transaction);
+                        
+                        param_date = res["date"];
+                        result.Date = param_date;
+                        try
+                        {
+                            // The indexer throws when utc_date is absent from the response, so the
+                            // catch falls back to the plain date value.
+                            result.UTC_Date = res["utc_date"];
+                        } catch(Exception)
+                        {
+                            result.UTC_Date = res["date"];
+                        }
+                       
+
+                        // CHECK FOR NEW OR DELETES LIBRARIES
+
+                        List<string> old_such_libraries = vehicle_library_controller.GetAllLibraryNames(transaction);
+                        // This runs before the library loop, so every library starts this run
+                        // deactivated.
+                        vehicle_library_controller.Deactivate_all(transaction);
+
+                        try
+                        {
+                            // Convert.ToString accepts the flag whether it arrives as a JSON
+                            // number or a string. A missing key throws and leaves HasPatternStatus
+                            // false.
+                            if (Convert.ToString(res["enable_pattern_status"]) == "1")
+                            {
+                                result.HasPatternStatus = true;
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine(ex.Message);
+                        }
+
+                        try
+                        {
+                            // UPDATE PATTERN STATUS
+                            
+                            VehiclePatternStatusController pattern_status_controller = new VehiclePatternStatusController();
+                            int inner_count = 0;
+
+                            // An exception here stops the remaining statuses. Statuses already
+                            // written in this transaction stay and are committed with the rest.
+                            while (inner_count < res["pattern_statuses"].Length)
+                            {
+                                VehiclePatternStatus vehiclePatternStatus = new VehiclePatternStatus();
+                                vehiclePatternStatus.Id = Convert.ToInt32(res["pattern_statuses"][inner_count]["VehiclePatternStatus"]["id"]);
+                                vehiclePatternStatus.Name = res["pattern_statuses"][inner_count]["VehiclePatternStatus"]["name"];
+                                vehiclePatternStatus.Color = res["pattern_statuses"][inner_count]["VehiclePatternStatus"]["rgb"];
+                                vehiclePatternStatus.TextColor = res["pattern_statuses"][inner_count]["VehiclePatternStatus"]["textrgb"];
+                                pattern_status_controller.AddUpdate(vehiclePatternStatus, transaction);
+                                inner_count++;
+
+                            }
+
+
+                        }
+                        catch (Exception)
+                        {
+
+                        }
+                        
+
+                        int library_index = 0;
+                        while (library_index < res["libraries"].Length)
+                        {
+                            var name = res["libraries"][library_index]["name"];
+                             
+                            // Entries with a null or empty name are skipped and never counted.
+                            if (name != null && name != "")
+                            {
+
+                                string such_name = res["libraries"][library_index]["name"];
+                                string such_id = res["libraries"][library_index]["id"];
+                                string old_id = "";
+                                try
+                                {
+                                    // old_ids is optional. A missing key throws inside the try and
+                                    // leaves old_id as "".
+                                    if(res["libraries"][library_index]["old_ids"] != null)
+                                    {
+                                        old_id = res["libraries"][library_index]["old_ids"];
+                                    }
+                                } catch(Exception)
+                                {
+
+                                }
+                                // Libraries without a sort_order get 99.
+                                int sort_order = 99;
+                                if (res["libraries"][library_index]["sort_order"] != null)
+                                {
+                                    sort_order = Convert.ToInt32(res["libraries"][library_index]["sort_order"]);
+                                }
+
+                                bool in_batch = false;
+
+                                // The library id, name and run date from the first response are
+                                // passed on, along with the same serializer, so its int.MaxValue
+                                // length limit also applies there.
+                                VehicleAddResult add_library_result = this.AddLibrary(such_id, such_name, old_id, sort_order, param_date, my_url, msn, pin, ser, in_batch, 0, transaction);
+                                downloads.AddRange(add_library_result.Downloads);
+                                load_logs.AddRange(add_library_result.Load_logs);
+                                // index_ds accumulates every record counted in this run. It is
+                                // later reported in the summary log.
+                                index_ds += add_library_result.Processed_count;
+                                if (add_library_result.Libraries.Count > 0)
+                                {
+                                    // Only the first library from each AddLibrary result is added
+                                    // to the overall result.
+                                    result.Libraries.Add(add_library_result.Libraries[0]);
+                                }
+
+                            }
+                            library_index++;
+                        }
+                 
+
+                        // current_load_count + 1 is the number of this load. All logs from this
+                        // run, both per-library and general, are written under that number. For
+                        // example, 7 existing loads puts this run's logs under 8.
+                        int current_load_count = vehicle_load_log_controller.GetCurrentLoadCount(transaction);
+                        result.Load_count = current_load_count + 1;
+                        result.Processed_count = current_load_count;
+                        result.Downloads = downloads;
+                        if (load_logs.Count > 0)
+                        {
+                            vehicle_load_log_controller.AddLogs(load_logs, current_load_count + 1, transaction);
+                        }
+
+                        // Deleted vehicles are requested from the oldest library date when one
+                        // exists. Otherwise the setup date read at the start is used, which may be
+                        // empty.
+                        string get_deleted_date = currect_date;
+                        if (oldest_date != "")
+                        {
+                            get_deleted_date = oldest_date;
+                        }
+                        HttpWebRequest httpWebRequest2 = (HttpWebRequest)WebRequest.Create(my_url + "/export_deleted_vehicles/");
+                        httpWebRequest2.ContentType = "application/json";
+                        httpWebRequest2.Method = "POST";
+
+                        using (var streamWriter = new StreamWriter(httpWebRequest2.GetRequestStream()))
+                        {
+
+                            List<KeyValuePair<string, string>> post_data = new List<KeyValuePair<string, string>>();
+                            post_data.Add(new KeyValuePair<string, string>("machine_sn", msn));
+                            post_data.Add(new KeyValuePair<string, string>("pin", pin));
+                            post_data.Add(new KeyValuePair<string, string>("date", get_deleted_date));
+                            JavaScriptSerializer serializer2 = new JavaScriptSerializer();
+                            string json = serializer2.Serialize(post_data);
+                            streamWriter.Write(json);
+                            streamWriter.Flush();
+                            streamWriter.Close();
+                        }
+
+                        HttpWebResponse httpResponse2 = (HttpWebResponse)httpWebRequest2.GetResponse();
+                        using (var streamReader2 = new StreamReader(httpResponse2.GetResponseStream()))
+                        {
+                            string result_data2 = streamReader2.ReadToEnd();
+                            // This reuses ser so the int.MaxValue length limit also applies to
+                            // this response.
+                            dynamic res2 = ser.DeserializeObject(result_data2);
+
+                            int count = res2["Vehicles"].Length;
+                            for (int i = 0; i < count; i++)
+                            {
+                                string library_name = res2["Vehicles"][i]["VehicleLibrary"]["name"];
+                                string vehicle_part_number = res2["Vehicles"][i]["Vehicle"]["part_number"];
+
+                                // -1 means the vehicle is not in the local database. Nothing is
+                                // deleted or logged for it.
+                                int deleted_id = GetIdByData(library_name, vehicle_part_number, transaction);
+                                if (deleted_id != -1)
+                                {
+                                    // The first make and first model are read unconditionally. The
+                                    // trim is added only when the array is non-empty and its name
+                                    // is not null. For example, library L, make A, model B and
+                                    // trim C give "L-A-B-C".
+                                    string so_make = res2["Vehicles"][i]["VehicleMake"][0]["name"];
+                                    string so_model = res2["Vehicles"][i]["VehicleModel"][0]["name"];
+                                    string so_name = library_name + "-" + so_make + "-" + so_model;
+
+                                    if (res2["Vehicles"][i]["VehicleTrim"].Length > 0)
+                                    {
+                                        string so_trim = res2["Vehicles"][i]["VehicleTrim"][0]["name"];
+                                        if (so_trim != null)
+                                        {
+                                            so_name = so_name + "-" + so_trim;
+                                        }
+                                    }
+
+                                    VehicleLoadLog load_log_temp = new VehicleLoadLog();
+                                    {
+                                        load_log_temp.Vehicle_id = 0;
+                                        load_log_temp.Is_valid = 1;
+                                        load_log_temp.Message = "Removed a deleted record: " + so_name;
+                                    }
+
+                                    // The removal is logged and counted only if Delete reports
+                                    // success.
+                                    if (Delete(deleted_id, transaction) == true)
+                                    {
+                                        createLog.Add(load_log_temp);
+                                        index_ds++;
+                                    }
+
+                                }
+                            }
+                        }
+
+
+                        // CHECK IF NEW AND DELETED LIBRARIES
+                        List<string> new_such_libraries = vehicle_library_controller.GetAllLibraryNames(transaction);
+                        // Both differences are by name. For example, old {A, B} and new {B, C}
+                        // give deleted {A} and added {C}.
+                        List<string> real_deleted_libs = old_such_libraries.Except(new_such_libraries).ToList();
+                        foreach (string such_temp_name in new_such_libraries.Except(old_such_libraries).ToList())
+                        {
+                            //add log
+                            VehicleLoadLog load_log_temp = new VehicleLoadLog();
+                            {
+                                load_log_temp.Vehicle_id = 0;
+                                load_log_temp.Is_valid = 1;
+                                load_log_temp.Message = "Added Library: " + such_temp_name;
+                                load_log_temp.Vehicle = "";
+                            }
+                            // Library messages are inserted at the front of createLog, ahead of
+                            // the vehicle removal messages. Because each insert goes to index 0,
+                            // removed-library entries end up before added-library entries, each
+                            // group in reverse order.
+                            createLog.Insert(0, load_log_temp);
+
+
+                            index_ds++;
+
+                        }
+                        //DELETED LIBS
+                        foreach (string such_temp_name_delete in real_deleted_libs)
+                        {
+                            //add log
+                            VehicleLoadLog load_log_temp = new VehicleLoadLog();
+                            {
+                                load_log_temp.Vehicle_id = 0;
+                                load_log_temp.Is_valid = 1;
+                                load_log_temp.Message = "Removed Library: " + such_temp_name_delete;
+                                load_log_temp.Vehicle = "";
+                            }
+                            createLog.Insert(0, load_log_temp);
+
+
+                            index_ds++;
+
+                        }
+
+                        //summary log
+                        VehicleLoadLog load_log_temp2 = new VehicleLoadLog();
+                        {
+                            load_log_temp2.Vehicle_id = 0;
+                            load_log_temp2.Is_valid = 1;
+                            // For example, 10 records from AddLibrary, 2 vehicle deletions, 1
+                            // added library and 1 removed library give "Processed 14 records."
+                            load_log_temp2.Message = "Processed " + index_ds + " records.";
+                            load_log_temp2.Is_summary = 1;
+                        }
+                        // The summary is appended last, so it follows every other entry in
+                        // createLog.
+                        createLog.Add(load_log_temp2);
+
+                        vehicle_load_log_controller.AddLogs(createLog, current_load_count + 1, transaction);
+                        result.Load_logs.AddRange(createLog);
+
+                        // Old records are pruned after this load's logs are written and before the
+                        // commit, so all of it succeeds or rolls back together.
+                        vehicle_load_log_controller.DeleteOldRecords(transaction);
+
+                        // Commit is the last database step. Success is set only when it completes.
+                        transaction.Commit();
+                        result.Success = true;
+                    }
+                }
+                catch (VehicleException vf)
+                {
+                    // When the failure happens before BeginTransaction, transaction is still null
+                    // and nothing needs to be rolled back.
+                    if (transaction != null)
+                    {
+                        transaction.Rollback();
+                    }
+
+                    throw vf;
+                }
+                catch (SQLiteException x)
+                {
+                    if (transaction != null)
+                    {
+                        transaction.Rollback();
+                    }
+
+                    // For Busy and Locked, no exception is raised. The caller gets result with
+                    // Success still false and whatever fields were filled before the failure.
+                    switch (x.ErrorCode)
+                    {
+                        case (int)SQLiteErrorCode.Busy:
+                            return result; // dev purposes override
+                        case (int)SQLiteErrorCode.Locked:
+                            return result; // dev purposes override
+                        default:
+                            throw new VehicleException("Database Error: " + x.Message);
+                    }
+                }
+                catch (Exception err)
+                {
+                    // The error is wrapped and rethrown only while the connection is open. If it
+                    // failed before or during Open, execution falls through and result is returned
+                    // with Success false.
+                    if (conn.State == ConnectionState.Open)
+                    {
+                        if (transaction != null)
+                        {
+                            transaction.Rollback();
+                        }
+
+                        throw new VehicleException("Error occured Vehicle.import_vehicles_Part1 function. " + err.Message);
+                    }
+                }
+                finally
+                {
+                    // The finally block runs on every path, including the returns inside the
+                    // SQLiteException handler.
+                    if (transaction != null)
+                    {
+                        transaction.Dispose();
+                    }
+                    conn.Close();
+                    conn.Dispose();
+                    // Clearing the pools drops pooled connections that could otherwise keep the
+                    // database file open after this method returns.
+                    GC.Collect();
+                    SQLiteConnection.ClearAllPools();
+                }
+
+
+            }
+
+            // Success is true only if the commit completed.
+            return result;
+
+
+        }
+
+    }
+}
