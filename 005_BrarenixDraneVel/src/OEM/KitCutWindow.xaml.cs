@@ -188,14 +188,17 @@ break;
 
         public static void DestroyWindow()
         {
-            KitCutWindow.Instance?.Close();
+            // Instance is cleared first, so MyWindow_Closing lets this close through.
+            KitCutWindow window = Instance;
             Instance = null;
+            window?.Close();
         }
         private void MyWindow_Closing(object sender, CancelEventArgs e)
         {
-            // Every close request raised through Closing is cancelled. Together with the greyed
-            // system-menu Close, the operator cannot shut the window from its frame.
-            e.Cancel = true;
+            // Every close request of the open window is cancelled. Together with the greyed
+            // system-menu Close, the operator cannot shut the window from its frame; only
+            // DestroyWindow closes it.
+            e.Cancel = Instance == this;
         }
 
         protected override void OnSourceInitialized(EventArgs e)
@@ -267,24 +270,12 @@ break;
             objRowDefinition.Height = new GridLength(26);
             this.GridProducing.RowDefinitions.Add(objRowDefinition);
 
-            ColumnDefinition col0 = new ColumnDefinition();
-            ColumnDefinition col1 = new ColumnDefinition();
-            ColumnDefinition col2 = new ColumnDefinition();
-            col0.Width = new GridLength(147);
-            col1.Width = new GridLength(147);
-            col2.Width = new GridLength(147);
-
-            this.GridProducing.ColumnDefinitions.Add(col0);
-            this.GridProducing.ColumnDefinitions.Add(col1);
-            this.GridProducing.ColumnDefinitions.Add(col2);
-
             // Rows 0 to Count-1 already exist, so the current count is the grid row index of the
             // new row.
             int newRow_iteration = this.Product_PartNumberFields.Count;
 
             TextBox t1 = new TextBox();
             t1.Width = 147;
-            t1.Height = 147;
             t1.Name = "PartNumberInputTextBox" + newRow_iteration.ToString();
             // Add textbox to the Grid
             Grid.SetRow(t1, newRow_iteration);
@@ -293,7 +284,6 @@ break;
 
             TextBox t2 = new TextBox();
             t2.Width = 147;
-            t2.Height = 147;
             t2.Name = "QuantityInputTextBox" + newRow_iteration.ToString();
             t2.Text = KitCutParams.Default_prod_quantity();
             t2.AcceptsTab = false;
@@ -305,7 +295,6 @@ break;
 
             TextBox t3 = new TextBox();
             t3.Width = 147;
-            t3.Height = 147;
             t3.Name = "MeasureTypeInputTextBox" + newRow_iteration.ToString();
             t3.Text = KitCutParams.Default_unit_of_measurement_product();
             t3.AcceptsTab = false;
@@ -329,22 +318,10 @@ break;
             objRowDefinition.Height = new GridLength(26);
             this.GridConsuming.RowDefinitions.Add(objRowDefinition);
 
-            ColumnDefinition col0 = new ColumnDefinition();
-            ColumnDefinition col1 = new ColumnDefinition();
-            ColumnDefinition col2 = new ColumnDefinition();
-            col0.Width = new GridLength(147);
-            col1.Width = new GridLength(147);
-            col2.Width = new GridLength(147);
-
-            this.GridConsuming.ColumnDefinitions.Add(col0);
-            this.GridConsuming.ColumnDefinitions.Add(col1);
-            this.GridConsuming.ColumnDefinitions.Add(col2);
-
             int newRow_iteration = this.Material_RollNumberFields.Count;
 
             TextBox t1 = new TextBox();
             t1.Width = 147;
-            t1.Height = 147;
             t1.Name = "RollNumberInputTextBox" + newRow_iteration.ToString();
             // Add textbox to the Grid
             Grid.SetRow(t1, newRow_iteration);
@@ -353,7 +330,6 @@ break;
 
             TextBox t2 = new TextBox();
             t2.Width = 147;
-            t2.Height = 147;
             t2.Name = "SquareFootInputTextBox" + newRow_iteration.ToString();
             // Add textbox to the Grid
             Grid.SetRow(t2, newRow_iteration);
@@ -362,7 +338,6 @@ break;
 
             TextBox t3 = new TextBox();
             t3.Width = 147;
-            t3.Height = 147;
             t3.Name = "MeasureTypeMInputTextBox" + newRow_iteration.ToString();
             t3.Text = KitCutParams.Default_unit_of_measurement_material();
             t3.AcceptsTab = false;

@@ -54,7 +54,7 @@ namespace Brarenix.DraneVel.Registration
             // Selecting the first country raises Country_Changed during construction, which fills
             // StateProv before the user sees the form.
             Country.SelectedIndex = 0;
-            Logo.Source = new BitmapImage(new System.Uri("../Images/BrareNix.png", System.UriKind.Relative));
+            Logo.Source = new BitmapImage(new System.Uri("pack://application:,,,/BrarenixDraneVel;component/Images/BrareNix.png", System.UriKind.Absolute));
             parent.Title = "Registration Form";
             Txt_reg_form.Text = parent.registrationType.ProductName;
             Txt_reg_note.Text = "Please fill in this form in order to register your product";

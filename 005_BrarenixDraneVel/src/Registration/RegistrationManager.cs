@@ -5,6 +5,7 @@ using System.IO;
 using System.Web.Script.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.InteropServices;
+using Brarenix.DraneVel.Registration.Models;
 
 namespace Brarenix.DraneVel.Registration
 {

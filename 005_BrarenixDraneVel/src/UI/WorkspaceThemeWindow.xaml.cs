@@ -194,7 +194,7 @@ namespace Brarenix.DraneVel.UI
         /// unparsable value uses defaultHexVal, and a default of 0 (as passed for the border)
         /// becomes 0xFFFFFF.
         /// </summary>
-        private void InitializeColorPicker(WorkspaceColorPicker picker, string header, string setting, IBrarenixPersistentStore store, uint defaultHexVal = 0, bool bColorScheme = false, bool bSignBlankFillColors = false)
+        internal static void InitializeColorPicker(WorkspaceColorPicker picker, string header, string setting, IBrarenixPersistentStore store, uint defaultHexVal = 0, bool bColorScheme = false, bool bSignBlankFillColors = false)
         {
             // Selected Value
             store.Read(header, setting, out var colorValue);
@@ -239,7 +239,7 @@ namespace Brarenix.DraneVel.UI
         /// ColorScheme instead of the palette. The value stored is the decimal ColorHexaValue, not
         /// the index.
         /// </summary>
-        private bool SaveWorkspaceColor(WorkspaceColorPicker picker, string header, string setting, IBrarenixPersistentStore store, bool bColorScheme = false, bool bSignBlankFillColors = false)
+        internal static bool SaveWorkspaceColor(WorkspaceColorPicker picker, string header, string setting, IBrarenixPersistentStore store, bool bColorScheme = false, bool bSignBlankFillColors = false)
         {
             int ndx = 0;
             ColorModel selectedColor = picker.SelectedValue as ColorModel;

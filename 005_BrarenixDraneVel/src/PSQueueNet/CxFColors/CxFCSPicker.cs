@@ -30,12 +30,25 @@ namespace PSQueueNet.CxFColors
                 // chosen space.
                 CxFColorObject thisColor = cxf_File.m_CxFColors.First();
                 cxfCSPickerDlg.text_message.Text = colorSpaceNotAvailMessage;
-                // LAB stays checked in the XAML even when disabled, so OK without another choice
-                // returns 0 for LAB.
                 cxfCSPickerDlg.LAB_rd.IsEnabled = thisColor.ColorValuesLAB.Count == 3;
                 cxfCSPickerDlg.LAB_FOGRA_rd.IsEnabled = thisColor.ColorValuesFogra.Count == 3;
                 cxfCSPickerDlg.CMYK_rd.IsEnabled = thisColor.ColorValuesCMYK.Count == 4;
                 cxfCSPickerDlg.RGB_rd.IsEnabled = thisColor.ColorValuesRGB.Count == 3;
+                // LAB is checked in the XAML. When it is disabled, the first available space is
+                // checked and clicked instead, so OK without another choice returns that space.
+                if (!cxfCSPickerDlg.LAB_rd.IsEnabled)
+                {
+                    cxfCSPickerDlg.LAB_rd.IsChecked = false;
+                    foreach (System.Windows.Controls.RadioButton cs_rb in cxfCSPickerDlg.ColorSpacesGrp.Children)
+                    {
+                        if (cs_rb.IsEnabled)
+                        {
+                            cs_rb.IsChecked = true;
+                            cs_rb.RaiseEvent(new System.Windows.RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
+                            break;
+                        }
+                    }
+                }
             }
             else
             {// NO COLOURS IN FILE, SOMETHING WRONG WITH FILE

@@ -1,13 +1,11 @@
 using Brarenix.DraneVel.Common;
-using Brarenix.DraneVel.Common.Extensions;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
 using System.Diagnostics;
-using Brarenix.DraneVel.Registration.Containers;
-using Brarenix.DraneVel.Dialogs;
+using Brarenix.DraneVel.Registration.Models;
 
 namespace Brarenix.DraneVel.Registration.Forms
 {
@@ -21,8 +19,8 @@ namespace Brarenix.DraneVel.Registration.Forms
         public ShortForm(RegistrationForm parent_, string endpoint)
         {
             InitializeComponent();
-            Logo.Source = new BitmapImage(new Uri("../Images/nordanix.png", UriKind.Relative));
-            CancelButton.Content = "Cancellllllllll";
+            Logo.Source = new BitmapImage(new Uri("pack://application:,,,/BrarenixDraneVel;component/Images/nordanix.png", UriKind.Absolute));
+            CancelButton.Content = LocalizationManager.Instance.LocalizeString(Properties.Resources.REG_CANCEL);
             SubmitButton.Content = LocalizationManager.Instance.LocalizeString(Properties.Resources.REG_ACTIVATE);
             
             parent = parent_;
