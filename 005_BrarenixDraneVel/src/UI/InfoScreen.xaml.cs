@@ -1,5 +1,5 @@
 using Brarenix.DraneVel.Common;
-using Brarenix.ClrInterface;
+using ClrInterface;
 using System;
 using System.Collections.Generic;
 using System.Windows;
