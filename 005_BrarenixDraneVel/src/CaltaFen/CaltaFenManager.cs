@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using ClrInterface;
 using Brarenix.DraneVel.Common;
-using Brarenix.DraneVel.Pattern;
 using Brarenix.DraneVel.Properties;
 using Brarenix.DraneVel.CaltaFen.vehicles;
 using Brarenix.DraneVel.CaltaFen.users;

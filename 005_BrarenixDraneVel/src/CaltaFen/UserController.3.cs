@@ -16,7 +16,6 @@ using System.ServiceModel;
 using System.Web;
 using Path = System.IO.Path;
 using System.Net.Mail;
-using Emgu.CV;
 using System.Xml.Schema;
 using Newtonsoft.Json;
 

@@ -12,19 +12,11 @@ using System.Web.Script.Serialization;
 using System.IO.Ports;
 using System.Web;
 using System.Runtime.Serialization.Json;
-using Brarenix.Cut.Utilities;
-using static Brarenix.Cut.Utilities.EnumUtils;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Brarenix.DraneVel.CaltaFen;
-using PaintingNet;
 using System.Windows.Documents;
 using System.Windows.Controls.Primitives;
-using Brarenix.DraneVel.Production;
-using Brarenix.Cut;
-using Brarenix.Cut.Clipping;
-using Brarenix.DraneVel.Classes;
-using CalleNia.Controller;
 
 namespace Brarenix.DraneVel.CaltaFen
 {

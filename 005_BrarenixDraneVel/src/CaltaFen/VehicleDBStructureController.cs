@@ -1,4 +1,3 @@
-using Brarenix.DraneVel.VehicleInventory;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;

@@ -1,5 +1,3 @@
-using Brarenix.DraneVel.CaltaFen.users.controller;
-using Brarenix.DraneVel.CaltaFen.vehicle.exception;
 using System;
 using System.Data;
 using System.Data.SQLite;
