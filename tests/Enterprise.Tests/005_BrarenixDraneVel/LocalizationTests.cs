@@ -1,0 +1,45 @@
+using System.Resources;
+using Brarenix.DraneVel.Common;
+using ClrInterface;
+using Xunit;
+
+namespace Enterprise.Tests.BrarenixDraneVel
+{
+    public class LocalizationTests
+    {
+        private class HostLocalizer : IBrarenixLocalizer
+        {
+            public string Localize(string text)
+            {
+                return text == "(*v*)No camera found" ? "Keine Kamera gefunden" : null;
+            }
+        }
+
+        [Fact]
+        public void MarkedTextLosesItsMarkerUnlessTheHostTranslatesIt()
+        {
+            LocalizationManager manager = LocalizationManager.Instance;
+            Assert.Equal("No camera found", manager.LocalizeString("(*v*)No camera found"));
+
+            manager.Localizer = new HostLocalizer();
+            try
+            {
+                Assert.Equal("Keine Kamera gefunden", manager.LocalizeString("(*v*)No camera found"));
+                Assert.Equal("Invalid Camera", manager.LocalizeString("(*v*)Invalid Camera"));
+                Assert.Equal("Keine Kamera gefunden", Brarenix.DraneVel.Utilities.Translator.Translate("(*v*)No camera found"));
+            }
+            finally
+            {
+                manager.Localizer = null;
+            }
+        }
+
+        [Fact]
+        public void ResourceTextsResolveUnderTheDesignersBaseName()
+        {
+            ResourceManager resources = new ResourceManager("Brarenix.DraneVel.Properties.Resources", typeof(LocalizationManager).Assembly);
+            Assert.Equal("KITCUT_SUCCESS", resources.GetString("KITCUT_SUCCESS"));
+            Assert.Equal("REG_NOTE", LocalizationManager.Instance.LocalizeString(resources.GetString("REG_NOTE")));
+        }
+    }
+}
