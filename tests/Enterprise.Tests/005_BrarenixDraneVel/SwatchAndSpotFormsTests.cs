@@ -1,0 +1,126 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Brarenix.DraneVel.Forms;
+using Xunit;
+
+namespace Enterprise.Tests.BrarenixDraneVel
+{
+    public class SwatchAndSpotFormsTests
+    {
+        /// <summary>
+        /// The dialogs read their data from Application.StartupPath\PDF\Resource, the folder of the
+        /// host program. Under dotnet test that is the test host's folder, so the data 005 ships
+        /// is copied there for the test and removed afterwards.
+        /// </summary>
+        private sealed class HostData : IDisposable
+        {
+            public readonly string Folder = Path.Combine(Application.StartupPath, "PDF", "Resource");
+            private readonly bool created;
+
+            public HostData()
+            {
+                created = !Directory.Exists(Folder);
+                Directory.CreateDirectory(Folder);
+                foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PDF", "Resource")))
+                    File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)), true);
+            }
+
+            public void Dispose()
+            {
+                if (created)
+                    Directory.Delete(Path.GetDirectoryName(Folder), true);
+            }
+        }
+
+        [Fact]
+        public void CreateWritesTheSwatchJobIntoTheHotFolder()
+        {
+            string hotFolder = Path.Combine(Path.GetTempPath(), "swatch-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(hotFolder);
+            using (new HostData())
+            try
+            {
+                using (CreateSwatchDialog dialog = new CreateSwatchDialog())
+                {
+                    dialog.m_szQName = "Proof01";
+                    dialog.m_szQueueName = "Proof01";
+                    dialog.m_szHotFolder = hotFolder;
+                    dialog.Show();
+                    dialog.Spot1ComboBox.Text = "Warm Red";
+                    dialog.Cmyk1SpotRadioButton.Checked = true;
+                    dialog.Tint1TextBox.Text = "40";
+                    dialog.CreateButton.PerformClick();
+                    dialog.Close();
+                }
+
+                string job = File.ReadAllText(Path.Combine(hotFolder, "Proof.ps"));
+                Assert.StartsWith("%!PS-Adobe-3.0", job);
+                Assert.Contains("/Primary1 (Warm Red) def", job);
+                Assert.Contains("/MyTint " + 0.4.ToString() + " def", job);
+                Assert.Contains("/PrintNoBlack {", job);
+                Assert.EndsWith("/MyBlack 1 def" + Environment.NewLine + "PrintNoBlack" + Environment.NewLine + "\u0004" + Environment.NewLine, job);
+            }
+            finally
+            {
+                Directory.Delete(hotFolder, true);
+            }
+        }
+
+        [Fact]
+        public void ThreeSpotLayoutOffersThreeSpotsAndNoTints()
+        {
+            using (CreateSwatchDialog dialog = new CreateSwatchDialog())
+            {
+                dialog.Show();
+                dialog.Spot31TintRadioButton.Checked = true;
+                dialog.Spot3RadioButton.Checked = true;
+                Assert.True(dialog.Spot2ComboBox.Enabled && dialog.Spot3ComboBox.Enabled);
+                Assert.False(dialog.Spot4ComboBox.Enabled || dialog.Tint1TextBox.Enabled);
+                dialog.Close();
+            }
+        }
+
+        [Fact]
+        public void SpotTableLoadsRejectsOutOfRangeValuesAndSaves()
+        {
+            using (HostData data = new HostData())
+            {
+                string spotFile = Path.Combine(data.Folder, "SpotAppend.xml");
+                File.WriteAllText(spotFile,
+                    "<SpotColors>" +
+                    "<Spot><name>Paper</name><f1>95</f1><f2>0</f2><f3>-2</f3><f4>0</f4><type>2</type></Spot>" +
+                    "<Spot><name>Screen Red</name><f1>255</f1><f2>0</f2><f3>0</f3><f4>0</f4><type>0</type></Spot>" +
+                    "<Spot><name>Press Blue</name><f1>100</f1><f2>60</f2><f3>0</f3><f4>0</f4><type>1</type></Spot>" +
+                    "</SpotColors>");
+
+                using (SystemSpot form = new SystemSpot())
+                {
+                    form.Show();
+                    DataGridView lab = form.DataGridView1;
+                    Assert.Equal("Paper", lab.Rows[0].Cells["name"].Value);
+                    Assert.Equal("Screen Red", form.DataGridView2.Rows[0].Cells["name"].Value);
+                    Assert.Equal("Press Blue", form.DataGridView3.Rows[0].Cells["name"].Value);
+
+                    lab.CurrentCell = lab.Rows[0].Cells["f1"];
+                    lab.BeginEdit(true);
+                    lab.EditingControl.Text = "150";
+                    Assert.False(lab.EndEdit());
+                    Assert.NotEqual("", lab.Rows[0].ErrorText);
+
+                    lab.EditingControl.Text = "50";
+                    Assert.True(lab.EndEdit());
+                    form.Button2.PerformClick();
+                }
+
+                DataSet saved = new DataSet();
+                saved.ReadXml(spotFile);
+                DataRow paper = saved.Tables[0].Select("name = 'Paper'").Single();
+                Assert.Equal("50", paper["f1"]);
+                Assert.Equal(3, saved.Tables[0].Rows.Count);
+            }
+        }
+    }
+}
