@@ -41,10 +41,10 @@ namespace Brarenix.DraneVel.CaltaFen
                     // from the log object. The stored "created" value is therefore local to that
                     // zone, and the date filters in GetSummary work on that wall-clock value.
                     DateTime datetime = DateTime.Now;
-                    // The id "Eastern Standard Time" is the Windows registry zone id. ConvertTime
-                    // applies daylight saving for the given instant, so summer entries get the
-                    // daylight offset.
-                    TimeZoneInfo eastern_timezone = TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time");
+                    // The id "Eastern Standard Time" is the Windows registry zone id; elsewhere the
+                    // same zone is "America/New_York". ConvertTime applies daylight saving for the
+                    // given instant, so summer entries get the daylight offset.
+                    TimeZoneInfo eastern_timezone = TimeZoneInfo.FindSystemTimeZoneById(Path.DirectorySeparatorChar == '\\' ? "Eastern Standard Time" : "America/New_York");
                     datetime = TimeZoneInfo.ConvertTime(datetime.ToUniversalTime(), eastern_timezone);
 
                     using (SQLiteCommand cmd = new SQLiteCommand())
@@ -121,14 +121,14 @@ namespace Brarenix.DraneVel.CaltaFen
                             cmd.Parameters.Add(new SQLiteParameter("@vin", log.VIN));
                             cmd.Parameters.Add(new SQLiteParameter("@order_number", log.OrderNumber));
 
-                            // Only a true flag is written as 1. GetLogsToPush treats a non-null 0
-                            // as false and any other non-null value as true.
+                            // A new cut is written as 1 and a recut as 0. GetLogsToPush treats a
+                            // non-null 0 as false and any other non-null value as true.
                             if ( log.Is_New_Cut ) {
                                 cmd.Parameters.Add(new SQLiteParameter("@is_new_cut", 1));
                             }
                             else
                             {
-                                cmd.Parameters.Add(new SQLiteParameter("@is_new_cut", DbType.AnsiString));
+                                cmd.Parameters.Add(new SQLiteParameter("@is_new_cut", 0));
                             }
 
                             cmd.Parameters.Add(new SQLiteParameter("@reason", log.Reason));
@@ -942,7 +942,7 @@ namespace Brarenix.DraneVel.CaltaFen
                             SQLiteDataReader myReader2 = cmd2.ExecuteReader();
                             while ( myReader2.Read())
                             {
-                                if (!myReader.IsDBNull(myReader2.GetOrdinal("id")))
+                                if (!myReader2.IsDBNull(myReader2.GetOrdinal("id")))
                                 {
                                     CacheLogPart logPart = new CacheLogPart();
                                     

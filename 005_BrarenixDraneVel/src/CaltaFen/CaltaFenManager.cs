@@ -134,10 +134,10 @@ namespace Brarenix.DraneVel.CaltaFen
                             return false;
                         }
                         msn = inData[1];
-                        // The PIN is taken from inData[4] only when it does not look like a url. A
-                        // value containing "http" leaves the previous PIN (initially "NO_PIN") in
+                        // The PIN is taken from inData[4] only when it is not empty and does not
+                        // look like a url. Otherwise the previous PIN (initially "NO_PIN") stays in
                         // place.
-                        if (pin != "" && inData[4].ToLower().IndexOf("http") == -1) pin = inData[4];
+                        if (inData[4] != "" && inData[4].ToLower().IndexOf("http") == -1) pin = inData[4];
                         domain = Connection.GetServerDomain(url);
 
                         String corp_model_machine = inData[2];

@@ -21,14 +21,14 @@ namespace Brarenix.DraneVel.CaltaFen
 
         public static string getAppFolder()
         {
-            string szAppFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
+            string szAppFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar;
             return szAppFolder;
         }
 
         #region Database Connection
         /// <summary>
-        /// Both strings end with ";" so a "Password=" part can be appended directly. getAppFolder
-        /// supplies the trailing backslash.
+        /// getAppFolder supplies the trailing separator. The files are not keyed: the served
+        /// System.Data.SQLite throws on any "Password=" key, so no connection string carries one.
         /// </summary>
         private static string Vehicle_db = "Data Source=" + getAppFolder() + "tvehicles.db;Version=3;";
         private static string Vehicle_c_db = "Data Source=" + getAppFolder() + "tvehicles_c.db;Version=3;";
@@ -37,10 +37,9 @@ namespace Brarenix.DraneVel.CaltaFen
         public static DateTime application_start_date = Convert.ToDateTime("2016-01-01 12:00:00");
 
         /// <summary>
-        /// If the main file opens with the default password, a non-trial, non-corp install with a
-        /// real pin re-keys it to the pin; otherwise it stays as is. If it does not open that way,
-        /// it must open with the pin. Returns false only when re-keying fails or neither password
-        /// opens it.
+        /// If the main file opens, a non-trial, non-corp install with a real pin "re-keys" it to
+        /// the pin, which SetConnection now only checks (the files carry no password, see
+        /// Vehicle_db). Returns false only when the file does not open.
         /// </summary>
         public static bool FirstTimeConnectionSetup(string pin, bool is_trial, bool is_corp)
         {
@@ -73,7 +72,7 @@ namespace Brarenix.DraneVel.CaltaFen
         }
 
         /// <summary>
-        /// Only the main file is re-keyed; the backup file keeps its password. A failed change is
+        /// Only the main file is concerned, and no key is changed (see SetConnection). A failure is
         /// ignored.
         /// </summary>
         public static void RevertPasswordsToDefault(string pin)
@@ -111,29 +110,23 @@ namespace Brarenix.DraneVel.CaltaFen
             string con = Vehicle_db;
             if (db == "vehicles_c") con = Vehicle_c_db;
 
-            SQLiteConnection conn = null;
-            if (password == "")
-                conn = new SQLiteConnection(con + "Password=");
-            else
-                conn = new SQLiteConnection(con + "Password=" + password);
+            SQLiteConnection conn = new SQLiteConnection(con);
             return conn;
         }
 
         /// <summary>
-        /// An empty current password leaves the Password key out. Any exception, including a wrong
-        /// current password, returns false.
+        /// The file is not re-keyed (see Vehicle_db); this only checks that it opens. Any exception
+        /// returns false.
         /// </summary>
         public static bool SetConnection(string current_password, string new_password)
         {
             try
             {
                 string con = Vehicle_db;
-                if (current_password != "") con = Vehicle_db + "Password=" + current_password;
 
                 using (SQLiteConnection conn = new SQLiteConnection(con))
                 {
                     conn.Open();
-                    conn.ChangePassword(new_password);
                     conn.Close();
                     conn.Dispose();
                 }
@@ -149,13 +142,13 @@ namespace Brarenix.DraneVel.CaltaFen
         public static bool IsServerConnected(string password)
         {
             SQLiteConnection conn = null;
-            using (conn = new SQLiteConnection(Vehicle_db + "Password=" + password))
+            using (conn = new SQLiteConnection(Vehicle_db))
             {
                 try
                 {
                     conn.Open();
-                    // The query forces SQLite to read the file, so a wrong password fails here. A
-                    // file without a params table also returns false.
+                    // The query forces SQLite to read the file, so a file without a params table
+                    // returns false.
                     using (var command = new SQLiteCommand("select * from params where id = 1", conn))
                     {
                         using (var reader = command.ExecuteReader())
@@ -186,7 +179,7 @@ namespace Brarenix.DraneVel.CaltaFen
 
         public static string GetFileLocation()
         {
-            return getAppFolder() + "vehicle_templates" + "\\";
+            return getAppFolder() + "vehicle_templates" + Path.DirectorySeparatorChar;
         }
 
         /// <summary>

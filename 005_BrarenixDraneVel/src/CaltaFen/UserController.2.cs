@@ -15,7 +15,7 @@ using System.Windows.Controls;
 
 namespace Brarenix.DraneVel.CaltaFen
 {
-    public class UserController
+    public partial class UserController
     {
         /// <summary>
         /// Imports users and customer details for machine msn in one SQLite transaction. Returns
@@ -218,9 +218,9 @@ namespace Brarenix.DraneVel.CaltaFen
                 {
                     // Busy and locked errors return quietly. The finally block disposes the
                     // transaction without committing, so nothing from this run is kept.
-                    if (ex.ErrorCode == (int)BrarenixErrorCodes.Busy)
+                    if (ex.ErrorCode == (int)SQLiteErrorCode.Busy)
                         return errId;
-                    else if (ex.ErrorCode == (int)BrarenixErrorCodes.Locked)
+                    else if (ex.ErrorCode == (int)SQLiteErrorCode.Locked)
                         return errId;
                     else
                         throw new VehicleException("Database Error: " + ex.Message);

@@ -125,10 +125,6 @@ namespace Brarenix.DraneVel.CaltaFen
                 connection.Dispose();
             }
         }
-
-
-        private static readonly object _syncLogObject = new object();
-
     }
 
 

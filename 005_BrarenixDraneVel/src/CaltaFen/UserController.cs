@@ -10,7 +10,7 @@ namespace Brarenix.DraneVel.CaltaFen
     /// its own connection with the supplied database password unless it is handed a connection or
     /// transaction, so callers on the sync path control commit and rollback.
     /// </summary>
-    public class UserController
+    public partial class UserController
     {
         private static readonly Object _syncLogObject = new Object();
         public UserController() { }

@@ -456,7 +456,7 @@ namespace Brarenix.DraneVel.CaltaFen
                         using (SQLiteDataReader reader = cmd.ExecuteReader())
                         {
 
-                            TimeZoneInfo est = TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time");
+                            TimeZoneInfo est = TimeZoneInfo.FindSystemTimeZoneById(System.IO.Path.DirectorySeparatorChar == '\\' ? "Eastern Standard Time" : "America/New_York");
                             while (reader.Read())
                             {
                                 VehicleCustomDesign design = new VehicleCustomDesign();

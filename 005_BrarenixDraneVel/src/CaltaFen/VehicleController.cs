@@ -325,8 +325,8 @@ namespace Brarenix.DraneVel.CaltaFen
 
         /// <summary>
         /// Records a user design file against a vehicle, keyed by vehicle_id and the lower-cased
-        /// filename, and stores the file's current checksum. The return value stays false even when
-        /// the save succeeds.
+        /// filename, and stores the file's current checksum. Returns true once the save is
+        /// committed.
         /// </summary>
         public bool AddCustomDesign(int vehicle_id, string filename, string password)
         {
@@ -409,6 +409,7 @@ namespace Brarenix.DraneVel.CaltaFen
 
                     transaction.Commit();
                     transaction.Dispose();
+                    save = true;
                 }
                 catch (VehicleException vex)
                 {

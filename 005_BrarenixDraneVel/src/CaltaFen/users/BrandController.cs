@@ -10,6 +10,9 @@ namespace Brarenix.DraneVel.CaltaFen.users
 {
     class BrandController
     {
+        /// <summary>
+        /// One lock shared by every BrandController instance, being static.
+        /// </summary>
         private static readonly object _syncLogObject = new object();
 
         public BrandController()
@@ -96,7 +99,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
         {
             lock (_syncLogObject)
             {
-                using (SQLiteConnection connection = Brarenix.Connection.GetVehicleConnection(db_password))
+                using (SQLiteConnection connection = Connection.GetVehicleConnection(db_password))
                 {
                     try
                     {
@@ -138,7 +141,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
         public bool Update(Brand brand, string password)
         {
             bool result = false;
-            using (SQLiteConnection connection = Brarenix.Connection.GetVehicleConnection(password))
+            using (SQLiteConnection connection = Connection.GetVehicleConnection(password))
             {
                 try
                 {
@@ -148,6 +151,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
                     cmd.Parameters.Add(new SQLiteParameter("@id", brand.Id));
                     cmd.ExecuteNonQuery();
                     cmd.Dispose();
+                    result = true;
                 }
                 catch (VehicleException ex)
                 {
@@ -185,7 +189,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
         public bool Delete(int id, string password)
         {
             if (id == 1) return false;
-            SQLiteConnection connection = Brarenix.Connection.GetVehicleConnection(password);
+            SQLiteConnection connection = Connection.GetVehicleConnection(password);
             connection.Open();
             SQLiteCommand cmd = new SQLiteCommand("update brands set is_deleted = 1 where id = @id", connection);
             cmd.Parameters.Add(new SQLiteParameter("@id", id));
@@ -201,7 +205,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
         {
             List<Brand> brands = new List<Brand>();
 
-            SQLiteConnection connection = Brarenix.Connection.GetVehicleConnection(password);
+            SQLiteConnection connection = Connection.GetVehicleConnection(password);
             connection.Open();
             using (SQLiteCommand cmd = new SQLiteCommand("select * from brands WHERE is_deleted = 0 order by name", connection))
             {

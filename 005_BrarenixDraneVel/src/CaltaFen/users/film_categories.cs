@@ -204,8 +204,8 @@ namespace Brarenix.DraneVel.CaltaFen.users
 
         #region "Update Film_Category"
         /// <summary>
-        /// Writes to film_categories while the other methods here use film_types. Errors other than
-        /// VehicleException are only written to the console, and the method always returns false.
+        /// Errors other than VehicleException are only written to the console and give false; true
+        /// once the row is written.
         /// </summary>
         public bool Update(FilmCategory filmCategory, string password)
         {
@@ -215,13 +215,14 @@ namespace Brarenix.DraneVel.CaltaFen.users
                 try
                 {
                     conn.Open();
-                    SQLiteCommand cmd = new SQLiteCommand("update film_categories set name = @name, brand_id = @brand_id, modified = CURRENT_TIMESTAMP WHERE id = @id", conn);
+                    SQLiteCommand cmd = new SQLiteCommand("update film_types set name = @name, brand_id = @brand_id, modified = CURRENT_TIMESTAMP WHERE id = @id", conn);
                     cmd.Parameters.Add(new SQLiteParameter("@name", filmCategory.Name));
                     cmd.Parameters.Add(new SQLiteParameter("@brand_id", filmCategory.Brand_id));
                     cmd.Parameters.Add(new SQLiteParameter("@id", filmCategory.Id));
 
                     cmd.ExecuteNonQuery();
                     cmd.Dispose();
+                    result = true;
                 }
                 catch (VehicleException ext)
                 {

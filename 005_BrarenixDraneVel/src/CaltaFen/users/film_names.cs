@@ -24,8 +24,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
 
         public int Id { get; set; }
         /// <summary>
-        /// Filled from film_type_id when read back. Add and Update write it to a film_category_id
-        /// column.
+        /// Filled from and written to film_type_id.
         /// </summary>
         public int Film_category_id { get; set; }
         public string Name { get; set; }
@@ -165,7 +164,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
                         }
                         cmd_new.Dispose();
                         //add new
-                        SQLiteCommand cmd = new SQLiteCommand("insert into film_names (id, film_category_id, name, `created`, `modified` ) " +
+                        SQLiteCommand cmd = new SQLiteCommand("insert into film_names (id, film_type_id, name, `created`, `modified` ) " +
                             " values (@id, @film_category_id, @name, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP )", conn);
 
                         cmd.Parameters.Add(new SQLiteParameter("@id", last_new_id));
@@ -192,8 +191,8 @@ namespace Brarenix.DraneVel.CaltaFen.users
 
         #region "Update Film_Name"
         /// <summary>
-        /// Errors other than VehicleException are only written to the console, and the result is
-        /// always false.
+        /// Errors other than VehicleException are only written to the console and give false; true
+        /// once the row is written.
         /// </summary>
         public bool Update(FilmName filmName, string password)
         {
@@ -203,13 +202,14 @@ namespace Brarenix.DraneVel.CaltaFen.users
                 try
                 {
                     conn.Open();
-                    SQLiteCommand cmd = new SQLiteCommand("update film_names set name = @name, film_category_id = @film_category_id, modified = CURRENT_TIMESTAMP WHERE id = @id", conn);
+                    SQLiteCommand cmd = new SQLiteCommand("update film_names set name = @name, film_type_id = @film_category_id, modified = CURRENT_TIMESTAMP WHERE id = @id", conn);
                     cmd.Parameters.Add(new SQLiteParameter("@name", filmName.Name));
                     cmd.Parameters.Add(new SQLiteParameter("@film_category_id", filmName.Film_category_id));
                     cmd.Parameters.Add(new SQLiteParameter("@id", filmName.Id));
 
                     cmd.ExecuteNonQuery();
                     cmd.Dispose();
+                    result = true;
                 }
                 catch (VehicleException ext)
                 {
