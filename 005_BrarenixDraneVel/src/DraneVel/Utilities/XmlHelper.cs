@@ -363,7 +363,7 @@ namespace DraneVel.Utilities
             }
             foreach (double item in this)
             {
-                XmlStringSerializerHelper.AddNode(xdoc, node, "Value", item);
+                XmlStringSerializerHelper.AddNode(xdoc, node, "Value", item.ToString(CultureInfo.InvariantCulture));
             }
             return node;
         }

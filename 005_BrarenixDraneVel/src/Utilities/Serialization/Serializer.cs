@@ -113,8 +113,9 @@ public class Serializer<T> where T : class, new()
         }
 
         bool bIsBaseType = t.IsValueType || t.Equals(typeof(string));
-        bool bIsDictionary = toSerialize is IDictionary;
-        bool bIsCollection = toSerialize is ICollection;
+        // Items are written once, at the object's own type, not again for each of its base classes
+        bool bIsDictionary = toSerialize is IDictionary && t == toSerialize.GetType();
+        bool bIsCollection = toSerialize is ICollection && t == toSerialize.GetType();
 
         // Determine our base collection serialization behavior
         bool bSerializeBaseCollection = Settings.SerializeBaseCollection;
@@ -268,7 +269,7 @@ public class Serializer<T> where T : class, new()
             if (bSerializeCurrentProperty == true)
             {
                 // We name the XML elements according to the property name (more readable)
-                SerializingElement serializingElement = new SerializingElement(pi.Name);
+                SerializingElement serializingElement = new SerializingElement(MakeXMLCompliant(pi.Name));
 
                 object propval = null;
 
@@ -329,7 +330,7 @@ public class Serializer<T> where T : class, new()
                 SerializerCache.FieldAttributeCache[fi] = attributeHelper;
             }
 
-            bool bSerializeCurrentField = true;
+            bool bSerializeCurrentField = bSerializeFields;
 
             SerializeMember serializedMemberAttribute = attributeHelper.GetAttribute<SerializeMember>();
             if (serializedMemberAttribute != null)
@@ -341,7 +342,7 @@ public class Serializer<T> where T : class, new()
             if (bSerializeCurrentField == true)
             {
                 // We name the XML elements according to the field name (more readable)
-                SerializingElement item = new SerializingElement(fi.Name);
+                SerializingElement item = new SerializingElement(MakeXMLCompliant(fi.Name));
 
                 // This retrieves the actual value from the current object
                 object val = fi.GetValue(toSerialize);
@@ -595,8 +596,8 @@ public class Serializer<T> where T : class, new()
         }
 
         bool bIsBaseType = t.IsValueType || t.Equals(typeof(string));
-        bool bIsDictionary = toDeserialize is IDictionary;
-        bool bIsCollection = toDeserialize is ICollection;
+        bool bIsDictionary = toDeserialize is IDictionary && t == toDeserialize.GetType();
+        bool bIsCollection = toDeserialize is ICollection && t == toDeserialize.GetType();
 
         // Determine our base collection serialization behavior
         bool bSerializeBaseCollection = Settings.SerializeBaseCollection;
@@ -647,6 +648,18 @@ public class Serializer<T> where T : class, new()
                 }
             }
         }
+
+        MemberTypes correctMemberType =
+             bIsCollection || bIsDictionary ? Settings.CollectionMemberFlags : Settings.MemberFlags;
+
+        SerializeMembers sm = attributeHelper.GetAttribute<SerializeMembers>();
+        if (sm != null)
+        {
+            correctMemberType = sm.SerializeMemberLevel;
+        }
+
+        DeserializeFields(element, toDeserialize, t, (correctMemberType & MemberTypes.Fields) == MemberTypes.Fields);
+        DeserializeProperties(element, toDeserialize, t, (correctMemberType & MemberTypes.Properties) == MemberTypes.Properties);
     }
 
     /// <summary>
@@ -780,6 +793,26 @@ public class Serializer<T> where T : class, new()
             //Skip the backing fields of events
                                   .Cast<FieldInfo>().Where(fi => !eventNames.Contains(fi.Name)))
         {
+            AttributeHelper attributeHelper;
+            if (!SerializerCache.FieldAttributeCache.TryGetValue(fi, out attributeHelper))
+            {
+                attributeHelper = AttributeHelper.SetAttributes(fi.GetCustomAttributes(false));
+
+                SerializerCache.FieldAttributeCache[fi] = attributeHelper;
+            }
+
+            bool bDeserializeCurrentField = bDeserializeFields;
+            SerializeMember serializedMemberAttribute = attributeHelper.GetAttribute<SerializeMember>();
+            if (serializedMemberAttribute != null)
+            {
+                bDeserializeCurrentField = serializedMemberAttribute.Serialize;
+            }
+
+            SerializingElement fieldElement = bDeserializeCurrentField ? element.Element(MakeXMLCompliant(fi.Name)) : null;
+            if (fieldElement != null)
+            {
+                fi.SetValue(toDeserialize, DeserializeObject(fieldElement, fi.FieldType));
+            }
         }
     }
 

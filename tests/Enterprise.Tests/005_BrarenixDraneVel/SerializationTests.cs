@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
+using Brarenix.DraneVel.Utilities.Serialization;
+using DraneVel.Utilities;
+using Xunit;
+
+namespace Enterprise.Tests.DraneVel
+{
+    public class SerializationTests
+    {
+        public class Shape
+        {
+            protected string kind = "";
+            public string Kind { get { return kind; } set { kind = value; } }
+        }
+
+        public class Layer : Shape
+        {
+            private int order;
+            public double Width { get; set; }
+            public List<string> Tags { get; set; } = new List<string>();
+            public int Order { get { return order; } }
+            public void SetOrder(int value) { order = value; }
+        }
+
+        [Fact]
+        public void SerializerRestoresFieldsPropertiesCollectionsAndBaseClass()
+        {
+            var layer = new Layer { Kind = "cut", Width = 2.5, Tags = { "a", "b" } };
+            layer.SetOrder(7);
+
+            var serializer = new Serializer<Layer>();
+            Layer back = serializer.Deserialize(serializer.Serialize(layer));
+
+            Assert.Equal("cut", back.Kind);
+            Assert.Equal(2.5, back.Width);
+            Assert.Equal(new[] { "a", "b" }, back.Tags);
+            Assert.Equal(7, back.Order);
+        }
+
+        [Fact]
+        public void SerializerLeavesOutMembersTheSettingsExclude()
+        {
+            var layer = new Layer { Width = 2.5 };
+            layer.SetOrder(7);
+
+            var serializer = new Serializer<Layer>(new SerializerSettings { MemberFlags = MemberTypes.Properties });
+            Layer back = serializer.Deserialize(serializer.Serialize(layer));
+
+            Assert.Equal(2.5, back.Width);
+            Assert.Equal(0, back.Order);
+        }
+
+        [Fact]
+        public void XmlCollectionsRoundTripInACommaDecimalCulture()
+        {
+            CultureInfo old = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var doubles = new XmlDoubleCollection { 1.5, -0.25 };
+                var strings = new XmlStringCollection { "x", "y z" };
+                string dxml = "", sxml = "";
+                XmlStringSerializerHelper.Serialize(doubles, ref dxml, false);
+                XmlStringSerializerHelper.Serialize(strings, ref sxml, false);
+
+                var doublesBack = new XmlDoubleCollection();
+                var stringsBack = new XmlStringCollection();
+                XmlStringSerializerHelper.Serialize(doublesBack, ref dxml, true);
+                XmlStringSerializerHelper.Serialize(stringsBack, ref sxml, true);
+
+                Assert.Equal(new[] { 1.5, -0.25, 0.0, 0.0 }, doublesBack);
+                Assert.Equal(new[] { "x", "y z" }, stringsBack);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = old;
+            }
+        }
+    }
+}
