@@ -115,9 +115,8 @@ namespace DraneVel
                         {
                             System.Collections.Specialized.StringCollection lstData = actionEvent.GetInData();
 
-                            // Only the count is checked against zero, yet two entries are read, so
-                            // callers must send both the path and the spooler id.
-                            if (lstData.Count > 0)
+                            // Two entries are read: the path and the spooler id.
+                            if (lstData.Count > 1)
                             {
                                 string cognexVPMPath = lstData[0];
                                 string spoolerID = lstData[1];
