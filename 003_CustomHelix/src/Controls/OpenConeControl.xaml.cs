@@ -90,10 +90,15 @@ namespace CustomHelix.Controls
             ((TextBox)this.FindName("baseAngle")).TextChanged += new TextChangedEventHandler(textBox_TextChanged);
             ((TextBox)this.FindName("topAngle")).TextChanged += new TextChangedEventHandler(textBox_TextChanged);
             ((TextBox)this.FindName("topSpinAngle")).TextChanged += new TextChangedEventHandler(textBox_TextChanged);
-            // Only cutAngle and nestingAngle are left without TextChanged here. UndoMinimizeArea
-            // attaches them, and MinimizeArea detaches them, so the two angle boxes are live only
-            // while minimising is off.
+            // cutAngle and nestingAngle are live only while minimising is off: they are attached
+            // here when it starts off, UndoMinimizeArea attaches them and MinimizeArea detaches
+            // them.
             CheckBox minimize = (CheckBox)this.FindName("autoMinimize");
+            if (!minimize.IsChecked.Value)
+            {
+                ((TextBox)this.FindName("cutAngle")).TextChanged += new TextChangedEventHandler(textBox_TextChanged);
+                ((TextBox)this.FindName("nestingAngle")).TextChanged += new TextChangedEventHandler(textBox_TextChanged);
+            }
             minimize.Checked += new RoutedEventHandler(MinimizeArea);
             minimize.Unchecked += new RoutedEventHandler(UndoMinimizeArea);
             

@@ -83,7 +83,7 @@ namespace CustomHelix.Controls
             {
                 // There must be at least seven lines, in the write order used by reloadShape.
                 // Restoring happens before the checkbox handlers are attached, so a restored flat
-                // state leaves its labels and read-only flag unchanged.
+                // state gets its labels and read-only flag once they are.
                 String[] paramValues = File.ReadAllLines(this.filePtahName);
                 ((TextBox)this.FindName("cutTubeDiameter")).Text = paramValues[0];
                 ((TextBox)this.FindName("cutTubeWallDepth")).Text = paramValues[1];
@@ -101,6 +101,8 @@ namespace CustomHelix.Controls
             CheckBox sectChecked = (CheckBox)this.FindName("intersectingSurface");
             sectChecked.Checked += new RoutedEventHandler(intSurface_Checked);
             sectChecked.Unchecked += new RoutedEventHandler(intSurface_Unchecked);
+            if (sectChecked.IsChecked.Value)
+                intSurface_Checked(sectChecked, null);
             CheckBox check = (CheckBox)this.FindName("viewRecTube");
             check.Checked += new RoutedEventHandler(checkBox_Changed);
             check.Unchecked += new RoutedEventHandler(checkBox_Changed);

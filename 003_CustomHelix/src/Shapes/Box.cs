@@ -301,7 +301,7 @@ namespace CustomHelix.Shapes
             StreamWriter batSW = new StreamWriter($@"scripts\ExternalLua\Custom{i}.lua");
 
             //Write comment and declaration
-            batSW.WriteLine("--Open Cone");
+            batSW.WriteLine("--Box");
             batSW.WriteLine("module(...,package.seeall)");
             batSW.WriteLine("function Custom()");
             batSW.WriteLine($"local s = GroupedShapesV1:new(\"Custom\")");
