@@ -128,7 +128,7 @@ namespace Brarenix.DraneVel.CaltaFen
                             }
                             else
                             {
-                                cmd.Parameters.Add(new SQLiteParameter("@is_new_cut", 0));
+                                cmd.Parameters.Add(new SQLiteParameter("@is_new_cut", (object)0));
                             }
 
                             cmd.Parameters.Add(new SQLiteParameter("@reason", log.Reason));
