@@ -468,5 +468,140 @@ namespace Brarenix.DraneVel.CaltaFen
 
         }
 
+        /// <summary>
+        /// Fetches one library's vehicles from the server and stores them, with their make, model,
+        /// trims, types, previews and pattern status, inside the caller's transaction. The library
+        /// keeps its stored date (import_vehicles_Part2 saves it with date once the files are in),
+        /// so only vehicles changed since then are asked for; in_batch asks for all of them. A
+        /// design whose checksum is new, or whose file is missing, is queued for download.
+        /// Vehicles ending before template_ignore_end_year (0 keeps all) are left out.
+        /// </summary>
+        public VehicleAddResult AddLibrary(string library_id, string library_name, string old_ids, int sort_order, string date,
+            string remote_url, string msn, string pin, JavaScriptSerializer js, bool in_batch, int template_ignore_end_year, SQLiteTransaction transaction)
+        {
+            VehicleAddResult result = new VehicleAddResult();
+            result.Date = date;
+            VehicleLibraryController vehicle_library_controller = new VehicleLibraryController();
+
+            VehicleLibrary stored_library = vehicle_library_controller.GetByName(library_name, transaction);
+            string since_date = "";
+            if (!in_batch && stored_library.Id > 0)
+            {
+                since_date = stored_library.Last_Updated.ToString("yyyy-MM-dd HH:mm:ss");
+            }
+
+            VehicleLibrary library = new VehicleLibrary(0, library_name, old_ids ?? "", string_to_datetime(date));
+            library.Sort_Order = sort_order;
+            library = vehicle_library_controller.AddUpdate(library, true, transaction);
+            result.Libraries.Add(library);
+
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(remote_url + "/export_for_signlab_vehicles/");
+            httpWebRequest.ContentType = "application/json";
+            httpWebRequest.Method = "POST";
+
+            using (var streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
+            {
+                List<KeyValuePair<string, string>> post_data = new List<KeyValuePair<string, string>>();
+                post_data.Add(new KeyValuePair<string, string>("machine_sn", msn));
+                post_data.Add(new KeyValuePair<string, string>("pin", pin));
+                post_data.Add(new KeyValuePair<string, string>("library_id", library_id));
+                post_data.Add(new KeyValuePair<string, string>("date", since_date));
+                streamWriter.Write(js.Serialize(post_data));
+                streamWriter.Flush();
+                streamWriter.Close();
+            }
+
+            dynamic res;
+            HttpWebResponse httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+            using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
+            {
+                res = js.DeserializeObject(streamReader.ReadToEnd());
+            }
+
+            if (res["message"] != "")
+            {
+                throw new VehicleException("Error occured importing vehicles: " + res["message"], false);
+            }
+
+            for (int i = 0; i < res["Vehicles"].Length; i++)
+            {
+                dynamic item = res["Vehicles"][i];
+                dynamic v = item["Vehicle"];
+
+                string end_year = v["end"] ?? "";
+                int end_year_int;
+                if (template_ignore_end_year > 0 && Int32.TryParse(end_year, out end_year_int) && end_year_int < template_ignore_end_year)
+                {
+                    continue;
+                }
+
+                // The server sends its dates as Unix time.
+                Vehicle vehicle = new Vehicle(0, Convert.ToInt32(v["unlocked"]), library.Id, v["start"], end_year,
+                    v["design_filename"], v["design_file_path"], Convert.ToInt32(v["published"]) == 1, v["template_hash"],
+                    Convert.ToInt32(v["designer_id"]), v["part_number"], v["software_notes"], v["administrator_notes"],
+                    unix_to_datetime(v["mod_date"]), unix_to_datetime(v["preview_modified"]), unix_to_datetime(v["last_publish_date"]),
+                    unix_to_datetime(v["created"]), unix_to_datetime(v["modified"]));
+                vehicle.Library = library;
+                vehicle.PatternStatus.Id = Convert.ToInt32(v["status_id"]);
+                vehicle.Make = new VehicleMake(0, item["VehicleMake"][0]["name"], 0);
+                vehicle.Model = new VehicleModel(0, item["VehicleModel"][0]["name"], 0);
+                string vehicle_name = library_name + "-" + vehicle.Make.Name + "-" + vehicle.Model.Name;
+                foreach (dynamic trim in item["VehicleTrim"])
+                {
+                    vehicle.Trims.Add(new VehicleTrim(0, trim["name"], 0));
+                }
+                if (vehicle.Trims.Count > 0)
+                {
+                    vehicle_name = vehicle_name + "-" + vehicle.Trims[0].Name;
+                }
+                foreach (dynamic type in item["VehicleType"])
+                {
+                    vehicle.Types.Add(new VehicleType(0, type["name"], 0));
+                }
+                foreach (dynamic preview in item["VehiclePreview"])
+                {
+                    vehicle.Previews.Add(new VehiclePreview(0, preview["name"], 0, preview["filename"], preview["preview_file_path"],
+                        Convert.ToString(preview["sqr_foot"]), vehicle.Part_number, Convert.ToInt32(preview["preview_type"]),
+                        unix_to_datetime(preview["created"]), unix_to_datetime(preview["modified"])));
+                }
+
+                // Asked before the vehicle is stored, since storing it makes its checksum known.
+                bool new_design = is_new_design(vehicle.Template_hash, transaction);
+                bool is_new_vehicle = GetIdByData(library_name, vehicle.Part_number, transaction) == -1;
+                vehicle = AddUpdate(vehicle, transaction);
+
+                string local_path = Connection.GetFileLocation() + vehicle.Design_file_path;
+                if (new_design || !File.Exists(local_path + vehicle.Design_filename))
+                {
+                    VehicleDownload vehicle_download = new VehicleDownload(Convert.ToInt32(v["id"]), vehicle.Design_filename, local_path,
+                        remote_url + "/download_file_for_signlab_v2/" + msn + "/" + WebUtility.UrlEncode(pin) + "/" + vehicle.Part_number + "/template",
+                        "template", vehicle.Template_hash, vehicle_name);
+                    vehicle_download.Local_id = vehicle.Id;
+                    result.Downloads.Add(vehicle_download);
+                }
+
+                VehicleLoadLog load_log = new VehicleLoadLog(vehicle.Id, Path.ChangeExtension(vehicle.Design_filename, "zip"), true,
+                    (is_new_vehicle ? "Added: " : "Updated: ") + vehicle_name);
+                load_log.Vehicle = vehicle_name;
+                result.Load_logs.Add(load_log);
+                result.Processed_count++;
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Seconds since 1970-01-01 UTC (a number or its text) to local time; null or empty gives
+        /// DateTime.MinValue.
+        /// </summary>
+        private DateTime unix_to_datetime(object unix_time)
+        {
+            if (unix_time == null || Convert.ToString(unix_time) == "")
+            {
+                return new DateTime();
+            }
+            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(Convert.ToDouble(unix_time, System.Globalization.CultureInfo.InvariantCulture)).ToLocalTime();
+        }
+
     }
 }

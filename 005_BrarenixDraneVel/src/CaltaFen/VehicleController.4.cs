@@ -63,9 +63,11 @@ namespace Brarenix.DraneVel.CaltaFen
                     }
 
                     trans.Commit();
+                    trans.Dispose();
+                    trans = null;
 
                     // The server is notified only after the commit, so a failed request cannot
-                    // undo the stored libraries and logs.
+                    // undo the stored libraries and logs (nor be hidden by a rollback of it).
                     HttpWebRequest request_returnsfunction = (HttpWebRequest)WebRequest.Create(server + "/export_vehicles_successfull/");
                     request_returnsfunction.ContentType = "application/json";
                     request_returnsfunction.Method = "POST";

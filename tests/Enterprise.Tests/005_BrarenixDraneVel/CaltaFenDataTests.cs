@@ -147,7 +147,7 @@ namespace Enterprise.Tests.CaltaFen
         }
 
         [Fact]
-        public void AStoredVehicleIsFoundByItsChoices()
+        public void AStoredVehicleIsFoundByItsChoicesAndByItsDesignChecksum()
         {
             string design = TVehiclesDb.TempFile("design of a focus");
             string hash = Connection.GetFileChecksum(design);
@@ -165,6 +165,9 @@ namespace Enterprise.Tests.CaltaFen
             // year covers every later year.
             string no_trim = Brarenix.DraneVel.Common.LocalizationManager.Instance.LocalizeString(Brarenix.DraneVel.Properties.Resources.CALTAFEN_NO_TRIM);
             Assert.Equal(bare, vehicles.Search("Lib A", "2030", "Toyota", "Camry", no_trim, Pin).Id);
+
+            Assert.Equal(id, vehicles.HasAccess(design, Pin));
+            Assert.Equal(-1, vehicles.HasAccess(TVehiclesDb.TempFile("unknown"), Pin));
 
             // Storing the same part again updates the row and replaces its trims.
             Assert.Equal(id, TVehiclesDb.AddVehicle("Lib A", "2015", "2019", "Ford", "Focus", "F-100", hash, "ST"));
@@ -214,6 +217,8 @@ namespace Enterprise.Tests.CaltaFen
             string custom = TVehiclesDb.TempFile("my own version");
             Assert.True(vehicles.AddCustomDesign(id, custom, Pin));
             Assert.Equal(custom, vehicles.Search("Lib A", "2016", "Ford", "Focus", "SE", Pin).Custom_Design_Files.Single().Filename);
+            // A vehicle the user has converted no longer grants access by checksum.
+            Assert.Equal(0, vehicles.HasAccess(custom, Pin));
             VehicleCustomInfo unpushed = vehicles.GetAllUnPushedChecksums(Pin).Single();
             Assert.Equal("Lib A", unpushed.Vehicle_library);
             Assert.Equal(Connection.GetFileChecksum(custom), unpushed.Template_hash);
