@@ -1,8 +1,162 @@
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Net;
+using Brarenix.DraneVel.CaltaFen.users;
 
 namespace Brarenix.DraneVel.CaltaFen
 {
     partial class FilmInventoryController
     {
+        /// <summary>
+        /// Replaces the local film stock and film rates with the server's lists in one transaction:
+        /// every roll and rate is upserted by its server id, the ones the server no longer lists are
+        /// removed, and the server's date is kept as film_inventory_updated (sent back next time).
+        /// A server message aborts with a VehicleException; without a connection the local lists
+        /// stay as they are.
+        /// </summary>
+        public void Import_Data(string msn, string pin, string remote_url)
+        {
+            using (SQLiteConnection conn = Connection.GetVehicleConnection(pin))
+            {
+                SQLiteTransaction transaction = null;
+                try
+                {
+                    conn.Open();
+                    transaction = conn.BeginTransaction();
+                    VehicleDBStructureController structure_controller = new VehicleDBStructureController();
+
+                    JObject res = Post(remote_url + "/export_film_inventory_and_rates/", msn, pin,
+                        new KeyValuePair<string, string>("date", structure_controller.GetFilmInventoryLastUpdated(transaction)));
+
+                    List<string> inventory_ids = new List<string>();
+                    foreach (JToken item in res["FilmInventories"])
+                    {
+                        JToken f = item["FilmInventory"];
+                        FilmInventory film = new FilmInventory();
+                        film.Remote_Id = (int)f["id"];
+                        film.Brand = (string)f["film_brand"] ?? "";
+                        film.Category = (string)f["film_type"] ?? "";
+                        film.Film_Name = (string)f["film_name"] ?? "";
+                        film.Lot_number = (string)f["lot_number"] ?? "";
+                        film.Box_number = (string)f["box_number"] ?? "";
+                        film.Material_number = (string)f["material_number"] ?? "";
+                        film.Film_width = (double?)f["width"] ?? 0;
+                        film.Original_roll_length = (double?)f["original_roll_length"] ?? 0;
+                        film.Remaining_length = (double?)f["length_remaining"] ?? 0;
+                        film.Inventory_units = (double?)f["inventory_units"] ?? 0;
+                        film.Roll_cost = (double?)f["roll_cost"] ?? 0;
+                        film.Price_per_sqr_foot = (double?)f["price_per_sq_ft"] ?? 0;
+                        film.Is_locked = ((int?)f["is_locked"] ?? 0) == 1;
+                        AddUpdate(film, transaction);
+                        inventory_ids.Add(film.Remote_Id.ToString());
+                    }
+                    DeleteUnavailable(string.Join(",", inventory_ids), transaction);
+
+                    RateController rate_controller = new RateController();
+                    List<string> rate_ids = new List<string>();
+                    foreach (JToken item in res["FilmRates"])
+                    {
+                        JToken r = item["FilmRate"];
+                        Rate rate = new Rate();
+                        rate.Remote_Id = (int)r["id"];
+                        rate.Film_Type = (string)r["film_type"] ?? "";
+                        rate.Car_Type = (string)r["car_type"] ?? "";
+                        rate.Revenue = (double?)r["revenue"] ?? 0;
+                        rate.Flag_rate = (double?)r["flag_rate"] ?? 0;
+                        rate_controller.AddUpdate(rate, transaction);
+                        rate_ids.Add(rate.Remote_Id.ToString());
+                    }
+                    rate_controller.DeleteUnavailable(string.Join(",", rate_ids), transaction);
+
+                    structure_controller.UpdateFilmInventoryLastUpdated((string)res["date"] ?? "", transaction);
+                    transaction.Commit();
+                }
+                catch (WebException e)
+                {
+                    Console.WriteLine(e.Message);
+                }
+                finally
+                {
+                    if (transaction != null)
+                    {
+                        transaction.Dispose();
+                    }
+                    conn.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Asks the server to lock the roll with this server id for this machine. True once it is
+        /// locked; false when the server cannot be reached. A refusal (the roll is in use, or the
+        /// machine is unknown) throws a VehicleException carrying the server's message.
+        /// </summary>
+        public bool RemoteLock(int remote_film_inventory_id, string remote_url, string msn, string pin)
+        {
+            try
+            {
+                Post(remote_url + "/lock_film_inventory/", msn, pin,
+                    new KeyValuePair<string, string>("film_inventory_id", remote_film_inventory_id.ToString()));
+            }
+            catch (WebException e)
+            {
+                Console.WriteLine(e.Message);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Releases this machine's lock on the roll. A refusal throws a VehicleException.
+        /// </summary>
+        public bool RemoteUnLock(int remote_film_inventory_id, string remote_url, string msn, string pin)
+        {
+            try
+            {
+                Post(remote_url + "/unlock_film_inventory/", msn, pin,
+                    new KeyValuePair<string, string>("film_inventory_id", remote_film_inventory_id.ToString()));
+            }
+            catch (WebException e)
+            {
+                Console.WriteLine(e.Message);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Posts machine_sn, pin and the extra pair as the Key/Value array the server reads, and
+        /// returns the reply; a non-empty "message" in it throws a VehicleException.
+        /// </summary>
+        private JObject Post(string url, string msn, string pin, KeyValuePair<string, string> extra)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+            request.ContentType = "application/json";
+            request.Method = "POST";
+
+            List<KeyValuePair<string, string>> post_data = new List<KeyValuePair<string, string>>();
+            post_data.Add(new KeyValuePair<string, string>("machine_sn", msn));
+            post_data.Add(new KeyValuePair<string, string>("pin", pin));
+            post_data.Add(extra);
+            using (StreamWriter streamWriter = new StreamWriter(request.GetRequestStream()))
+            {
+                streamWriter.Write(JsonConvert.SerializeObject(post_data));
+            }
+
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+            {
+                JObject res = JObject.Parse(reader.ReadToEnd());
+                if ((string)res["message"] != "")
+                {
+                    throw new VehicleException((string)res["message"], false);
+                }
+                return res;
+            }
+        }
     }
 }
