@@ -109,6 +109,7 @@ namespace Brarenix.DraneVel.RemoteCommunications
             if (coll.Count != 1)
                 return false; //Something is wrong
 
+            coll[0].Binding.SendTimeout = sendTimeout;
             factory = new ChannelFactory<IRemoteConnection>(coll[0].Binding, coll[0].Address);
 
 

@@ -118,6 +118,18 @@ namespace Brarenix.DraneVel.RemoteCommunications
             {
                 return false;
             }
+            catch (Exception ex)
+                when
+                (
+                ex is IOException ||
+                ex is UnauthorizedAccessException ||
+                ex is System.Net.WebException ||
+                ex is System.Xml.XmlException ||
+                ex is FormatException
+                )
+            {
+                return false;
+            }
 
             return true;
         }

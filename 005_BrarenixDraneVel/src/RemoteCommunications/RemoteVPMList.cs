@@ -76,7 +76,8 @@ namespace Brarenix.DraneVel.RemoteCommunications
                 // Go through discovered list, and select them
                 foreach (var newvpm in selector.SelectedList)
                 {
-                    this.vpmList[newvpm.Address] = newvpm;
+                    if (newvpm != null)
+                        this.vpmList[newvpm.Address] = newvpm;
                 }
             }
         }
