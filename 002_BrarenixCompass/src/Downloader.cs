@@ -97,6 +97,17 @@ namespace Brarenix.Compass {
         public static void FileDownloaded(object sender, AsyncCompletedEventArgs e) {
             WebClient wb = ((System.Net.WebClient)sender);
 
+            // A failed request has no response to verify; its error is kept and its slot freed.
+            if (e.Error != null) {
+                errorMessage = "failed to download file - " + e.Error.Message;
+                Console.WriteLine(errorMessage);
+                lock (_syncLogObject) {
+                    thread_current_count--;
+                    remaining_count--;
+                }
+                return;
+            }
+
             string zipfile = wb.QueryString["zipfile"];
             WebHeaderCollection dd = wb.ResponseHeaders;
             string incoming_md5 = "";

@@ -22,17 +22,17 @@ namespace Brarenix.Compass
 
             string appName = "Brarenix";
 
-            appData = appData + "\\" + appName;
+            appData = appData + Path.DirectorySeparatorChar + appName;
             if (!Directory.Exists(appData)) {
                 Directory.CreateDirectory(appData);
             }
 
-            appData = appData + "\\" + "Compass";
+            appData = appData + Path.DirectorySeparatorChar + "Compass";
             if (!Directory.Exists(appData)) {
                 Directory.CreateDirectory(appData);
             }
 
-            return appData + "\\";
+            return appData + Path.DirectorySeparatorChar;
         }
 
         /// <summary>
@@ -96,15 +96,19 @@ namespace Brarenix.Compass
                     // the same path.
                     File.WriteAllText(filePath, "");
 
-                    FileInfo fileInfo = new FileInfo(filePath);
-                    FileSecurity fileSecurity = fileInfo.GetAccessControl();
-                    // This grants the Everyone group full control. The file sits under
-                    // CommonApplicationData and is shared by every account on the machine, so any
-                    // user running the product must be able to write to it.
-                    fileSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null),
-                                                                        FileSystemRights.FullControl,
-                                                                        AccessControlType.Allow));
-                    fileInfo.SetAccessControl(fileSecurity);
+                    // Windows access rules only: Mono has no file ACLs and throws on them.
+                    if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                    {
+                        FileInfo fileInfo = new FileInfo(filePath);
+                        FileSecurity fileSecurity = fileInfo.GetAccessControl();
+                        // This grants the Everyone group full control. The file sits under
+                        // CommonApplicationData and is shared by every account on the machine, so any
+                        // user running the product must be able to write to it.
+                        fileSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null),
+                                                                            FileSystemRights.FullControl,
+                                                                            AccessControlType.Allow));
+                        fileInfo.SetAccessControl(fileSecurity);
+                    }
                     SQLiteConnection.CreateFile(filePath);
                     using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + getPath() + "compass.db"))
                     {
@@ -163,7 +167,7 @@ namespace Brarenix.Compass
                 }
                 catch(Exception ex)
                 {
-                    new Exception(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " ERROR initializing compass.db. " + ex.Message);
+                    throw new Exception(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " ERROR initializing compass.db. " + ex.Message);
                 }
 
             }
@@ -172,7 +176,7 @@ namespace Brarenix.Compass
         // get the connection to compass.db
         public static SQLiteConnection GetConnection()
         {
-            return new SQLiteConnection(Log_db + "Password=");
+            return new SQLiteConnection(Log_db);
         }
 
         public static void AddUser(string product_name, string product_version, string lang, string msn, 
@@ -429,6 +433,10 @@ namespace Brarenix.Compass
                             if (!dataReader.IsDBNull(dataReader.GetOrdinal("resolution_height")))
                             {
                                 u.Resolution_Height = dataReader.GetString(dataReader.GetOrdinal("resolution_height"));
+                            }
+                            if (!dataReader.IsDBNull(dataReader.GetOrdinal("cd_serial_number")))
+                            {
+                                u.CD_Serial_Number = dataReader.GetString(dataReader.GetOrdinal("cd_serial_number"));
                             }
                             if (!dataReader.IsDBNull(dataReader.GetOrdinal("printer_list")))
                             {

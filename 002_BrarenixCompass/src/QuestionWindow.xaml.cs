@@ -109,7 +109,7 @@ namespace Brarenix.Compass {
             // the navigation is cancelled.
             if (s.IndexOf("http:") > -1 || s.IndexOf("https:") > -1) {
                 if (AsWebAddress(s) != null) {
-                    System.Diagnostics.Process.Start(s);
+                    System.Diagnostics.Process.Start(e.Url.AbsoluteUri);
                 }
                 e.Cancel = true;
                 return;

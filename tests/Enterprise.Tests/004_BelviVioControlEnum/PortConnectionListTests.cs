@@ -30,7 +30,8 @@ namespace Enterprise.Tests.ControlEnum
             Assert.Equal(new[] { "10.0.0.1", "10.0.0.2", "10.0.0.3", "10.0.0.4" }, Ips(list));
             Assert.Equal(25, list[3].controllerPort - 1);
             Assert.Equal(2, list.IndexOf(Port("10.0.0.3", 23)));
-            Assert.False(list.Contains(Port("10.0.0.3", 24)));
+            bool found = list.Contains(Port("10.0.0.3", 24));
+            Assert.False(found);
 
             Assert.True(list.Remove(Port("10.0.0.2", 24)));
             Assert.False(list.Remove(Port("10.0.0.2", 24)));
