@@ -3,7 +3,7 @@ using System;
 using System.IO;
 using System.Net.NetworkInformation;
 using Xunit;
-using IniFile = Companion::IniFile;
+using CompanionIni = Companion::IniFile;
 
 namespace Enterprise.Tests.InstallCompanion
 {
@@ -27,7 +27,7 @@ namespace Enterprise.Tests.InstallCompanion
 
         private static void Main(params string[] args)
         {
-            typeof(IniFile).Assembly.EntryPoint.Invoke(null, new object[] { args });
+            typeof(CompanionIni).Assembly.EntryPoint.Invoke(null, new object[] { args });
         }
 
         [Fact]
@@ -40,7 +40,7 @@ namespace Enterprise.Tests.InstallCompanion
 
             Main("-vd", ini);
 
-            var read = new IniFile(ini);
+            var read = new CompanionIni(ini);
             Assert.Equal("10.1.2.3", read.Read("IPAddr", "Port Setup"));
             Assert.Equal("23", read.Read("IPPort", "Port Setup"));
             Assert.Equal("11", read.Read("PortType", "Port Setup"));
@@ -56,7 +56,7 @@ namespace Enterprise.Tests.InstallCompanion
 
             Main("-vq", ini);
 
-            var read = new IniFile(ini);
+            var read = new CompanionIni(ini);
             Assert.Equal("1", read.Read("Number of Remote", "remote vpms"));
             Assert.Equal(mex, read.Read("VPM1", "Remote VPMS"));
             Assert.Single(File.ReadAllLines(ini), l => l.Trim().Equals("[Remote VPMS]", StringComparison.OrdinalIgnoreCase));
