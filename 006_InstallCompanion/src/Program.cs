@@ -64,7 +64,8 @@ namespace InstallCompanion
         static void VisionQueue(string iniFilePath)
         {
             IPGlobalProperties myEnvironment = IPGlobalProperties.GetIPGlobalProperties();
-            string myName = myEnvironment.HostName + "." + myEnvironment.DomainName;
+            // Mono on Linux reports "(none)" when the machine has no domain.
+            string myName = myEnvironment.HostName + "." + myEnvironment.DomainName.Replace("(none)", "");
 
             IniFile myIni = new IniFile(iniFilePath);
             

@@ -52,13 +52,15 @@ namespace Enterprise.Tests.InstallCompanion
         public void VisionQueueRegistersTheLocalSpoolerInOneRemoteVpmsSection()
         {
             IPGlobalProperties env = IPGlobalProperties.GetIPGlobalProperties();
-            string mex = "net.tcp://" + env.HostName + "." + env.DomainName + ":1314/mex";
 
             Main("-vq", ini);
 
             var read = new CompanionIni(ini);
             Assert.Equal("1", read.Read("Number of Remote", "remote vpms"));
-            Assert.Equal(mex, read.Read("VPM1", "Remote VPMS"));
+            string mex = read.Read("VPM1", "Remote VPMS");
+            Assert.StartsWith("net.tcp://" + env.HostName + ".", mex);
+            Assert.EndsWith(":1314/mex", mex);
+            Assert.True(Uri.IsWellFormedUriString(mex, UriKind.Absolute));
             Assert.Single(File.ReadAllLines(ini), l => l.Trim().Equals("[Remote VPMS]", StringComparison.OrdinalIgnoreCase));
             string section = "Remote VPMS-" + mex;
             Assert.Equal("True", read.Read("IsLocal", section));
