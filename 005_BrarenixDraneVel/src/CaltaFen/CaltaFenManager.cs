@@ -1305,12 +1305,11 @@ namespace Brarenix.DraneVel.CaltaFen
                 DateTime temp_date = vHelper.string_to_datetime(importResult.Date);
                 DateTime temp_utc_date = vHelper.string_to_datetime(importResult.UTC_Date);
 
-                // Only the hour fields are compared, not the full timestamps, so the result is the
-                // hour offset between server UTC and local box time. For example, UTC 15:00 and
-                // local 10:00 give 5. Any display date for a design adds this many hours (see
-                // originalDesign.Modified). Across midnight the hour fields wrap: UTC 02:00 and
-                // local 22:00 give 2 - 22 = -20.
-                utc_hour_diff = temp_utc_date.Hour - temp_date.Hour;
+                // The hour offset between server UTC and local box time, taken from the full
+                // timestamps so it holds across midnight. For example, UTC 15:00 and local 10:00
+                // give 5, and UTC 02:00 and local 22:00 the day before give 4. Any display date for
+                // a design adds this many hours (see originalDesign.Modified).
+                utc_hour_diff = (int)Math.Round((temp_utc_date - temp_date).TotalHours);
 
                 if (!is_trial && !is_corp)
                 {   

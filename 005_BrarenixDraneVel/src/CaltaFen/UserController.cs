@@ -548,9 +548,8 @@ namespace Brarenix.DraneVel.CaltaFen
                             user.First_name = reader.GetString(reader.GetOrdinal("first_name"));
                             user.Last_name = reader.GetString(reader.GetOrdinal("last_name"));
                             user.Email = reader.GetString(reader.GetOrdinal("email"));
-                            // remote_id is read as a string and then parsed, so a NULL or non-text
-                            // value throws and is only written to the console.
-                            user.Remote_Id = Convert.ToInt32(reader.GetString(reader.GetOrdinal("remote_id")));
+                            // remote_id is an integer column, read as in GetByUser.
+                            user.Remote_Id = reader.GetInt32(reader.GetOrdinal("remote_id"));
                         }
                     }
 

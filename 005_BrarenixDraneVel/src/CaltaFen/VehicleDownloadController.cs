@@ -108,9 +108,9 @@ namespace Brarenix.DraneVel.CaltaFen
             {
                 bw = bw_in;
                 we = we_in;
-                // Integer division, so this is 0 for any count above 1 and throws
-                // DivideByZeroException for an empty list, which ends up as a VehicleException.
-                int percent = 1 / downloads.Count;
+                // Integer division, so this is 0 for any count above 1; an empty list (nothing to
+                // download) gives 0 too.
+                int percent = downloads.Count > 0 ? 1 / downloads.Count : 0;
                 
                 remaining_count = downloads.Count;
 
