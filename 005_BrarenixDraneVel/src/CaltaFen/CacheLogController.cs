@@ -44,7 +44,7 @@ namespace Brarenix.DraneVel.CaltaFen
                     // The id "Eastern Standard Time" is the Windows registry zone id; elsewhere the
                     // same zone is "America/New_York". ConvertTime applies daylight saving for the
                     // given instant, so summer entries get the daylight offset.
-                    TimeZoneInfo eastern_timezone = TimeZoneInfo.FindSystemTimeZoneById(Path.DirectorySeparatorChar == '\\' ? "Eastern Standard Time" : "America/New_York");
+                    TimeZoneInfo eastern_timezone = TimeZoneInfo.FindSystemTimeZoneById(Environment.OSVersion.Platform == PlatformID.Win32NT ? "Eastern Standard Time" : "America/New_York");
                     datetime = TimeZoneInfo.ConvertTime(datetime.ToUniversalTime(), eastern_timezone);
 
                     using (SQLiteCommand cmd = new SQLiteCommand())

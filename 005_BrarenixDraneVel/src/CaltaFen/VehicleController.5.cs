@@ -456,7 +456,7 @@ namespace Brarenix.DraneVel.CaltaFen
                         using (SQLiteDataReader reader = cmd.ExecuteReader())
                         {
 
-                            TimeZoneInfo est = TimeZoneInfo.FindSystemTimeZoneById(System.IO.Path.DirectorySeparatorChar == '\\' ? "Eastern Standard Time" : "America/New_York");
+                            TimeZoneInfo est = TimeZoneInfo.FindSystemTimeZoneById(Environment.OSVersion.Platform == PlatformID.Win32NT ? "Eastern Standard Time" : "America/New_York");
                             while (reader.Read())
                             {
                                 VehicleCustomDesign design = new VehicleCustomDesign();
