@@ -75,6 +75,9 @@ namespace Brarenix.DraneVel.CaltaFen.users
 
             // job cut list
             PopulateCutLogList();
+
+            // Rates
+            PopulateRatesList();
         }
 
         private void Remote_User_Roles_Loaded(object sender, RoutedEventArgs e)
@@ -115,6 +118,8 @@ namespace Brarenix.DraneVel.CaltaFen.users
 
                 User_Id.Text = selected_user.Id.ToString();
                 Remote_Role.Text = selected_user.Remote_Role;
+                User_Username.Text = selected_user.Username;
+                User_Password.Password = "";
                 User_Firstname.Text = selected_user.First_name;
                 User_Lastname.Text = selected_user.Last_name;
                 User_Email.Text = selected_user.Email;
@@ -143,6 +148,8 @@ namespace Brarenix.DraneVel.CaltaFen.users
 
             User_Id.Text = "";
             Remote_Role.Text = "Customer";
+            User_Username.Text = "";
+            User_Password.Password = "";
             User_Firstname.Text = "";
             User_Lastname.Text = "";
             User_Email.Text = "";
@@ -209,6 +216,8 @@ namespace Brarenix.DraneVel.CaltaFen.users
 
             User m_User = new User();
 
+            m_User.Username = User_Username.Text.Trim();
+            m_User.Password = User_Password.Password;
             m_User.First_name = User_Firstname.Text.Trim();
             m_User.Last_name = User_Lastname.Text.Trim();
             m_User.Email = User_Email.Text.Trim();
@@ -279,7 +288,8 @@ namespace Brarenix.DraneVel.CaltaFen.users
 
             bool m_error = false;
 
-            CustomerInfo customerInfo = new CustomerInfo();
+            // The stored record is read first, so saving keeps the tracking setting the server gave.
+            CustomerInfo customerInfo = new CustomerInfoController().Get(pin);
 
             // Every save writes the record with Id 1, so this window only ever holds one company
             // record.
@@ -802,7 +812,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
         private void Vins_Loaded(object sender, RoutedEventArgs e)
         {
             CacheLogController m_CacheLogController = new CacheLogController();
-            List<string> vins = m_CacheLogController.GetAllPartNumbers(pin);
+            List<string> vins = m_CacheLogController.GetAllVINs(pin);
             // "All" is inserted at index 0 for the same reason, so the default selection covers
             // every VIN.
             vins.Insert(0, "All");
@@ -848,10 +858,11 @@ namespace Brarenix.DraneVel.CaltaFen.users
             PDFCreator m_PDFCreator = new PDFCreator();
 
             bool created = false;
-            // Repeats until one pass builds and shows the PDF without an exception. A failed pass
-            // clears the file name, so the next pass writes to a new random path instead of the
-            // same one.
-            while (created == false)
+            int attempts = 0;
+            // Tries up to three passes to build and show the PDF without an exception. A failed
+            // pass clears the file name, so the next pass writes to a new random path instead of
+            // the same one.
+            while (created == false && attempts++ < 3)
             {
                 // The name is kept across Create clicks, so a rebuilt report reuses the same temp
                 // file once the old one is released.
@@ -869,8 +880,8 @@ namespace Brarenix.DraneVel.CaltaFen.users
                     // may still hold the file at this same path.
                     ReleaseJobReportPDF();
 
-                    CustomerInfo m_CustomerInfo = new CustomerInfo();
-                    List<CacheLog> m_CacheLogs = new List<CacheLog>();
+                    CustomerInfo m_CustomerInfo = new CustomerInfoController().Get(pin);
+                    List<CacheLog> m_CacheLogs = new CacheLogController().GetAllCuts(pin);
 
                     // An empty date picker falls back to the current moment, so a report with no
                     // dates chosen covers today only.
@@ -897,9 +908,10 @@ namespace Brarenix.DraneVel.CaltaFen.users
         private void SavePDF_JobReport_Click(object sender, RoutedEventArgs e)
         {
             SaveFileDialog m_SaveFileDialog = new SaveFileDialog();
-            if (m_SaveFileDialog.ShowDialog() == true)
+            if (m_SaveFileDialog.ShowDialog() == true && pdf_filename_displayed != "")
             {
                 Console.WriteLine(m_SaveFileDialog.FileName);
+                File.Copy(pdf_filename_displayed, m_SaveFileDialog.FileName, true);
             }
         }
 
