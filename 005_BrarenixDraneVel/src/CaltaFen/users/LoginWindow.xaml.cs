@@ -274,6 +274,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
 
                         // The first inventory row matching lot and box supplies the material data;
                         // film name and lock state are not compared here.
+                        remote_film_id = 0;
                         foreach (FilmInventory fi in filmInventory)
                         {
                             if (fi.Lot_number == Lot_number.Text && fi.Box_number == Box_number.Text)
@@ -288,13 +289,14 @@ namespace Brarenix.DraneVel.CaltaFen.users
                                 if (fi.Material_number == "")
                                 {
                                     System.Windows.Forms.MessageBox.Show(LocalizationManager.Instance.LocalizeString(Brarenix.DraneVel.Properties.Resources.CALTAFEN_MISSING_FILM));
+                                    remote_film_id = 0;
                                     return;
                                 }
                                 break;
                             }
                         }
-                        // The value is still 0 when no row matched, because a successful path
-                        // resets it and a failed lock clears it.
+                        // The value is still 0 when no row matched, because it is cleared before
+                        // the search.
                         if (remote_film_id == 0)
                         {
                             System.Windows.Forms.MessageBox.Show(LocalizationManager.Instance.LocalizeString(Brarenix.DraneVel.Properties.Resources.CALTAFEN_MISSING_FILM));
@@ -306,11 +308,12 @@ namespace Brarenix.DraneVel.CaltaFen.users
                         try
                         {
                             // Stock is locked on the server before the cut so that other stations
-                            // cannot use it. If the lock fails the id stays set, so closing tries
-                            // to unlock.
+                            // cannot use it. If the lock fails the id is cleared, so closing does
+                            // not unlock a roll this station does not hold.
                             if (!fic2.RemoteLock(remote_film_id, tcManager.Get_Remote_URL(), msn, pin))
                             {
                                 System.Windows.Forms.MessageBox.Show(LocalizationManager.Instance.LocalizeString(Brarenix.DraneVel.Properties.Resources.CALTAFEN_FILM_LOCK_FAILED));
+                                remote_film_id = 0;
                                 return;
                             }
                         }
