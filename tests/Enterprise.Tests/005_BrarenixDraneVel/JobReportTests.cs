@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using Brarenix.DraneVel.CaltaFen;
@@ -8,40 +8,53 @@ using Xunit;
 
 namespace Enterprise.Tests.CaltaFen
 {
+    [Collection("tvehicles.db")]
     public class JobReportTests
     {
-        static CacheLog Cut(DateTime when, string vin)
+        const string Pin = TVehiclesDb.Pin;
+
+        static void StoreCut(int vehicle_id, DateTime when)
         {
-            var log = new CacheLog { Timestamp = when, VIN = vin, Type = "cut", Years = "2015 - 2018" };
-            log.Vehicle.Make.Name = "Ford";
-            log.Vehicle.Model.Name = "F150";
-            return log;
+            var log = new CacheLog { Type = "cut", Machine_sn = "MSN1", Activity = "cut", Vehicle_id = vehicle_id };
+            Assert.True(new CacheLogController().AddLog(log, Pin));
+            // AddLog stamps the row with the current time; the report is about the time set here.
+            using (var conn = Connection.GetVehicleConnection(Pin))
+            {
+                conn.Open();
+                var cmd = new SQLiteCommand("update cache_activity_log set created = @created where id = (select max(id) from cache_activity_log)", conn);
+                cmd.Parameters.Add(new SQLiteParameter("@created", when));
+                cmd.ExecuteNonQuery();
+            }
         }
 
         [Fact]
-        public void JobReportListsOnlyTheCutsOfTheRange()
+        public void TheJobReportOfARangeListsTheStoredCompanyAndOnlyThatRangesCuts()
         {
-            string pdf = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + "_j_r_.pdf");
-            var info = new CustomerInfo { Name = "Acme Tint", Address = "1 Main St" };
-            var logs = new List<CacheLog>
-            {
-                Cut(new DateTime(2026, 3, 31, 23, 59, 0), "VINBEFORE"),
-                Cut(new DateTime(2026, 4, 1, 0, 0, 0), "VINFIRSTDAY"),
-                Cut(new DateTime(2026, 4, 30, 18, 5, 0), "VINLASTDAY"),
-                Cut(new DateTime(2026, 5, 1, 8, 0, 0), "VINAFTER"),
-            };
+            TVehiclesDb.Reset();
+            int ford = TVehiclesDb.AddVehicle("Lib", "2015", "2018", "Ford", "Focus", "P1", "h1");
+            int kia = TVehiclesDb.AddVehicle("Lib", "2019", "2021", "Kia", "Rio", "P2", "h2");
+            int audi = TVehiclesDb.AddVehicle("Lib", "2010", "2012", "Audi", "A4", "P3", "h3");
+            StoreCut(audi, new DateTime(2026, 3, 31, 23, 59, 0));
+            StoreCut(ford, new DateTime(2026, 4, 1, 0, 0, 0));
+            StoreCut(kia, new DateTime(2026, 4, 30, 18, 5, 0));
+            StoreCut(audi, new DateTime(2026, 5, 1, 8, 0, 0));
+            new CustomerInfoController().Update(new CustomerInfo { Name = "Acme Tint", Address = "1 Main St" }, Pin);
 
-            new PDFCreator().CreateJobReportDocument(pdf, "Job Report", info, new DateTime(2026, 4, 1), new DateTime(2026, 4, 30), logs);
+            // As the database window hands them on: the stored company and every stored cut.
+            string pdf = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + "_j_r_.pdf");
+            new PDFCreator().CreateJobReportDocument(pdf, "Job Report", new CustomerInfoController().Get(Pin),
+                new DateTime(2026, 4, 1), new DateTime(2026, 4, 30), new CacheLogController().GetAllCuts(Pin));
 
             var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + pdf + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
             string text = p.StandardOutput.ReadToEnd();
             p.WaitForExit();
             File.Delete(pdf);
+            Assert.Contains("Job Report", text);
             Assert.Contains("Acme Tint", text);
-            Assert.Contains("2026-04-01 00:00 | 2015 - 2018 Ford F150 | VINFIRSTDAY", text);
-            Assert.Contains("VINLASTDAY", text);
-            Assert.DoesNotContain("VINBEFORE", text);
-            Assert.DoesNotContain("VINAFTER", text);
+            Assert.Contains("1 Main St", text);
+            Assert.Contains("2026-04-01 00:00 | 2015 - 2018 Ford Focus", text);
+            Assert.Contains("2026-04-30 18:05 | 2019 - 2021 Kia Rio", text);
+            Assert.DoesNotContain("Audi", text);
             Assert.Contains("Cuts: 2", text);
         }
     }
