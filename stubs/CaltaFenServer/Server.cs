@@ -38,11 +38,19 @@ namespace CaltaFenServer
         /// </summary>
         public readonly Dictionary<string, List<object>> Received = new Dictionary<string, List<object>>();
 
-        public Server(string dataFolder, int port)
+        /// <summary>
+        /// Listens on http://127.0.0.1:port/ and, when httpsPort is not 0, also on
+        /// https://127.0.0.1:httpsPort/ for the two endpoints the plug-in sends to https on port
+        /// 443 (under Mono the certificate is {httpsPort}.cer and .pvk in .mono/httplistener of the
+        /// user's configuration folder).
+        /// </summary>
+        public Server(string dataFolder, int port, int httpsPort = 0)
         {
             data = dataFolder;
             Url = "http://127.0.0.1:" + port + "/";
             listener.Prefixes.Add(Url);
+            if (httpsPort != 0)
+                listener.Prefixes.Add("https://127.0.0.1:" + httpsPort + "/");
         }
 
         public string Url { get; private set; }
