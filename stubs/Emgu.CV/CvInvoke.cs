@@ -17,15 +17,34 @@ namespace Emgu.CV
                 view.Select(p => new OpenCvSharp.Point3f(p.X, p.Y, p.Z)).ToArray())).ToArray();
             OpenCvSharp.Mat[] images = imagePoints.Select(view => (OpenCvSharp.Mat)OpenCvSharp.Mat.FromArray(
                 view.Select(ToPoint2f).ToArray())).ToArray();
+            // OpenCV 4 fits only with more residuals (two per point) than unknowns: 9 of the lens
+            // model plus 6 per view. With fewer points the lens is taken as free of distortion, with
+            // its principal point in the centre (2 unknowns).
+            OpenCvSharp.CalibrationFlags flags = (OpenCvSharp.CalibrationFlags)calibrationType;
+            if (2 * imagePoints.Sum(view => view.Length) <= 9 + 6 * imagePoints.Length)
+            {
+                flags |= OpenCvSharp.CalibrationFlags.FixPrincipalPoint | OpenCvSharp.CalibrationFlags.ZeroTangentDist
+                    | OpenCvSharp.CalibrationFlags.FixK1 | OpenCvSharp.CalibrationFlags.FixK2 | OpenCvSharp.CalibrationFlags.FixK3;
+            }
             try
             {
                 double error = OpenCvSharp.Cv2.CalibrateCamera(objects, images, new OpenCvSharp.Size(imageSize.Width, imageSize.Height),
                     cameraMatrix.GetInputArray(), distortionCoeffs.GetInputArray(),
-                    out OpenCvSharp.Mat[] rvecs, out OpenCvSharp.Mat[] tvecs, (OpenCvSharp.CalibrationFlags)calibrationType,
+                    out OpenCvSharp.Mat[] rvecs, out OpenCvSharp.Mat[] tvecs, flags,
                     new OpenCvSharp.TermCriteria((OpenCvSharp.CriteriaTypes)termCriteria.Type, termCriteria.MaxIter, termCriteria.Epsilon));
                 rotationVectors = rvecs.Select(m => new Mat(m)).ToArray();
                 translationVectors = tvecs.Select(m => new Mat(m)).ToArray();
                 return error;
+            }
+            catch (OpenCvSharp.OpenCVException)
+            {
+                // Points that give no initial estimate (all in one place, as before the targets are
+                // placed) leave the camera undetermined: NaN, which the caller checks for.
+                cameraMatrix.GetInputArray().SetTo(double.NaN);
+                distortionCoeffs.GetInputArray().SetTo(double.NaN);
+                rotationVectors = objectPoints.Select(view => new Mat()).ToArray();
+                translationVectors = objectPoints.Select(view => new Mat()).ToArray();
+                return double.NaN;
             }
             finally
             {

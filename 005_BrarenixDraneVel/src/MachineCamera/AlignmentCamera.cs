@@ -194,9 +194,9 @@ namespace Brarenix.DraneVel.MachineCamera
 			bool bFoundDevice = false;
 			m_capDevices = DsDevice.GetDevicesOfCat(FilterCategory.VideoInputDevice);
 
-			// An empty device path selects the first video input device. A path that matches no
-			// device aborts the run with an error return, and the form is not shown.
-			if(m_sDevicePath.Length == 0)
+			// An empty device path, or an imported image, selects the first video input device. A path
+			// that matches no device aborts the run with an error return, and the form is not shown.
+			if(m_sDevicePath.Length == 0 || m_bImportImage)
             {
 				m_nCurrentDeviceIndex = 0;
 				bFoundDevice = true;
@@ -228,7 +228,7 @@ namespace Brarenix.DraneVel.MachineCamera
 			TakePhoto(m_bSilent);
 			if (m_image == null)
 			{
-				m_sReturnValue = string.Format("ERROR {0}", LocalizationManager.Instance.LocalizeString("(*v*)Accuracy Level"));
+				m_sReturnValue = string.Format("ERROR {0}", LocalizationManager.Instance.LocalizeString("(*v*)Camera Initialization Failed"));
 				m_bAbort = true;
 				return;
 			}
@@ -373,7 +373,7 @@ namespace Brarenix.DraneVel.MachineCamera
 			{
 				float[] loadCalibration = strLoadPoints.Split(',').Select(s => Convert.ToSingle(s, nfi)).ToArray();
 
-				for (int i = 0; i < (loadCalibration.Length / 2); i += 2)
+				for (int i = 0; i < loadCalibration.Length; i += 2)
 				{
 					m_ptCalibrationOffsets[i / 2] = new PointF(loadCalibration[i], loadCalibration[i + 1]);
 				}
@@ -443,7 +443,7 @@ namespace Brarenix.DraneVel.MachineCamera
 			this.resetBtn.Text = LocalizationManager.Instance.LocalizeString("(*v*)Reset");
 			this.videoBtn.Text = LocalizationManager.Instance.LocalizeString("(*v*)Camera Position");
 			this.applyBtn.Text = LocalizationManager.Instance.LocalizeString("(*v*)Apply");
-			this.cancelBtn.Text = LocalizationManager.Instance.LocalizeString("(v*)Cancel");
+			this.cancelBtn.Text = LocalizationManager.Instance.LocalizeString("(*v*)Cancel");
 			this.guideLabel.Text = LocalizationManager.Instance.LocalizeString("(*v*)Drag the four black anchor points to the four corners of the platten.");
 			m_sPlacePoints = LocalizationManager.Instance.LocalizeString("(*v*)Drag all numbered targets to the corresponding intersections.");
 		}
@@ -462,6 +462,10 @@ namespace Brarenix.DraneVel.MachineCamera
 				if (ofdImport.ShowDialog() == DialogResult.OK)
 				{
 					m_image = new Mat(ofdImport.FileName, ImreadModes.Color);
+					m_bgrImg = m_image.ToImage<Bgr, Byte>();
+					m_img = m_image.ToImage<Hsv, Byte>();
+					m_bmpImage = m_bgrImg.ToBitmap();
+					m_bmpAreaImage = m_bgrImg.ToBitmap();
 				}
 
 				return;
