@@ -137,10 +137,11 @@ namespace Emgu.CV
             bool alpha = src.Channels() == 4;
             using (OpenCvSharp.Mat mat = ToColor(src, alpha ? typeof(Bgra) : typeof(Bgr)))
             {
-                Bitmap bmp = new Bitmap(mat.Cols, mat.Rows, alpha ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb);
-                BitmapData data = bmp.LockBits(new Rectangle(0, 0, mat.Cols, mat.Rows), ImageLockMode.WriteOnly, bmp.PixelFormat);
+                int rows = mat.Rows;
+                Bitmap bmp = new Bitmap(mat.Cols, rows, alpha ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb);
+                BitmapData data = bmp.LockBits(new Rectangle(0, 0, mat.Cols, rows), ImageLockMode.WriteOnly, bmp.PixelFormat);
                 byte[] row = new byte[mat.Cols * mat.Channels()];
-                for (int y = 0; y < mat.Rows; y++)
+                for (int y = 0; y < rows; y++)
                 {
                     Marshal.Copy(mat.Ptr(y), row, 0, row.Length);
                     Marshal.Copy(row, 0, data.Scan0 + y * data.Stride, row.Length);
