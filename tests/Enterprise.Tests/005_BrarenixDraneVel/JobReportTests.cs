@@ -1,0 +1,61 @@
+using System;
+using System.Data.SQLite;
+using System.Diagnostics;
+using System.IO;
+using Brarenix.DraneVel.CaltaFen;
+using Brarenix.DraneVel.CaltaFen.users;
+using Xunit;
+
+namespace Enterprise.Tests.CaltaFen
+{
+    [Collection("tvehicles.db")]
+    public class JobReportTests
+    {
+        const string Pin = TVehiclesDb.Pin;
+
+        static void StoreCut(int vehicle_id, DateTime when)
+        {
+            var log = new CacheLog { Type = "cut", Machine_sn = "MSN1", Activity = "cut", Vehicle_id = vehicle_id };
+            Assert.True(new CacheLogController().AddLog(log, Pin));
+            // AddLog stamps the row with the current time; the report is about the time set here.
+            using (var conn = Connection.GetVehicleConnection(Pin))
+            {
+                conn.Open();
+                var cmd = new SQLiteCommand("update cache_activity_log set created = @created where id = (select max(id) from cache_activity_log)", conn);
+                cmd.Parameters.Add(new SQLiteParameter("@created", when));
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        [Fact]
+        public void TheJobReportOfARangeListsTheStoredCompanyAndOnlyThatRangesCuts()
+        {
+            TVehiclesDb.Reset();
+            int ford = TVehiclesDb.AddVehicle("Lib", "2015", "2018", "Ford", "Focus", "P1", "h1");
+            int kia = TVehiclesDb.AddVehicle("Lib", "2019", "2021", "Kia", "Rio", "P2", "h2");
+            int audi = TVehiclesDb.AddVehicle("Lib", "2010", "2012", "Audi", "A4", "P3", "h3");
+            StoreCut(audi, new DateTime(2026, 3, 31, 23, 59, 0));
+            StoreCut(ford, new DateTime(2026, 4, 1, 0, 0, 0));
+            StoreCut(kia, new DateTime(2026, 4, 30, 18, 5, 0));
+            StoreCut(audi, new DateTime(2026, 5, 1, 8, 0, 0));
+            new CustomerInfoController().Update(new CustomerInfo { Name = "Acme Tint", Address = "1 Main St" }, Pin);
+
+            // As the database window hands them on: the stored company and every stored cut.
+            string pdf = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + "_j_r_.pdf");
+            new PDFCreator().CreateJobReportDocument(pdf, "Job Report", new CustomerInfoController().Get(Pin),
+                new DateTime(2026, 4, 1), new DateTime(2026, 4, 30), new CacheLogController().GetAllCuts(Pin));
+
+            var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + pdf + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
+            string text = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            File.Delete(pdf);
+            Assert.Contains("Job Report", text);
+            Assert.Contains("Acme Tint", text);
+            Assert.Contains("1 Main St", text);
+            Assert.Contains("2026-04-01 00:00 | 2015 - 2018 Ford Focus", text);
+            Assert.Contains("2026-04-30 18:05 | 2019 - 2021 Kia Rio", text);
+            Assert.DoesNotContain("Audi", text);
+            Assert.Contains("Cuts: 2", text);
+        }
+    }
+}
