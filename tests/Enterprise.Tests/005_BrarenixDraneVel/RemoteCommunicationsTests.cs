@@ -1,3 +1,4 @@
+extern alias Companion;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -14,6 +15,7 @@ using System.Threading;
 using Brarenix.DraneVel.RemoteCommunications;
 using ClrInterface;
 using Xunit;
+using CompanionIni = Companion::IniFile;
 
 namespace Enterprise.Tests.RemoteCommunications
 {
@@ -80,6 +82,11 @@ namespace Enterprise.Tests.RemoteCommunications
         private static Dictionary<string, string> LoadAndSave(IBrarenixPersistentStore store, int count)
         {
             RemoteVPMList.Instance.Load(store);
+            return Saved(count);
+        }
+
+        private static Dictionary<string, string> Saved(int count)
+        {
             for (int i = 0; i < 200; i++)
             {
                 var saved = new MemoryStore();
@@ -119,23 +126,20 @@ namespace Enterprise.Tests.RemoteCommunications
         }
 
         [Fact]
-        public void StoreWrittenLikeInstallCompanionLoadsWithTheCachedNameOfTheUnreachableSpooler()
+        public void InitializedLoadsTheSpoolerInstallCompanionRegisteredAndKeepsItsCachedName()
         {
-            // The lines 006 -vq writes (note its lower-case "remote VPMS"). Mono reads the NIS
-            // domain name, "(none)" where none is set, which no Uri takes: a domain stands in.
-            IPGlobalProperties env = IPGlobalProperties.GetIPGlobalProperties();
-            string mex = "net.tcp://" + env.HostName + ".example:1314/mex";
-            Host ini = Store("product.ini");
-            ini.Write("Remote VPMS", "Number of Remote", "1");
-            ini.Write("remote VPMS", "VPM1", mex);
-            ini.Write("Remote VPMS-" + mex, "IsLocal", "True");
-            ini.Write("Remote VPMS-" + mex, "Name", "Production Spooler - " + env.HostName);
-            ini.Write("Remote VPMS-" + mex, "type", "Brarenix.DraneVel.RemoteCommunications.RemoteVPMInfo");
+            string ini = Path.Combine(dir, "product.ini");
+            typeof(CompanionIni).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "-vq", ini } });
+            var loader = new global::DraneVel.BrarenixLoader { m_iniPath = ini };
+            string mex, name;
+            loader.Read("Remote VPMS", "VPM1", out mex);
+            loader.Read("Remote VPMS-" + mex, "Name", out name);
 
-            Dictionary<string, string> saved = LoadAndSave(ini, 1);
+            loader.Initialized();
+            Dictionary<string, string> saved = Saved(1);
 
             Assert.Equal(mex, saved["Remote VPMS|VPM1"]);
-            Assert.Equal("Production Spooler - " + env.HostName, saved["Remote VPMS-" + mex + "|Name"]);
+            Assert.Equal(name, saved["Remote VPMS-" + mex + "|Name"]);
             Assert.Equal("True", saved["Remote VPMS-" + mex + "|IsLocal"]);
             Assert.Equal("Brarenix.DraneVel.RemoteCommunications.RemoteVPMInfo", saved["Remote VPMS-" + mex + "|type"]);
             Assert.True(RemoteVPMList.Instance.IsLocalVPMConnected());
