@@ -97,7 +97,7 @@ namespace FileShuffler
                     {
                         Uri uri = new Uri(folder.Path);
                         String hostname = uri.Host;
-                        String path = uri.AbsolutePath;
+                        String path = Uri.UnescapeDataString(uri.AbsolutePath);
                         if (!path.EndsWith("/") && !path.EndsWith("\\")) path += "/";
 
                         // Username & Password from fields
@@ -142,6 +142,7 @@ namespace FileShuffler
                                     {
                                         Protocol = Protocol.Sftp,
                                         HostName = hostname,
+                                        PortNumber = Math.Max(uri.Port, 0),
                                         UserName = folder.Username,
                                         Password = password,
                                         SshPrivateKeyPath = folder.PrivateKeyFile,
@@ -154,6 +155,7 @@ namespace FileShuffler
                                     {
                                         Protocol = Protocol.Sftp,
                                         HostName = hostname,
+                                        PortNumber = Math.Max(uri.Port, 0),
                                         UserName = folder.Username,
                                         Password = password,
                                         SshHostKeyFingerprint = folder.SshHostKeyFingerprint
@@ -385,7 +387,7 @@ namespace FileShuffler
                             {
                                 Uri uri = new Uri(f.Path);
                                 String hostname = uri.Host;
-                                String pathAbsolute = uri.AbsolutePath;
+                                String pathAbsolute = Uri.UnescapeDataString(uri.AbsolutePath);
 
                                 bool stop = false;
                                 if (f.SshHostKeyFingerprint == null || f.SshHostKeyFingerprint == "")
@@ -418,6 +420,7 @@ namespace FileShuffler
                                             {
                                                 Protocol = Protocol.Sftp,
                                                 HostName = hostname,
+                                                PortNumber = Math.Max(uri.Port, 0),
                                                 UserName = f.Username,
                                                 Password = password,
                                                 SshPrivateKeyPath = f.PrivateKeyFile,
@@ -430,6 +433,7 @@ namespace FileShuffler
                                             {
                                                 Protocol = Protocol.Sftp,
                                                 HostName = hostname,
+                                                PortNumber = Math.Max(uri.Port, 0),
                                                 UserName = f.Username,
                                                 Password = password,
                                                 SshHostKeyFingerprint = f.SshHostKeyFingerprint
@@ -612,6 +616,7 @@ namespace FileShuffler
                                                 // Each file costs one MDTM request, and the request
                                                 // goes to FTP even when the folder is SFTP.
                                                 FtpWebRequest ftpRequest = (FtpWebRequest)WebRequest.Create(path + name);
+                                                if (f.Username != "") ftpRequest.Credentials = new NetworkCredential(username, password);
                                                 ftpRequest.Method = WebRequestMethods.Ftp.GetDateTimestamp; //using the MDTM FTP command
                                                 FtpWebResponse response = (FtpWebResponse)ftpRequest.GetResponse();
 
@@ -1330,12 +1335,14 @@ namespace FileShuffler
                 }
 
                 matchingFiles = MergedFiles;
+                Dictionary<Tuple<ActionType, ShufflerFile>, string> renameTo = new Dictionary<Tuple<ActionType, ShufflerFile>, string>();
 
                 foreach (ActionType t in rule.Actions)
                 {
-                    // This pre-pass runs before anything is copied. It fills RenameToFilename for
-                    // files whose target already exists under the "rename" action, so the header
-                    // step below can name the header after the renamed file.
+                    // This pre-pass runs before anything is copied. It picks, per action, a new
+                    // target for files whose target already exists under the "rename" action; the
+                    // action's loop below puts it in RenameToFilename, so the header step can name
+                    // the header after the renamed file.
                     foreach (ShufflerFile sourceFile in matchingFiles)
                     {
                         string folder_in = t.Folder;
@@ -1357,14 +1364,12 @@ namespace FileShuffler
                                     FileInfo fi = new FileInfo(toPath);
                                     StringBuilder rootName = new StringBuilder(fi.DirectoryName + "\\");
                                     string[] chunks = fi.Name.Split('.');
-                                    for (int i = 0; i < chunks.Length; i++)
+                                    // Every chunk but the extension goes into the base name:
+                                    // "a.b.c.pdf" becomes "a.b.c - Copy.pdf".
+                                    for (int i = 0; i < chunks.Length - 1 || i == 0; i++)
                                     {
                                         if (i > 0) rootName.Append(".");
                                         rootName.Append(chunks[i]);
-                                        // Together with the loop's own i++, this steps i by two,
-                                        // so only the chunks at even positions go into the base
-                                        // name. For example, "a.b.c.pdf" becomes "a.c - Copy.pdf".
-                                        i++;
                                     }
                                     rootName.Append(" - Copy");
                                     int copyCount = 1;
@@ -1374,7 +1379,7 @@ namespace FileShuffler
                                         newName = rootName.ToString() + copyCount + fi.Extension;
                                         copyCount++;
                                     }
-                                    sourceFile.RenameToFilename = newName;
+                                    renameTo[Tuple.Create(t, sourceFile)] = newName;
                                     break;
                             }
                         }
@@ -1410,6 +1415,8 @@ namespace FileShuffler
                             {
                                 try
                                 {
+                                    string renamed;
+                                    sourceFile.RenameToFilename = renameTo.TryGetValue(Tuple.Create(t, sourceFile), out renamed) ? renamed : "";
                                     totalFilesFound++;
                                     string folder_in = t.Folder;
                                     folder_in = folder_in.Replace("/", "\\");
@@ -1430,6 +1437,7 @@ namespace FileShuffler
                                     }
 
                                     l_header.From = sourceFile.Filename;
+                                    cs.Calculate(sourceFile, localPathTempPath);
                                     // generating header file:
                                     string filenameOnly = System.IO.Path.GetFileNameWithoutExtension(sourceFile.Filename);
                                     // The header takes its name from the renamed target when there
@@ -1514,11 +1522,10 @@ namespace FileShuffler
                                                 // The copied action file is named after the source
                                                 // file. The name of the matching template does not
                                                 // carry over.
-                                                string actionFile = System.IO.Path.GetFileNameWithoutExtension(filenameOnly) + ".jhdr";
                                                 string dest_folder = NormalizeDirectory(headerType.Folder);
                                                 destHeaderFile = dest_folder + filenameOnly + ".jhdr";
 
-                                                transaction_id = CopyActionFile(rule.Id, transaction_id, matchingFile, dest_folder + actionFile);
+                                                transaction_id = CopyActionFile(rule.Id, transaction_id, matchingFile, destHeaderFile);
 
                                                 Pause();
                                                 break;
@@ -1722,16 +1729,14 @@ namespace FileShuffler
                                                 FileInfo fi = new FileInfo(l_header.To);
                                                 StringBuilder rootName = new StringBuilder(fi.DirectoryName + "\\");
                                                 string[] chunks = fi.Name.Split('.');
-                                                for (int i = 0; i < chunks.Length; i++)
+                                                // As in the pre-pass above, "a.b.c.pdf" gives the
+                                                // base "a.b.c" before " - Copy" is added. The while
+                                                // loop then counts up until the name is free:
+                                                // " - Copy", then " - Copy1", " - Copy2".
+                                                for (int i = 0; i < chunks.Length - 1 || i == 0; i++)
                                                 {
                                                     if (i > 0) rootName.Append(".");
                                                     rootName.Append(chunks[i]);
-                                                    // This also steps i by two, as in the pre-pass
-                                                    // above, so "a.b.c.pdf" gives the base "a.c" before
-                                                    // " - Copy" is added. The while loop then counts up
-                                                    // until the name is free: " - Copy", then " -
-                                                    // Copy1", " - Copy2".
-                                                    i++;
                                                 }
                                                 rootName.Append(" - Copy");
                                                 int copyCount = 1;
