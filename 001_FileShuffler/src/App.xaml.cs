@@ -2,8 +2,13 @@ using System.Windows;
 
 namespace FileShuffler
 {
-    /// <summary>The program: App.xaml opens MainWindow, which drives the rule engine.</summary>
+    /// <summary>The program: it opens MainWindow, which drives the rule engine.</summary>
     public partial class App : Application
     {
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            new MainWindow().Show();
+        }
     }
 }
