@@ -54,7 +54,10 @@ namespace FileShuffler
                 {
                     foreach (string statement in schema)
                     {
-                        Command(conn, statement).ExecuteNonQuery();
+                        using (SQLiteCommand cmd = Command(conn, statement))
+                        {
+                            cmd.ExecuteNonQuery();
+                        }
                     }
                     created = true;
                 }

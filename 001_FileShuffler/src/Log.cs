@@ -37,11 +37,17 @@ namespace FileShuffler
             {
                 if (log.Transaction_Id == 0)
                 {
-                    log.Transaction_Id = Convert.ToInt32(DbManager.Command(conn, "SELECT IFNULL(MAX(transaction_id), 0) + 1 FROM logs").ExecuteScalar());
+                    using (SQLiteCommand next = DbManager.Command(conn, "SELECT IFNULL(MAX(transaction_id), 0) + 1 FROM logs"))
+                    {
+                        log.Transaction_Id = Convert.ToInt32(next.ExecuteScalar());
+                    }
                 }
                 log.Date = DateTime.Now;
-                DbManager.Command(conn, "INSERT INTO logs (rule_id, transaction_id, from_path, to_path, note, created) VALUES (@rule_id, @transaction_id, @from, @to, @note, @created)",
-                    "@rule_id", log.Rule_Id, "@transaction_id", log.Transaction_Id, "@from", log.From, "@to", log.To, "@note", log.Note, "@created", DbManager.ToDbDate(log.Date)).ExecuteNonQuery();
+                using (SQLiteCommand insert = DbManager.Command(conn, "INSERT INTO logs (rule_id, transaction_id, from_path, to_path, note, created) VALUES (@rule_id, @transaction_id, @from, @to, @note, @created)",
+                    "@rule_id", log.Rule_Id, "@transaction_id", log.Transaction_Id, "@from", log.From, "@to", log.To, "@note", log.Note, "@created", DbManager.ToDbDate(log.Date)))
+                {
+                    insert.ExecuteNonQuery();
+                }
                 log.Id = (int)conn.LastInsertRowId;
                 transaction.Commit();
             }

@@ -13,8 +13,9 @@ namespace Enterprise.Tests.FileShufflerTests
         public static int Insert(string sql, params object[] parameters)
         {
             using (SQLiteConnection conn = DbManager.GetConnection())
+            using (SQLiteCommand cmd = DbManager.Command(conn, sql, parameters))
             {
-                DbManager.Command(conn, sql, parameters).ExecuteNonQuery();
+                cmd.ExecuteNonQuery();
                 return (int)conn.LastInsertRowId;
             }
         }
