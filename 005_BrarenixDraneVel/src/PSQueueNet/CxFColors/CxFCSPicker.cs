@@ -36,18 +36,11 @@ namespace PSQueueNet.CxFColors
                 cxfCSPickerDlg.RGB_rd.IsEnabled = thisColor.ColorValuesRGB.Count == 3;
                 // LAB is checked in the XAML. When it is disabled, the first available space is
                 // checked and clicked instead, so OK without another choice returns that space.
-                if (!cxfCSPickerDlg.LAB_rd.IsEnabled)
+                System.Windows.Controls.RadioButton firstAvailable = cxfCSPickerDlg.ColorSpacesGrp.Children.OfType<System.Windows.Controls.RadioButton>().FirstOrDefault(rb => rb.IsEnabled);
+                if (!cxfCSPickerDlg.LAB_rd.IsEnabled && firstAvailable != null)
                 {
-                    cxfCSPickerDlg.LAB_rd.IsChecked = false;
-                    foreach (System.Windows.Controls.RadioButton cs_rb in cxfCSPickerDlg.ColorSpacesGrp.Children)
-                    {
-                        if (cs_rb.IsEnabled)
-                        {
-                            cs_rb.IsChecked = true;
-                            cs_rb.RaiseEvent(new System.Windows.RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
-                            break;
-                        }
-                    }
+                    firstAvailable.IsChecked = true;
+                    firstAvailable.RaiseEvent(new System.Windows.RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
                 }
             }
             else
