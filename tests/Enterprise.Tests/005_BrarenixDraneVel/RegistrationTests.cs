@@ -42,7 +42,7 @@ namespace Enterprise.Tests.BrarenixDraneVel
         }
 
         [Fact]
-        public void RegisterPostsTheRegistrantAndReportsTheServersAnswer()
+        public async Task RegisterPostsTheRegistrantAndReportsTheServersAnswer()
         {
             string endpoint = "http://127.0.0.1:" + FreePort() + "/product_registration.php";
             HttpListener listener = new HttpListener();
@@ -64,7 +64,7 @@ namespace Enterprise.Tests.BrarenixDraneVel
                 Assert.Equal("yes", accepted["isRegistered"]);
                 Assert.Equal("", accepted["message"]);
 
-                var posted = JsonConvert.DeserializeObject<List<KeyValuePair<string, string>>>(served.Result);
+                var posted = JsonConvert.DeserializeObject<List<KeyValuePair<string, string>>>(await served);
                 Assert.Contains(new KeyValuePair<string, string>("msn", "MSN-1"), posted);
                 Assert.Contains(new KeyValuePair<string, string>("dongle_number", "D-42"), posted);
                 Assert.Contains(new KeyValuePair<string, string>("state_prov", "Ontario"), posted);
@@ -74,7 +74,7 @@ namespace Enterprise.Tests.BrarenixDraneVel
                 Dictionary<string, string> refused = manager.Register(registrant);
                 Assert.Equal("no", refused["isRegistered"]);
                 Assert.Equal("Serial number unknown", refused["message"]);
-                served.Wait();
+                await served;
             }
             finally
             {
