@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using PrivateSmartHeap;
 using Xunit;
 
@@ -6,17 +7,24 @@ namespace Enterprise.Tests.PrivateSmartHeapTests
 {
     public class ManagedInitTests
     {
+        // An instance dropped without Dispose: collecting it must leave the heap initialised.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void Abandon()
+        {
+            new ManagedInit();
+        }
+
         [Fact]
         public void ConstructingInitialisesTheHeapAndOnlyDisposeResetsIt()
         {
-            var init = new ManagedInit();
+            Abandon();
             Assert.True(Module1.Initialised);
             GC.Collect();
             GC.WaitForPendingFinalizers();
             Assert.True(Module1.Initialised);
-            init.Dispose();
+
+            new ManagedInit().Dispose();
             Assert.False(Module1.Initialised);
-            GC.KeepAlive(init);
         }
     }
 }
