@@ -4,6 +4,7 @@
 // controllers are read from the file named by the SYRITRA_CONTROLLERS environment variable, one a
 // line: the OEM string, then whitespace, then the eth0 IP address.
 #include <algorithm>
+#include <cstdlib>
 #include <cstring>
 #include <fstream>
 #include <stdexcept>
