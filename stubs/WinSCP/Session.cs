@@ -63,14 +63,15 @@ namespace WinSCP
             string expected = (sessionOptions.SshHostKeyFingerprint ?? "").Trim();
             if (expected == "") throw new ArgumentException("SessionOptions.SshHostKeyFingerprint is not set");
             string expectedHash = expected.Split(' ').Last().TrimEnd('=');
+            bool rejected = false;
             client = new SftpClient(Connection(sessionOptions));
             client.HostKeyReceived += (s, e) =>
-                e.CanTrust = expectedHash == e.FingerPrintSHA256.TrimEnd('=') || expectedHash == e.FingerPrintMD5;
+                rejected = !(e.CanTrust = expectedHash == e.FingerPrintSHA256.TrimEnd('=') || expectedHash == e.FingerPrintMD5);
             try
             {
                 client.Connect();
             }
-            catch (SshConnectionException ex)
+            catch (SshConnectionException ex) when (rejected)
             {
                 throw new SessionRemoteException("Host key does not match the configured fingerprint " + expected, ex);
             }
