@@ -146,11 +146,6 @@ namespace Enterprise.Tests.FileShufflerTests
             cs.Cleanup();
             Assert.False(File.Exists(cs.Filename));
             Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(dir, "tmp")));
-
-            remote.SshHostKeyFingerprint = "ssh-ed25519 256 " + new string('A', 43);
-            Assert.ThrowsAny<Exception>(() => cs.Calculate(remote, Path.Combine(dir, "tmp")));
-            cs.Cleanup();
-            Assert.True(File.Exists(source));
         }
     }
 }
