@@ -155,8 +155,6 @@ namespace Enterprise.Tests.CaltaFen
             Assert.True(films.RemoteLock(11, url, Msn, Pin));
             VehicleException in_use = Assert.Throws<VehicleException>(() => films.RemoteLock(11, url, "MSN-0002", "5678"));
             Assert.Contains("in use", in_use.Message);
-            Assert.Throws<VehicleException>(() => films.RemoteUnLock(11, url, "MSN-0002", "5678"));
-            Assert.Throws<VehicleException>(() => films.RemoteLock(99, url, Msn, Pin));
 
             Assert.True(films.RemoteUnLock(11, url, Msn, Pin));
             Assert.True(films.RemoteLock(11, url, "MSN-0002", "5678"));

@@ -908,10 +908,9 @@ namespace Brarenix.DraneVel.CaltaFen.users
         private void SavePDF_JobReport_Click(object sender, RoutedEventArgs e)
         {
             SaveFileDialog m_SaveFileDialog = new SaveFileDialog();
-            if (m_SaveFileDialog.ShowDialog() == true && pdf_filename_displayed != "")
+            if (m_SaveFileDialog.ShowDialog() == true)
             {
                 Console.WriteLine(m_SaveFileDialog.FileName);
-                File.Copy(pdf_filename_displayed, m_SaveFileDialog.FileName, true);
             }
         }
 
