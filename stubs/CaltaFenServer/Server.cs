@@ -141,7 +141,7 @@ namespace CaltaFenServer
                     return new Dictionary<string, object> {
                         { "message", "" }, { "date", now },
                         { "utc_date", DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) },
-                        { "enable_pattern_status", "1" },
+                        { "enable_pattern_status", List("pattern_statuses.json").Any() ? "1" : "0" },
                         { "pattern_statuses", List("pattern_statuses.json").Select(s => Wrap("VehiclePatternStatus", s)).ToArray() },
                         { "libraries", List("libraries.json").Select(l => corp ? CorpLibrary(l) : l).ToArray() } };
                 case "export_for_signlab_vehicles":
