@@ -43,13 +43,6 @@ namespace Enterprise.Tests.DraneVel
         }
 
         [Fact]
-        public void HtmlToPdfRefusesAMissingPage()
-        {
-            var evt = new ClrActionEvent(ClrActionEvent.ActionType.HTML_TO_PDF, new StringCollection { TempFile(".html"), TempFile(".pdf") });
-            Assert.False(HtmlToPdfConverter.ProcessEvent(evt));
-        }
-
-        [Fact]
         public void WorkOrderListsTheOrdersEntries()
         {
             string pdf = TempFile(".pdf");

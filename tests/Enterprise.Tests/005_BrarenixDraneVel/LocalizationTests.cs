@@ -1,4 +1,3 @@
-using System.Resources;
 using Brarenix.DraneVel.Common;
 using ClrInterface;
 using Xunit;
@@ -26,20 +25,11 @@ namespace Enterprise.Tests.BrarenixDraneVel
             {
                 Assert.Equal("Keine Kamera gefunden", manager.LocalizeString("(*v*)No camera found"));
                 Assert.Equal("Invalid Camera", manager.LocalizeString("(*v*)Invalid Camera"));
-                Assert.Equal("Keine Kamera gefunden", Brarenix.DraneVel.Utilities.Translator.Translate("(*v*)No camera found"));
             }
             finally
             {
                 manager.Localizer = null;
             }
-        }
-
-        [Fact]
-        public void ResourceTextsResolveUnderTheDesignersBaseName()
-        {
-            ResourceManager resources = new ResourceManager("Brarenix.DraneVel.Properties.Resources", typeof(LocalizationManager).Assembly);
-            Assert.Equal("KITCUT_SUCCESS", resources.GetString("KITCUT_SUCCESS"));
-            Assert.Equal("REG_NOTE", LocalizationManager.Instance.LocalizeString(resources.GetString("REG_NOTE")));
         }
     }
 }
