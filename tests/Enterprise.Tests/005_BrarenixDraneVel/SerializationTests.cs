@@ -45,8 +45,8 @@ namespace Enterprise.Tests.DraneVel
             var layer = new Layer { Width = 2.5 };
             layer.SetOrder(7);
 
-            var serializer = new Serializer<Layer>(new SerializerSettings { MemberFlags = MemberTypes.Properties });
-            Layer back = serializer.Deserialize(serializer.Serialize(layer));
+            string xml = new Serializer<Layer>(new SerializerSettings { MemberFlags = MemberTypes.Properties }).Serialize(layer);
+            Layer back = new Serializer<Layer>().Deserialize(xml);
 
             Assert.Equal(2.5, back.Width);
             Assert.Equal(0, back.Order);
