@@ -13,7 +13,7 @@ namespace Brarenix.DraneVel.Common
         public static bool ProcessEvent(ClrActionEvent actionEvt)
         {
             StringCollection inData = actionEvt.GetInData();
-            if (inData.Count < 2 || !File.Exists(inData[0]))
+            if (inData.Count < 2)
                 return false;
 
             Convert(File.ReadAllText(inData[0]), inData[1]);
