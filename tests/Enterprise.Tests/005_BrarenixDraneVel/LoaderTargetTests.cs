@@ -56,7 +56,7 @@ namespace Enterprise.Tests.DraneVel
         }
 
         [Fact]
-        public void UploadFilePostsTheFileAndHandsBackTheAnswer()
+        public async Task UploadFilePostsTheFileAndHandsBackTheAnswer()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -83,7 +83,7 @@ namespace Enterprise.Tests.DraneVel
 
                 Assert.True(WebHelper.UploadFile(evt));
                 Assert.Equal("stored", evt.GetOutData()[0]);
-                Assert.Contains("job contents", server.Result);
+                Assert.Contains("job contents", await server);
             }
             finally
             {
