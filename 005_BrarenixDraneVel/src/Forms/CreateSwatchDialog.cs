@@ -108,18 +108,6 @@ namespace Brarenix.DraneVel.Forms
 
 		}
 
-		private void OnRadio3xSpotCheckedChanged(object sender, System.EventArgs e)
-		{
-			TitleLabel.Text = Translator.Translate(Resources.REG_NOTE);
-			Spot2ComboBox.Enabled = true;
-			Spot3ComboBox.Enabled = true;
-			Spot4ComboBox.Enabled = false;
-			Tint1TextBox.Enabled = false;
-			Tint2TextBox.Enabled = false;
-			Tint3TextBox.Enabled = false;
-			Tint4TextBox.Enabled = false;
-		}
-
 		private void OnRadio3xSpot1TintsCheckedChanged(object sender, System.EventArgs e)
 		{
 			TitleLabel.Text = Translator.Translate(Resources.REG_NOTE);
@@ -792,7 +780,7 @@ namespace Brarenix.DraneVel.Forms
 			this.Spot3RadioButton.TabIndex = 3;
 			this.Spot3RadioButton.Text = Translator.Translate(Resources.REG_NOTE);
 			this.Spot3RadioButton.UseVisualStyleBackColor = true;
-			this.Spot3RadioButton.CheckedChanged += new System.EventHandler(this.OnRadio3xSpotCheckedChanged);
+			this.Spot3RadioButton.CheckedChanged += new System.EventHandler(this.OnRadio2xSpotCheckedChanged);
 			// 
 			// Spot2RadioButton
 			// 
