@@ -138,11 +138,12 @@ namespace CaltaFenServer
             {
                 case "export_for_signlab_libraries":
                     bool corp = pin == "CORP";
+                    var statuses = List("pattern_statuses.json");
                     return new Dictionary<string, object> {
                         { "message", "" }, { "date", now },
                         { "utc_date", DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) },
-                        { "enable_pattern_status", List("pattern_statuses.json").Any() ? "1" : "0" },
-                        { "pattern_statuses", List("pattern_statuses.json").Select(s => Wrap("VehiclePatternStatus", s)).ToArray() },
+                        { "enable_pattern_status", statuses.Any() ? "1" : "0" },
+                        { "pattern_statuses", statuses.Select(s => Wrap("VehiclePatternStatus", s)).ToArray() },
                         { "libraries", List("libraries.json").Select(l => corp ? CorpLibrary(l) : l).ToArray() } };
                 case "export_for_signlab_vehicles":
                     return new Dictionary<string, object> { { "message", "" }, { "Vehicles", Vehicles(form["library_id"], form["date"]) } };

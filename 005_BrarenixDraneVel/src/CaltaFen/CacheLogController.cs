@@ -41,10 +41,9 @@ namespace Brarenix.DraneVel.CaltaFen
                     // from the log object. The stored "created" value is therefore local to that
                     // zone, and the date filters in GetSummary work on that wall-clock value.
                     DateTime datetime = DateTime.Now;
-                    // The id "Eastern Standard Time" is the Windows registry zone id; elsewhere the
-                    // same zone is "America/New_York". ConvertTime applies daylight saving for the
-                    // given instant, so summer entries get the daylight offset.
-                    TimeZoneInfo eastern_timezone = TimeZoneInfo.FindSystemTimeZoneById(Environment.OSVersion.Platform == PlatformID.Win32NT ? "Eastern Standard Time" : "America/New_York");
+                    // ConvertTime applies daylight saving for the given instant, so summer entries
+                    // get the daylight offset.
+                    TimeZoneInfo eastern_timezone = Connection.EasternTimeZone();
                     datetime = TimeZoneInfo.ConvertTime(datetime.ToUniversalTime(), eastern_timezone);
 
                     using (SQLiteCommand cmd = new SQLiteCommand())

@@ -177,6 +177,15 @@ namespace Brarenix.DraneVel.CaltaFen
             return default_password;
         }
 
+        /// <summary>
+        /// The US Eastern zone: "Eastern Standard Time" is its Windows registry id; elsewhere it is
+        /// "America/New_York".
+        /// </summary>
+        public static TimeZoneInfo EasternTimeZone()
+        {
+            return TimeZoneInfo.FindSystemTimeZoneById(Environment.OSVersion.Platform == PlatformID.Win32NT ? "Eastern Standard Time" : "America/New_York");
+        }
+
         public static string GetFileLocation()
         {
             return getAppFolder() + "vehicle_templates" + Path.DirectorySeparatorChar;

@@ -97,17 +97,7 @@ namespace Brarenix.DraneVel.CaltaFen
         /// </summary>
         public bool RemoteLock(int remote_film_inventory_id, string remote_url, string msn, string pin)
         {
-            try
-            {
-                Post(remote_url + "/lock_film_inventory/", msn, pin,
-                    new KeyValuePair<string, string>("film_inventory_id", remote_film_inventory_id.ToString()));
-            }
-            catch (WebException e)
-            {
-                Console.WriteLine(e.Message);
-                return false;
-            }
-            return true;
+            return PostRoll("lock_film_inventory", remote_film_inventory_id, remote_url, msn, pin);
         }
 
         /// <summary>
@@ -115,9 +105,17 @@ namespace Brarenix.DraneVel.CaltaFen
         /// </summary>
         public bool RemoteUnLock(int remote_film_inventory_id, string remote_url, string msn, string pin)
         {
+            return PostRoll("unlock_film_inventory", remote_film_inventory_id, remote_url, msn, pin);
+        }
+
+        /// <summary>
+        /// Posts the roll's server id to the endpoint; false when the server cannot be reached.
+        /// </summary>
+        private bool PostRoll(string endpoint, int remote_film_inventory_id, string remote_url, string msn, string pin)
+        {
             try
             {
-                Post(remote_url + "/unlock_film_inventory/", msn, pin,
+                Post(remote_url + "/" + endpoint + "/", msn, pin,
                     new KeyValuePair<string, string>("film_inventory_id", remote_film_inventory_id.ToString()));
             }
             catch (WebException e)

@@ -456,7 +456,7 @@ namespace Brarenix.DraneVel.CaltaFen
                         using (SQLiteDataReader reader = cmd.ExecuteReader())
                         {
 
-                            TimeZoneInfo est = TimeZoneInfo.FindSystemTimeZoneById(Environment.OSVersion.Platform == PlatformID.Win32NT ? "Eastern Standard Time" : "America/New_York");
+                            TimeZoneInfo est = Connection.EasternTimeZone();
                             while (reader.Read())
                             {
                                 VehicleCustomDesign design = new VehicleCustomDesign();
