@@ -113,7 +113,9 @@ namespace FileShuffler
         }
 
         // Folder passwords are stored as base64 of a random IV followed by the AES cipher text.
-        private static byte[] Key()
+        private static readonly byte[] key = DeriveKey();
+
+        private static byte[] DeriveKey()
         {
             using (Rfc2898DeriveBytes derive = new Rfc2898DeriveBytes("FileShuffler folder password", Encoding.UTF8.GetBytes("FileShuffler"), 1000))
             {
@@ -125,7 +127,7 @@ namespace FileShuffler
         {
             using (Aes aes = Aes.Create())
             {
-                aes.Key = Key();
+                aes.Key = key;
                 aes.GenerateIV();
                 using (ICryptoTransform encryptor = aes.CreateEncryptor())
                 {
@@ -144,7 +146,7 @@ namespace FileShuffler
             byte[] stored = Convert.FromBase64String(encrypted);
             using (Aes aes = Aes.Create())
             {
-                aes.Key = Key();
+                aes.Key = key;
                 byte[] iv = new byte[16];
                 Array.Copy(stored, iv, 16);
                 aes.IV = iv;

@@ -1801,6 +1801,9 @@ namespace FileShuffler
                         }
                     }
 
+                    // A pair that a header failure skipped still holds its downloaded copy.
+                    cs.Cleanup();
+
                     foreach (ProcessedFile p in processedFiles)
                     {
                         ProcessedFile.Add(p);
