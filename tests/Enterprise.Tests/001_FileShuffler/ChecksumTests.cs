@@ -29,10 +29,7 @@ namespace Enterprise.Tests.FileShufflerTests
                 Run("/usr/bin/ssh-keygen", "-q -t ed25519 -N \"\" -f " + Path.Combine(Root, "host_key"));
                 Run("/usr/bin/ssh-keygen", "-q -t ed25519 -N \"\" -f " + UserKey);
                 File.Copy(UserKey + ".pub", Path.Combine(Root, "authorized_keys"));
-                TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-                free.Start();
-                Port = ((IPEndPoint)free.LocalEndpoint).Port;
-                free.Stop();
+                Port = Ports.Free();
                 string config = Path.Combine(Root, "sshd_config");
                 File.WriteAllText(config, "Port " + Port + "\nListenAddress 127.0.0.1\nHostKey " + Path.Combine(Root, "host_key")
                     + "\nAuthorizedKeysFile " + Path.Combine(Root, "authorized_keys") + "\nPidFile " + Path.Combine(Root, "sshd.pid")

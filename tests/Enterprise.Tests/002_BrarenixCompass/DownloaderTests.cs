@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -25,11 +24,7 @@ namespace Enterprise.Tests.Compass
 
         public DownloaderTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            server = "http://127.0.0.1:" + port + "/";
+            server = "http://127.0.0.1:" + Ports.Free() + "/";
             listener.Prefixes.Add(server);
             listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();

@@ -3,7 +3,6 @@ using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using Brarenix.DraneVel.CaltaFen;
@@ -64,11 +63,7 @@ namespace Enterprise.Tests.CaltaFen
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", local.Config);
             ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, errors) => cert.GetCertHashString() == local.Certificate.Thumbprint;
 
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            server = new Server(Path.Combine(TVehiclesDb.Folder, "data"), port, 443);
+            server = new Server(Path.Combine(TVehiclesDb.Folder, "data"), Ports.Free(), 443);
             server.Start();
 
             CaltaFenManager.url = server.Url + "api";

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Web.Script.Serialization;
 using Brarenix.DraneVel.CaltaFen;
 using Brarenix.DraneVel.CaltaFen.users;
@@ -30,11 +29,7 @@ namespace Enterprise.Tests.CaltaFen
             TVehiclesDb.Reset();
             data = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             CopyFolder(Path.Combine(TVehiclesDb.Folder, "data"), data);
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            server = new Server(data, port);
+            server = new Server(data, Ports.Free());
             server.Start();
             url = server.Url + "api";
             // The design folder as Initialize leaves it (SetupDesignFolders), empty.

@@ -2,7 +2,6 @@ using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Brarenix.DraneVel.Common;
@@ -58,11 +57,7 @@ namespace Enterprise.Tests.DraneVel
         [Fact]
         public async Task UploadFilePostsTheFileAndHandsBackTheAnswer()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string url = "http://127.0.0.1:" + port + "/upload/";
+            string url = "http://127.0.0.1:" + Ports.Free() + "/upload/";
             var listener = new HttpListener();
             listener.Prefixes.Add(url);
             listener.Start();

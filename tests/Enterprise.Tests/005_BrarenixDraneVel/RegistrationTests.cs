@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Brarenix.DraneVel.Registration;
@@ -32,19 +31,10 @@ namespace Enterprise.Tests.BrarenixDraneVel
             });
         }
 
-        private static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
         [Fact]
         public async Task RegisterPostsTheRegistrantAndReportsTheServersAnswer()
         {
-            string endpoint = "http://127.0.0.1:" + FreePort() + "/product_registration.php";
+            string endpoint = "http://127.0.0.1:" + Ports.Free() + "/product_registration.php";
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(endpoint.Substring(0, endpoint.LastIndexOf('/') + 1));
             listener.Start();
@@ -85,7 +75,7 @@ namespace Enterprise.Tests.BrarenixDraneVel
         [Fact]
         public void AnUnreachableServerIsReportedNotThrown()
         {
-            RegistrationManager manager = new RegistrationManager("http://127.0.0.1:" + FreePort() + "/product_registration.php");
+            RegistrationManager manager = new RegistrationManager("http://127.0.0.1:" + Ports.Free() + "/product_registration.php");
             Dictionary<string, string> result = manager.Register(new Registrant { Msn = "MSN-1" });
             Assert.Equal("no", result["isRegistered"]);
             Assert.StartsWith("Error Occurred Processing Registrant: ", result["message"]);

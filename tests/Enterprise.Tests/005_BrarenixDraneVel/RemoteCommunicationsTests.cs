@@ -6,8 +6,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
-using System.Net.NetworkInformation;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -61,11 +59,7 @@ namespace Enterprise.Tests.RemoteCommunications
 
         private static string FreeMexAddress()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return "net.tcp://127.0.0.1:" + port + "/mex";
+            return "net.tcp://127.0.0.1:" + Ports.Free() + "/mex";
         }
 
         private static void AddEntry(Host store, int index, string uri, string type, string name)
