@@ -117,12 +117,12 @@ namespace DraneVel.Utilities
         }
 
         /// <summary>
-        /// The value is written with its own ToString().
+        /// The value is written in the invariant culture, as GetValue reads it back.
         /// </summary>
         public static void AddNode(XmlDocument xdoc, XmlNode node, string tag, object value)
         {
             XmlElement subnode = xdoc.CreateElement(tag);
-            subnode.InnerText = value.ToString();
+            subnode.InnerText = Convert.ToString(value, CultureInfo.InvariantCulture);
             node.AppendChild(subnode);
         }
 
@@ -363,7 +363,7 @@ namespace DraneVel.Utilities
             }
             foreach (double item in this)
             {
-                XmlStringSerializerHelper.AddNode(xdoc, node, "Value", item.ToString(CultureInfo.InvariantCulture));
+                XmlStringSerializerHelper.AddNode(xdoc, node, "Value", item);
             }
             return node;
         }
