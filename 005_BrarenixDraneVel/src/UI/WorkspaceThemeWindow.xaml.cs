@@ -52,15 +52,7 @@ namespace Brarenix.DraneVel.UI
                 if (!string.IsNullOrEmpty(szInData[1]))
                     ColorScheme = szInData[1].Split(',');
 
-                // The palette arrays are read only when there are at least six entries. Otherwise
-                // they keep whatever an earlier call left in these statics.
-                if (szInData.Count > 5)
-                {
-                    if (!string.IsNullOrEmpty(szInData[3]))
-                        PaletteColorsPassedIn = szInData[3].Split(',');
-                    if (!string.IsNullOrEmpty(szInData[5]))
-                        PaletteColorsHexValUC = szInData[5].Split(',');
-                }
+                ReadPalette(szInData);
 
                 WorkspaceThemeWindow window = new WorkspaceThemeWindow(store);
                 Common.BrarenixInteropHelper.SetParent(szInData[0], window, null);
@@ -91,6 +83,21 @@ namespace Brarenix.DraneVel.UI
             return true;
         }
 
+        /// <summary>
+        /// The palette arrays are read only when there are at least six entries. Otherwise they
+        /// keep whatever an earlier call left in these statics.
+        /// </summary>
+        internal static void ReadPalette(StringCollection szInData)
+        {
+            if (szInData.Count > 5)
+            {
+                if (!string.IsNullOrEmpty(szInData[3]))
+                    PaletteColorsPassedIn = szInData[3].Split(',');
+                if (!string.IsNullOrEmpty(szInData[5]))
+                    PaletteColorsHexValUC = szInData[5].Split(',');
+            }
+        }
+
         public WorkspaceThemeWindow(IBrarenixPersistentStore store)
         {
             DataContext = this;
@@ -119,24 +126,7 @@ namespace Brarenix.DraneVel.UI
 
             ThemeList.SelectedValue = ColorTheme;
 
-            // This requires both palette arrays to be set, with at least as many hex strings as
-            // names; entry i pairs with hex i. Each hex string is parsed base 16, so "FF0000"
-            // gives 16711680.
-            List<object> newList = PaletteColorsPassedIn.Select(hexShopValue => new ColorModel(hexShopValue)).ToList<object>();
-            for (int i = 0; i < newList.Count(); i++)
-            {
-                ColorModel color = newList.ElementAt(i) as ColorModel;
-                if (color != null)
-                    color.ColorHexaValue = Convert.ToUInt32(PaletteColorsHexValUC.ElementAt(i), 16);
-            }
-
-            // Trimming runs after the models are built, so they received the untrimmed names. The
-            // trimmed array is what SaveWorkspaceColor searches.
-            for (int i = 0; i < PaletteColorsPassedIn.Count(); i++)
-            {
-                if (PaletteColorsPassedIn[i].LastIndexOf("_") != -1)
-                    PaletteColorsPassedIn[i] = PaletteColorsPassedIn[i].TrimEnd('_');
-            }
+            List<object> newList = PaletteModels();
 
             //ColorPicker
             GridPicker.SetWorkspaceColors(newList);
@@ -168,6 +158,35 @@ namespace Brarenix.DraneVel.UI
                 SBShadowText.Visibility = Visibility.Visible;
             }
 
+            InitializeBackgroundPicker(BackgroundPicker, newList, store);
+        }
+
+        /// <summary>
+        /// This requires both palette arrays to be set, with at least as many hex strings as names;
+        /// entry i pairs with hex i. Each hex string is parsed base 16, so "FF0000" gives 16711680.
+        /// </summary>
+        internal static List<object> PaletteModels()
+        {
+            List<object> newList = PaletteColorsPassedIn.Select(hexShopValue => new ColorModel(hexShopValue)).ToList<object>();
+            for (int i = 0; i < newList.Count(); i++)
+            {
+                ColorModel color = newList.ElementAt(i) as ColorModel;
+                if (color != null)
+                    color.ColorHexaValue = Convert.ToUInt32(PaletteColorsHexValUC.ElementAt(i), 16);
+            }
+
+            // Trimming runs after the models are built, so they received the untrimmed names. The
+            // trimmed array is what SaveWorkspaceColor searches.
+            for (int i = 0; i < PaletteColorsPassedIn.Count(); i++)
+            {
+                if (PaletteColorsPassedIn[i].LastIndexOf("_") != -1)
+                    PaletteColorsPassedIn[i] = PaletteColorsPassedIn[i].TrimEnd('_');
+            }
+            return newList;
+        }
+
+        internal static void InitializeBackgroundPicker(WorkspaceColorPicker picker, List<object> newList, IBrarenixPersistentStore store)
+        {
             // Without a Background folder this is the same list object as newList. With one, image
             // files are appended after the colours.
             List<object> BGList = newList;
@@ -177,15 +196,15 @@ namespace Brarenix.DraneVel.UI
                 List<string> images = Directory.GetFiles(imageDirectory, "*.*", SearchOption.TopDirectoryOnly).Where(file => file.ToLower().EndsWith("jpg") || file.ToLower().EndsWith("png") || file.ToLower().EndsWith(".bmp")).ToList();
                 BGList = newList.Concat(images.Select(imgFile => new ImageModel(imgFile)).ToList<object>()).ToList<object>();
             }
-            BackgroundPicker.SetWorkspaceColors(BGList);
-            InitializeColorPicker(BackgroundPicker, "Preferences", "BackgroundColor", store, 0xFFFFFF);
+            picker.SetWorkspaceColors(BGList);
+            InitializeColorPicker(picker, "Preferences", "BackgroundColor", store, 0xFFFFFF);
 
             // The background colour is selected first; a stored image path then replaces that
             // selection, but only if the file exists.
             store.Read("backgroundimage", "path", out var imagePath);
             if (File.Exists(imagePath))
             {
-                BackgroundPicker.SetSelectedValue(new ImageModel(imagePath));
+                picker.SetSelectedValue(new ImageModel(imagePath));
             }
         }
 
@@ -295,11 +314,16 @@ namespace Brarenix.DraneVel.UI
             SaveWorkspaceColor(SBFillPicker, "Preferences", "SignblankFillColor", store, false, true);
             SaveWorkspaceColor(SBBorderPicker, "Preferences", "SignblankBorderColor", store);
             SaveWorkspaceColor(SBShadowPicker, "Preferences", "SignblankShadowColor", store);
-            SaveWorkspaceColor(BackgroundPicker, "Preferences", "BackgroundColor", store);
+            SaveBackground(BackgroundPicker, store);
+        }
+
+        internal static void SaveBackground(WorkspaceColorPicker picker, IBrarenixPersistentStore store)
+        {
+            SaveWorkspaceColor(picker, "Preferences", "BackgroundColor", store);
 
             // Choosing a colour writes an empty image path, so the constructor restores the colour
             // instead of an old image.
-            ImageModel imageModel = BackgroundPicker.SelectedValue as ImageModel;
+            ImageModel imageModel = picker.SelectedValue as ImageModel;
             if (imageModel != null)
             {
                 store.Write("backgroundimage", "path", imageModel.Path);
