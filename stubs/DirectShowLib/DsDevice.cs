@@ -33,9 +33,13 @@ namespace DirectShowLib
             {
                 return new DsDevice[0];
             }
-            return (Environment.GetEnvironmentVariable("CAMERA_FILES") ?? "")
-                .Split(new[] { Path.PathSeparator }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(file => new DsDevice(Path.GetFileNameWithoutExtension(file), Path.GetFullPath(file))).ToArray();
+            return CameraFiles().Select(file => new DsDevice(Path.GetFileNameWithoutExtension(file), Path.GetFullPath(file))).ToArray();
+        }
+
+        /// <summary>The CAMERA_FILES list, which the VideoCapture stand-in serves too.</summary>
+        internal static string[] CameraFiles()
+        {
+            return (Environment.GetEnvironmentVariable("CAMERA_FILES") ?? "").Split(new[] { Path.PathSeparator }, StringSplitOptions.RemoveEmptyEntries);
         }
     }
 }

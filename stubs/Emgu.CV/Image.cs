@@ -16,10 +16,7 @@ namespace Emgu.CV
 
         public Image(Bitmap bmp)
         {
-            using (OpenCvSharp.Mat bgra = CvConvert.FromBitmap(bmp))
-            {
-                CvMat = CvConvert.ToColor(bgra, typeof(TColor));
-            }
+            CvMat = CvConvert.FromBitmap(bmp, typeof(TColor));
         }
 
         /// <summary>A Mat sharing this image's data.</summary>

@@ -132,38 +132,37 @@ namespace Emgu.CV
             return dst;
         }
 
+        /// <summary>OpenCV copies the 8-bit pixels straight into the locked bitmap, whose rows it is given.</summary>
         internal static Bitmap ToBitmap(OpenCvSharp.Mat src)
         {
             bool alpha = src.Channels() == 4;
+            Bitmap bmp = new Bitmap(src.Cols, src.Rows, alpha ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb);
+            BitmapData data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.WriteOnly, bmp.PixelFormat);
             using (OpenCvSharp.Mat mat = ToColor(src, alpha ? typeof(Bgra) : typeof(Bgr)))
+            using (OpenCvSharp.Mat pixels = OpenCvSharp.Mat.FromPixelData(bmp.Height, bmp.Width,
+                       alpha ? OpenCvSharp.MatType.CV_8UC4 : OpenCvSharp.MatType.CV_8UC3, data.Scan0, data.Stride))
             {
-                int rows = mat.Rows;
-                Bitmap bmp = new Bitmap(mat.Cols, rows, alpha ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb);
-                BitmapData data = bmp.LockBits(new Rectangle(0, 0, mat.Cols, rows), ImageLockMode.WriteOnly, bmp.PixelFormat);
-                byte[] row = new byte[mat.Cols * mat.Channels()];
-                for (int y = 0; y < rows; y++)
-                {
-                    Marshal.Copy(mat.Ptr(y), row, 0, row.Length);
-                    Marshal.Copy(row, 0, data.Scan0 + y * data.Stride, row.Length);
-                }
-                bmp.UnlockBits(data);
-                return bmp;
-            }
-        }
-
-        /// <summary>The bitmap as a four-channel BGRA matrix.</summary>
-        internal static OpenCvSharp.Mat FromBitmap(Bitmap bmp)
-        {
-            OpenCvSharp.Mat mat = new OpenCvSharp.Mat(bmp.Height, bmp.Width, OpenCvSharp.MatType.CV_8UC4);
-            BitmapData data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
-            byte[] row = new byte[bmp.Width * 4];
-            for (int y = 0; y < bmp.Height; y++)
-            {
-                Marshal.Copy(data.Scan0 + y * data.Stride, row, 0, row.Length);
-                Marshal.Copy(row, 0, mat.Ptr(y), row.Length);
+                mat.CopyTo(pixels);
             }
             bmp.UnlockBits(data);
-            return mat;
+            return bmp;
+        }
+
+        /// <summary>The bitmap, read as BGRA in place, as a matrix of the given colour type.</summary>
+        internal static OpenCvSharp.Mat FromBitmap(Bitmap bmp, Type color)
+        {
+            BitmapData data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            try
+            {
+                using (OpenCvSharp.Mat bgra = OpenCvSharp.Mat.FromPixelData(bmp.Height, bmp.Width, OpenCvSharp.MatType.CV_8UC4, data.Scan0, data.Stride))
+                {
+                    return ToColor(bgra, color);
+                }
+            }
+            finally
+            {
+                bmp.UnlockBits(data);
+            }
         }
     }
 }

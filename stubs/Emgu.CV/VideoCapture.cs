@@ -5,7 +5,6 @@
 // same frame again and again; a video plays its frames and starts over at its end.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Threading;
 using Emgu.CV.CvEnum;
 
@@ -43,7 +42,7 @@ namespace Emgu.CV
                 }
             }
 
-            string[] files = (Environment.GetEnvironmentVariable("CAMERA_FILES") ?? "").Split(new[] { Path.PathSeparator }, StringSplitOptions.RemoveEmptyEntries);
+            string[] files = DirectShowLib.DsDevice.CameraFiles();
             if (camera < files.Length)
             {
                 Open(files[camera]);
