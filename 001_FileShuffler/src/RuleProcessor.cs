@@ -613,14 +613,19 @@ namespace FileShuffler
 
                                             foreach (string name in list)
                                             {
-                                                // Each file costs one MDTM request, and the request
-                                                // goes to FTP even when the folder is SFTP.
-                                                FtpWebRequest ftpRequest = (FtpWebRequest)WebRequest.Create(path + name);
-                                                if (f.Username != "") ftpRequest.Credentials = new NetworkCredential(username, password);
-                                                ftpRequest.Method = WebRequestMethods.Ftp.GetDateTimestamp; //using the MDTM FTP command
-                                                FtpWebResponse response = (FtpWebResponse)ftpRequest.GetResponse();
-
-                                                DateTime fileDate = response.LastModified;
+                                                // SFTP: the modified date the listing gave.
+                                                DateTime fileDate = modified[list.IndexOf(name)];
+                                                if (f.Path.ToLower().StartsWith("ftp"))
+                                                {
+                                                    // Each file costs one MDTM request.
+                                                    FtpWebRequest ftpRequest = (FtpWebRequest)WebRequest.Create(path + name);
+                                                    if (f.Username != "") ftpRequest.Credentials = new NetworkCredential(username, password);
+                                                    ftpRequest.Method = WebRequestMethods.Ftp.GetDateTimestamp; //using the MDTM FTP command
+                                                    FtpWebResponse response = (FtpWebResponse)ftpRequest.GetResponse();
+                                                    fileDate = response.LastModified;
+                                                    response.Close();
+                                                    response.Dispose();
+                                                }
 
                                                 if (c.OlderThan)
                                                 {
@@ -638,8 +643,6 @@ namespace FileShuffler
                                                         conditionMatchingFolders.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
                                                     }
                                                 }
-                                                response.Close();
-                                                response.Dispose();
                                             }
 
                                             break;
