@@ -1084,14 +1084,14 @@ namespace FileShuffler
                                                                 }
                                                                 break;
                                                             case 3: //starts with
-                                                                if (file.FullName.ToLower().IndexOf(barcode.ToLower()) == 0)
+                                                                if (file.Name.ToLower().StartsWith(barcode.ToLower()))
                                                                 {
                                                                     conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 4: //ends with
                                                                 // This also accepts a full path that starts with the
-                                                                // barcode, the same test as "starts with".
+                                                                // barcode.
                                                                 if (fileNameWithoutExtention.EndsWith(barcode.ToLower()) || file.FullName.ToLower().IndexOf(barcode.ToLower())==0)
                                                                 {
                                                                     conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
@@ -1133,7 +1133,7 @@ namespace FileShuffler
                                                                 }
                                                                 break;
                                                             case 3: //starts with
-                                                                if (file.FullName.ToLower().IndexOf(barcode.ToLower()) == 0)
+                                                                if (file.Name.ToLower().StartsWith(barcode.ToLower()))
                                                                 {
                                                                     conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
