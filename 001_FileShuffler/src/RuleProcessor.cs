@@ -1008,7 +1008,7 @@ namespace FileShuffler
                                                 IEnumerable<FileInfo> validFileInfos;
                                                 if (c.OlderThan)
                                                 {
-                                                    switch (c.ConditionType.Id)
+                                                    switch (c.Type.Id)
                                                     {
                                                         case 3:
                                                             // Date conditions read only the top folder and
@@ -1027,7 +1027,7 @@ namespace FileShuffler
                                                 else
                                                 {
 
-                                                    switch (c.ConditionType.Id)
+                                                    switch (c.Type.Id)
                                                     {
                                                         case 3:
                                                             validFileInfos = dinfo.GetFiles()
