@@ -690,6 +690,41 @@ namespace Brarenix.DraneVel.CaltaFen
                                     log.Years = log.Vehicle.Years();
                                 }
                                 
+                                if (!myReader.IsDBNull(myReader.GetOrdinal("vin")))
+                                {
+                                    log.VIN = myReader.GetString(myReader.GetOrdinal("vin"));
+                                }
+
+                                if (!myReader.IsDBNull(myReader.GetOrdinal("order_number")))
+                                {
+                                    log.OrderNumber = myReader.GetString(myReader.GetOrdinal("order_number"));
+                                }
+
+                                if (!myReader.IsDBNull(myReader.GetOrdinal("film_brand")))
+                                {
+                                    log.FilmBrand = myReader.GetString(myReader.GetOrdinal("film_brand"));
+                                }
+
+                                if (!myReader.IsDBNull(myReader.GetOrdinal("film_name")))
+                                {
+                                    log.FilmName = myReader.GetString(myReader.GetOrdinal("film_name"));
+                                }
+
+                                if (!myReader.IsDBNull(myReader.GetOrdinal("template_area_sq_ft")))
+                                {
+                                    log.TemplateSquareFt = myReader.GetDouble(myReader.GetOrdinal("template_area_sq_ft"));
+                                }
+
+                                // The cut stores the server's id of the user; the name is the local
+                                // account that carries that remote id.
+                                if (!myReader.IsDBNull(myReader.GetOrdinal("remote_user_id")))
+                                {
+                                    log.User_Remote_id = myReader.GetInt32(myReader.GetOrdinal("remote_user_id"));
+                                    SQLiteCommand userCmd = new SQLiteCommand("select username from users where remote_id = @remote_id", conn);
+                                    userCmd.Parameters.Add(new SQLiteParameter("@remote_id", log.User_Remote_id));
+                                    log.Username = userCmd.ExecuteScalar() as string;
+                                    userCmd.Dispose();
+                                }
 
                                 result.Add(log);
                             }
@@ -717,6 +752,15 @@ namespace Brarenix.DraneVel.CaltaFen
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// The cuts of one user and one VIN, as the job report chooses them; "All" in place of
+        /// either keeps every one.
+        /// </summary>
+        public List<CacheLog> GetAllCuts(String password, string username, string vin)
+        {
+            return GetAllCuts(password).Where(log => (username == "All" || log.Username == username) && (vin == "All" || log.VIN == vin)).ToList();
         }
 
         /// <summary>

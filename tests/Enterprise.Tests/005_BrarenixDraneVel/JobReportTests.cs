@@ -2,6 +2,7 @@ using System;
 using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Brarenix.DraneVel.CaltaFen;
 using Brarenix.DraneVel.CaltaFen.users;
 using Xunit;
@@ -13,9 +14,13 @@ namespace Enterprise.Tests.CaltaFen
     {
         const string Pin = TVehiclesDb.Pin;
 
-        static void StoreCut(int vehicle_id, DateTime when)
+        static void StoreCut(int vehicle_id, DateTime when, CacheLog log = null)
         {
-            var log = new CacheLog { Type = "cut", Machine_sn = "MSN1", Activity = "cut", Vehicle_id = vehicle_id };
+            log = log ?? new CacheLog();
+            log.Type = "cut";
+            log.Machine_sn = "MSN1";
+            log.Activity = "cut";
+            log.Vehicle_id = vehicle_id;
             Assert.True(new CacheLogController().AddLog(log, Pin));
             // AddLog stamps the row with the current time; the report is about the time set here.
             using (var conn = Connection.GetVehicleConnection(Pin))
@@ -24,6 +29,18 @@ namespace Enterprise.Tests.CaltaFen
                 var cmd = new SQLiteCommand("update cache_activity_log set created = @created where id = (select max(id) from cache_activity_log)", conn);
                 cmd.Parameters.Add(new SQLiteParameter("@created", when));
                 cmd.ExecuteNonQuery();
+            }
+        }
+
+        // An employee account as the server's user import stores it.
+        static void StoreUser(int remote_id, string username)
+        {
+            using (var conn = Connection.GetVehicleConnection(Pin))
+            {
+                conn.Open();
+                SQLiteTransaction tx = conn.BeginTransaction();
+                new UserController().AddUpdate(new User { Remote_Id = remote_id, Username = username }, tx);
+                tx.Commit();
             }
         }
 
@@ -56,6 +73,25 @@ namespace Enterprise.Tests.CaltaFen
             Assert.Contains("2026-04-30 18:05 | 2019 - 2021 Kia Rio", text);
             Assert.DoesNotContain("Audi", text);
             Assert.Contains("Cuts: 2", text);
+        }
+
+        [Fact]
+        public void TheJobReportTakesTheCutsOfTheChosenUserAndVinOrOfAll()
+        {
+            TVehiclesDb.Reset();
+            StoreUser(7, "ann");
+            StoreUser(8, "bob");
+            int ford = TVehiclesDb.AddVehicle("Lib", "2015", "2018", "Ford", "Focus", "P1", "h1");
+            StoreCut(ford, new DateTime(2026, 4, 1), new CacheLog { User_Remote_id = 7, VIN = "V1" });
+            StoreCut(ford, new DateTime(2026, 4, 2), new CacheLog { User_Remote_id = 8, VIN = "V1" });
+            StoreCut(ford, new DateTime(2026, 4, 3), new CacheLog { User_Remote_id = 7, VIN = "V2" });
+
+            Func<string, string, string> chosen = (user, vin) => string.Join(" ",
+                new CacheLogController().GetAllCuts(Pin, user, vin).OrderBy(c => c.Timestamp).Select(c => c.Username + "/" + c.VIN));
+            Assert.Equal("ann/V1 bob/V1 ann/V2", chosen("All", "All"));
+            Assert.Equal("ann/V1 ann/V2", chosen("ann", "All"));
+            Assert.Equal("ann/V1 bob/V1", chosen("All", "V1"));
+            Assert.Equal("bob/V1", chosen("bob", "V1"));
         }
     }
 }

@@ -881,7 +881,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
                     ReleaseJobReportPDF();
 
                     CustomerInfo m_CustomerInfo = new CustomerInfoController().Get(pin);
-                    List<CacheLog> m_CacheLogs = new CacheLogController().GetAllCuts(pin);
+                    List<CacheLog> m_CacheLogs = new CacheLogController().GetAllCuts(pin, JobReport_User.SelectedItem as string, JobReport_Vin.SelectedItem as string);
 
                     // An empty date picker falls back to the current moment, so a report with no
                     // dates chosen covers today only.
@@ -907,15 +907,43 @@ namespace Brarenix.DraneVel.CaltaFen.users
 
         private void SavePDF_JobReport_Click(object sender, RoutedEventArgs e)
         {
+            SavePDF(pdf_filename_displayed);
+        }
+
+        /// <summary>
+        /// Copies a created report (an empty name: none yet) to the file the user chooses.
+        /// </summary>
+        private void SavePDF(string filename)
+        {
             SaveFileDialog m_SaveFileDialog = new SaveFileDialog();
-            if (m_SaveFileDialog.ShowDialog() == true)
+            if (filename != "" && m_SaveFileDialog.ShowDialog() == true)
             {
                 Console.WriteLine(m_SaveFileDialog.FileName);
+                File.Copy(filename, m_SaveFileDialog.FileName, true);
             }
         }
 
         private void Print_JobReport_Click(object sender, RoutedEventArgs e)
         {
+            PrintPDF(pdf_filename_displayed);
+        }
+
+        /// <summary>
+        /// Hands a created report (an empty name: none yet) to the PDF program's print verb.
+        /// </summary>
+        private void PrintPDF(string filename)
+        {
+            try
+            {
+                if (filename != "")
+                {
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filename) { Verb = "print", UseShellExecute = true });
+                }
+            }
+            catch (Exception m_Excep)
+            {
+                Console.WriteLine(m_Excep.Message);
+            }
         }
 
         #endregion
