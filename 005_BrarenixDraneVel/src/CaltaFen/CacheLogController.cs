@@ -764,6 +764,23 @@ namespace Brarenix.DraneVel.CaltaFen
         }
 
         /// <summary>
+        /// The first line of the cut log export; CSVLine writes each cut's fields in this order.
+        /// </summary>
+        public const string CSV_HEADER = "Date,Machine,Activity,Type,Pushed,Vehicle,VIN,Order,Film brand,Film name,Sq ft,User";
+
+        /// <summary>
+        /// One cut as a line of the export. Every field is quoted, a quote inside doubled, so a
+        /// comma in an activity or order number stays in its field.
+        /// </summary>
+        public string CSVLine(CacheLog log)
+        {
+            string[] fields = { log.Timestamp_str, log.Machine_sn, log.Activity, log.Type, log.Is_pushed.ToString(),
+                log.Years + " " + log.Vehicle.Make.Name + " " + log.Vehicle.Model.Name, log.VIN, log.OrderNumber,
+                log.FilmBrand, log.FilmName, log.TemplateSquareFt.ToString("0.##"), log.Username };
+            return string.Join(",", fields.Select(field => "\"" + (field ?? "").Replace("\"", "\"\"") + "\""));
+        }
+
+        /// <summary>
         /// Builds the upload payload from every row with is_pushed = 0, including the non-cut rows.
         /// The password is copied into Pin on each log, so it becomes part of the serialized JSON.
         /// </summary>

@@ -93,5 +93,19 @@ namespace Enterprise.Tests.CaltaFen
             Assert.Equal("ann/V1 bob/V1", chosen("All", "V1"));
             Assert.Equal("bob/V1", chosen("bob", "V1"));
         }
+
+        [Fact]
+        public void TheCutLogExportWritesTheFieldsOfAStoredCut()
+        {
+            TVehiclesDb.Reset();
+            StoreUser(7, "ann");
+            int ford = TVehiclesDb.AddVehicle("Lib", "2015", "2018", "Ford", "Focus", "P1", "h1");
+            StoreCut(ford, new DateTime(2026, 4, 1, 9, 30, 0), new CacheLog { User_Remote_id = 7, VIN = "V1", OrderNumber = "O-1, rush",
+                FilmBrand = "3M", FilmName = "Gloss \"8\"", TemplateSquareFt = 12.5 });
+
+            var logs = new CacheLogController();
+            Assert.Equal("\"2026-04-01 09:30:00\",\"MSN1\",\"cut\",\"cut\",\"0\",\"2015 - 2018 Ford Focus\",\"V1\",\"O-1, rush\",\"3M\",\"Gloss \"\"8\"\"\",\"12.5\",\"ann\"",
+                logs.CSVLine(logs.GetAllCuts(Pin).Single()));
+        }
     }
 }

@@ -743,11 +743,11 @@ namespace Brarenix.DraneVel.CaltaFen.users
             CacheLogController m_CacheLogController = new CacheLogController();
             List<CacheLog> m_cacheLogs = m_CacheLogController.GetAllCuts(pin);
 
-            StringBuilder sb = new StringBuilder("Titles,...");
+            StringBuilder sb = new StringBuilder(CacheLogController.CSV_HEADER);
 
             foreach (CacheLog m_CacheLog in m_cacheLogs)
             {
-                sb.Append("\n");
+                sb.Append("\n").Append(m_CacheLogController.CSVLine(m_CacheLog));
             }
 
             SaveFileDialog m_SaveFileDialog = new SaveFileDialog();
@@ -762,7 +762,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
         #region Rates
         private void Export_To_CSV_Click(object sender, RoutedEventArgs e)
         {
-
+            Export_Job_Cut_CSV_Click(sender, e);
         }
 
         private void PopulateRatesList()
