@@ -44,6 +44,18 @@ namespace Enterprise.Tests.CaltaFen
             }
         }
 
+        // The text pdftotext reads from the report that create writes.
+        static string ReportText(Action<string> create)
+        {
+            string pdf = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + "_r_.pdf");
+            create(pdf);
+            var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + pdf + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
+            string text = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            File.Delete(pdf);
+            return text;
+        }
+
         [Fact]
         public void TheJobReportOfARangeListsTheStoredCompanyAndOnlyThatRangesCuts()
         {
@@ -58,14 +70,8 @@ namespace Enterprise.Tests.CaltaFen
             new CustomerInfoController().Update(new CustomerInfo { Name = "Acme Tint", Address = "1 Main St" }, Pin);
 
             // As the database window hands them on: the stored company and every stored cut.
-            string pdf = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + "_j_r_.pdf");
-            new PDFCreator().CreateJobReportDocument(pdf, "Job Report", new CustomerInfoController().Get(Pin),
-                new DateTime(2026, 4, 1), new DateTime(2026, 4, 30), new CacheLogController().GetAllCuts(Pin));
-
-            var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + pdf + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
-            string text = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            File.Delete(pdf);
+            string text = ReportText(pdf => new PDFCreator().CreateJobReportDocument(pdf, "Job Report", new CustomerInfoController().Get(Pin),
+                new DateTime(2026, 4, 1), new DateTime(2026, 4, 30), new CacheLogController().GetAllCuts(Pin)));
             Assert.Contains("Job Report", text);
             Assert.Contains("Acme Tint", text);
             Assert.Contains("1 Main St", text);
@@ -106,6 +112,49 @@ namespace Enterprise.Tests.CaltaFen
             var logs = new CacheLogController();
             Assert.Equal("\"2026-04-01 09:30:00\",\"MSN1\",\"cut\",\"cut\",\"0\",\"2015 - 2018 Ford Focus\",\"V1\",\"O-1, rush\",\"3M\",\"Gloss \"\"8\"\"\",\"12.5\",\"ann\"",
                 logs.CSVLine(logs.GetAllCuts(Pin).Single()));
+        }
+
+        [Fact]
+        public void TheFilmInventoryReportListsTheStoredRollsWithTheirBoxNumbersWhenAsked()
+        {
+            TVehiclesDb.Reset();
+            using (var conn = Connection.GetVehicleConnection(Pin))
+            {
+                conn.Open();
+                SQLiteTransaction tx = conn.BeginTransaction();
+                var films = new FilmInventoryController();
+                films.AddUpdate(new FilmInventory { Remote_Id = 1, Brand = "3M", Category = "PPF", Film_Name = "Gloss", Lot_number = "LOT1", Box_number = "B7", Film_width = 60, Original_roll_length = 50, Remaining_length = 42.5 }, tx);
+                films.AddUpdate(new FilmInventory { Remote_Id = 2, Brand = "Avery", Category = "Tint", Film_Name = "Matte", Lot_number = "LOT2", Box_number = "B9", Film_width = 30, Original_roll_length = 100, Remaining_length = 100 }, tx);
+                tx.Commit();
+            }
+
+            foreach (bool with_box in new[] { true, false })
+            {
+                string text = ReportText(pdf => new PDFCreator().CreateFilmInventoryDocument(pdf, "Film Inventory Report",
+                    new CustomerInfoController().Get(Pin), new FilmInventoryController().GetAll(Pin), with_box));
+                Assert.Contains(with_box ? "3M PPF Gloss | LOT1 | B7 | 60 | 50 | 42.5" : "3M PPF Gloss | LOT1 | 60 | 50 | 42.5", text);
+                Assert.Contains(with_box ? "Avery Tint Matte | LOT2 | B9 | 30 | 100 | 100" : "Avery Tint Matte | LOT2 | 30 | 100 | 100", text);
+                Assert.Equal(with_box, text.Contains("Box"));
+                Assert.Contains("Rolls: 2", text);
+            }
+        }
+
+        [Fact]
+        public void TheFilmConsumptionReportSumsTheSquareFeetOfEachFilmInTheRange()
+        {
+            TVehiclesDb.Reset();
+            int ford = TVehiclesDb.AddVehicle("Lib", "2015", "2018", "Ford", "Focus", "P1", "h1");
+            StoreCut(ford, new DateTime(2026, 3, 31), new CacheLog { FilmBrand = "3M", FilmName = "Gloss", TemplateSquareFt = 100 });
+            StoreCut(ford, new DateTime(2026, 4, 1), new CacheLog { FilmBrand = "3M", FilmName = "Gloss", TemplateSquareFt = 10.5 });
+            StoreCut(ford, new DateTime(2026, 4, 2), new CacheLog { FilmBrand = "Avery", FilmName = "Matte", TemplateSquareFt = 4 });
+            StoreCut(ford, new DateTime(2026, 4, 30), new CacheLog { FilmBrand = "3M", FilmName = "Gloss", TemplateSquareFt = 2 });
+
+            string text = ReportText(pdf => new PDFCreator().CreateFilmConsumptionDocument(pdf, "Film Consumption Report", new CustomerInfoController().Get(Pin),
+                new DateTime(2026, 4, 1), new DateTime(2026, 4, 30), new CacheLogController().GetAllCuts(Pin)));
+            Assert.Contains("2026-04-01 - 2026-04-30", text);
+            Assert.Contains("3M Gloss | 12.5", text);
+            Assert.Contains("Avery Matte | 4", text);
+            Assert.Contains("Sq ft: 16.5", text);
         }
     }
 }

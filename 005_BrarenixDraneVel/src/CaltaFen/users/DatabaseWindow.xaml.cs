@@ -34,6 +34,8 @@ namespace Brarenix.DraneVel.CaltaFen.users
         /// </summary>
         private string pdf_filename_displayed = "";
         private string pdf_filename_printed = "";
+        private string pdf_filename_film_inventory = "";
+        private string pdf_filename_film_consumption = "";
 
         /// <summary>
         /// The static fields are shared by every DatabaseWindow. Building another window replaces
@@ -878,7 +880,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
                 {
                     // Must run before the new document is written, because the previous browser
                     // may still hold the file at this same path.
-                    ReleaseJobReportPDF();
+                    ReleasePDF(JobReport_Pdf, pdf_filename_displayed);
 
                     CustomerInfo m_CustomerInfo = new CustomerInfoController().Get(pin);
                     List<CacheLog> m_CacheLogs = new CacheLogController().GetAllCuts(pin, JobReport_User.SelectedItem as string, JobReport_Vin.SelectedItem as string);
@@ -951,13 +953,18 @@ namespace Brarenix.DraneVel.CaltaFen.users
         #region Film Inventory Report
         private void CreateReport_FilmInventory_Click(object sender, RoutedEventArgs e)
         {
+            pdf_filename_film_inventory = CreatePDF(FilmInventory_Pdf, pdf_filename_film_inventory, filename =>
+                new PDFCreator().CreateFilmInventoryDocument(filename, "Film Inventory Report", new CustomerInfoController().Get(pin),
+                    new FilmInventoryController().GetAll(pin), Film_inventory_include_box_number.IsChecked == true));
         }
         private void SavePDF_FilmInventory_Click(object sender, RoutedEventArgs e)
         {
+            SavePDF(pdf_filename_film_inventory);
         }
 
         private void Print_FilmInventory_Click(object sender, RoutedEventArgs e)
         {
+            PrintPDF(pdf_filename_film_inventory);
         }
 
         #endregion
@@ -993,14 +1000,20 @@ namespace Brarenix.DraneVel.CaltaFen.users
 
         private void Create_FilmConsumption_Click(object sender, RoutedEventArgs e)
         {
+            // Empty date pickers fall back to today, as in the job report.
+            pdf_filename_film_consumption = CreatePDF(FilmConsumption_Pdf, pdf_filename_film_consumption, filename =>
+                new PDFCreator().CreateFilmConsumptionDocument(filename, "Film Consumption Report", new CustomerInfoController().Get(pin),
+                    FilmConsumptionFromDate.SelectedDate ?? DateTime.Now, FilmConsumptionToDate.SelectedDate ?? DateTime.Now, new CacheLogController().GetAllCuts(pin)));
         }
 
         private void SavePDF_FilmConsumption_Click(object sender, RoutedEventArgs e)
         {
+            SavePDF(pdf_filename_film_consumption);
         }
 
         private void Print_FilmConsumption_Click(object sender, RoutedEventArgs e)
         {
+            PrintPDF(pdf_filename_film_consumption);
         }
 
         #endregion
@@ -1045,30 +1058,59 @@ namespace Brarenix.DraneVel.CaltaFen.users
         }
 
         /// <summary>
-        /// Deletes the temp PDF shown in the job report tab. The embedded browser holds the file
+        /// Writes a report with create and shows it in its tab's frame, as the job report is
+        /// shown: the frame's previous report is released and its file written again (a new temp
+        /// file the first time). Returns the file's name, or "" when the report could not be
+        /// written, so that the next Create starts a new file.
+        /// </summary>
+        private string CreatePDF(Frame frame, string filename, Action<string> create)
+        {
+            try
+            {
+                ReleasePDF(frame, filename);
+                if (filename == "")
+                {
+                    filename = System.IO.Path.GetTempPath() + RandomString(12) + "_r_.pdf";
+                }
+                create(filename);
+
+                WebBrowser m_WebBrowser = new WebBrowser();
+                m_WebBrowser.Navigate(new Uri(filename + "#toolbar=0&navpanes=0"));
+                frame.Content = m_WebBrowser;
+                return filename;
+            }
+            catch (Exception m_Excep)
+            {
+                Console.WriteLine(m_Excep.Message);
+                return "";
+            }
+        }
+
+        /// <summary>
+        /// Deletes the temp PDF shown in a report tab's frame. The embedded browser holds the file
         /// open, so it has to be disposed and detached from the frame before File.Delete can
         /// succeed. Any failure is only written to the console, so a file that is still locked
         /// never stops the caller from going on.
         /// </summary>
-        private void ReleaseJobReportPDF()
+        private void ReleasePDF(Frame frame, string filename)
         {
-            // An empty name means no job report file has been created yet.
-            if (pdf_filename_displayed != "")
+            // An empty name means no report file has been created yet.
+            if (filename != "")
             {
                 try
                 {
-                    if (File.Exists(pdf_filename_displayed))
+                    if (File.Exists(filename))
                     {
-                        (JobReport_Pdf.Content as WebBrowser).Dispose();
+                        (frame.Content as WebBrowser).Dispose();
                         // Cleared so the frame keeps no reference to the disposed browser.
-                        JobReport_Pdf.Content = null;
+                        frame.Content = null;
                         // The second Collect gathers objects whose finalizers only ran during
                         // WaitForPendingFinalizers, so any handle they held is gone before the
                         // delete.
                         GC.Collect(); //force garbage collection, since it appears to not be disposing properly
                         GC.WaitForPendingFinalizers();
                         GC.Collect();
-                        File.Delete(pdf_filename_displayed);
+                        File.Delete(filename);
                     }
                 }
                 catch (Exception e)
@@ -1085,7 +1127,9 @@ namespace Brarenix.DraneVel.CaltaFen.users
             // files are removed even when e.Cancel was set.
             base.OnClosing(e);
 
-            ReleaseJobReportPDF();
+            ReleasePDF(JobReport_Pdf, pdf_filename_displayed);
+            ReleasePDF(FilmInventory_Pdf, pdf_filename_film_inventory);
+            ReleasePDF(FilmConsumption_Pdf, pdf_filename_film_consumption);
 
             // The printed copy is deleted only if one was made and still exists.
             if (pdf_filename_printed != "" && File.Exists(pdf_filename_printed))
