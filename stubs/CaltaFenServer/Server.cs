@@ -165,7 +165,12 @@ namespace CaltaFenServer
                     lock (sync)
                         return new Dictionary<string, object> { { "message", "" }, { "date", now },
                             { "FilmInventories", List("film_inventory.json").Select(f => { f["is_locked"] = locks.ContainsKey(Convert.ToInt32(f["id"])) ? 1 : 0; return Wrap("FilmInventory", f); }).ToArray() },
-                            { "FilmRates", List("film_rates.json").Select(r => Wrap("FilmRate", r)).ToArray() } };
+                            { "FilmRates", List("film_rates.json").Select(r => Wrap("FilmRate", r)).ToArray() },
+                            { "Brands", List("brands.json").Select(b => Wrap("Brand", b)).ToArray() },
+                            { "FilmTypes", List("film_types.json").Select(t => Wrap("FilmType", t)).ToArray() },
+                            { "FilmNames", List("film_names.json").Select(n => Wrap("FilmName", n)).ToArray() },
+                            { "FilmWidths", List("film_widths.json").Select(w => Wrap("FilmWidth", w)).ToArray() },
+                            { "FilmLengths", List("film_lengths.json").Select(l => Wrap("FilmLength", l)).ToArray() } };
                 case "lock_film_inventory":
                 case "unlock_film_inventory":
                     int id = int.Parse(form["film_inventory_id"]);

@@ -12,9 +12,10 @@ namespace Brarenix.DraneVel.CaltaFen
     partial class FilmInventoryController
     {
         /// <summary>
-        /// Replaces the local film stock and film rates with the server's lists in one transaction:
-        /// every roll and rate is upserted by its server id, the ones the server no longer lists are
-        /// removed, and the server's date is kept as film_inventory_updated (sent back next time).
+        /// Replaces the local film stock, film rates and film catalogue with the server's lists in
+        /// one transaction: every roll and rate is upserted by its server id, the ones the server no
+        /// longer lists are removed, the catalogue is mirrored (ImportCatalogue), and the server's
+        /// date is kept as film_inventory_updated (sent back next time).
         /// A server message aborts with a VehicleException; without a connection the local lists
         /// stay as they are.
         /// </summary>
@@ -72,6 +73,8 @@ namespace Brarenix.DraneVel.CaltaFen
                     }
                     rate_controller.DeleteUnavailable(string.Join(",", rate_ids), transaction);
 
+                    ImportCatalogue(res, transaction);
+
                     structure_controller.UpdateFilmInventoryLastUpdated((string)res["date"] ?? "", transaction);
                     transaction.Commit();
                 }
@@ -87,6 +90,54 @@ namespace Brarenix.DraneVel.CaltaFen
                     }
                     conn.Close();
                 }
+            }
+        }
+
+        /// <summary>
+        /// Mirrors the server's film catalogue: every brand is hidden, then brands, film types,
+        /// names, widths and lengths are upserted by server id in that order (a listed brand is shown
+        /// again), each new entry finding its parent by the parent's server id.
+        /// </summary>
+        private void ImportCatalogue(JObject res, SQLiteTransaction transaction)
+        {
+            BrandController brand_controller = new BrandController();
+            brand_controller.HideAll(transaction);
+            foreach (JToken item in res["Brands"])
+            {
+                JToken b = item["Brand"];
+                brand_controller.AddUpdate(new Brand { Remote_Id = (int)b["id"], Name = (string)b["name"] ?? "" }, transaction);
+            }
+
+            FilmCategoryController category_controller = new FilmCategoryController();
+            foreach (JToken item in res["FilmTypes"])
+            {
+                JToken t = item["FilmType"];
+                category_controller.AddUpdate(new FilmCategory { Remote_Id = (int)t["id"], Remote_Brand_Id = (int)t["brand_id"],
+                    Name = (string)t["name"] ?? "" }, transaction);
+            }
+
+            FilmNameController name_controller = new FilmNameController();
+            foreach (JToken item in res["FilmNames"])
+            {
+                JToken n = item["FilmName"];
+                name_controller.AddUpdate(new FilmName { Remote_Id = (int)n["id"], Remote_Film_Type_Id = (int)n["film_type_id"],
+                    Name = (string)n["name"] ?? "" }, transaction);
+            }
+
+            FilmWidthController width_controller = new FilmWidthController();
+            foreach (JToken item in res["FilmWidths"])
+            {
+                JToken w = item["FilmWidth"];
+                width_controller.AddUpdate(new FilmWidth { Remote_Id = (int)w["id"], Remote_Film_Name_Id = (int)w["film_name_id"],
+                    Value = (double)w["value"] }, transaction);
+            }
+
+            FilmLengthController length_controller = new FilmLengthController();
+            foreach (JToken item in res["FilmLengths"])
+            {
+                JToken l = item["FilmLength"];
+                length_controller.AddUpdate(new FilmLength { Remote_Id = (int)l["id"], Remote_Film_Width_Id = (int)l["film_width_id"],
+                    Value = (double)l["value"], Material_Number = (int?)l["material_number"] ?? 0 }, transaction);
             }
         }
 

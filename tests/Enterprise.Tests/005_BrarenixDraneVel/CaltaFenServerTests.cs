@@ -117,7 +117,7 @@ namespace Enterprise.Tests.CaltaFen
         }
 
         [Fact]
-        public void FilmStockAndRatesAreImportedAndWithdrawnRowsRemoved()
+        public void FilmStockRatesAndCatalogueAreImportedAndWithdrawnRowsRemoved()
         {
             var films = new FilmInventoryController();
             films.Import_Data(Msn, Pin, url);
@@ -126,9 +126,12 @@ namespace Enterprise.Tests.CaltaFen
             Assert.Equal(new[] { "LOT0000001", "LOT0000002" }, stock.Select(f => f.Lot_number));
             Assert.Equal(0.42, stock[1].Price_per_sqr_foot);
             Assert.Equal(new[] { "SUV", "Sedan" }, new RateController().GetAll(Pin).Select(r => r.Car_Type).OrderBy(c => c, StringComparer.Ordinal));
+            // Each catalogue level found its parent by the parent's server id.
+            Assert.Equal(100, new FilmLengthController().GetByFilmWidth(60, "Gloss Black", "Wrap", "3M", Pin).Single().Material_Number);
 
             EditData("film_inventory.json", rows => rows.Where(r => Convert.ToInt32(r["id"]) != 12));
             EditData("film_rates.json", rows => rows.Where(r => Convert.ToInt32(r["id"]) != 22));
+            EditData("brands.json", rows => new[] { new Dictionary<string, object> { { "id", 9 }, { "name", "Avery" } } });
             Assert.True(films.RemoteLock(11, url, Msn, Pin));
             films.Import_Data(Msn, Pin, url);
 
@@ -136,6 +139,7 @@ namespace Enterprise.Tests.CaltaFen
             Assert.Equal(11, roll.Remote_Id);
             Assert.True(roll.Is_locked);
             Assert.Equal("Sedan", new RateController().GetAll(Pin).Single().Car_Type);
+            Assert.Equal(new[] { "Avery" }, new BrandController().GetAll(Pin).Select(b => b.Name));
             using (var conn = Connection.GetVehicleConnection(Pin))
             {
                 conn.Open();
