@@ -142,6 +142,66 @@ namespace Brarenix.DraneVel.CaltaFen
         }
 
         /// <summary>
+        /// Saves a roll edited in the database window: Id 0 adds it as a new row, any other Id
+        /// updates that row. Returns true once written; a failure throws a VehicleException.
+        /// </summary>
+        public bool AddUpdate(FilmInventory film, string password)
+        {
+            string sql = film.Id == 0
+                ? "insert into film_inventories (remote_id, film_brand, film_type, film_name, lot_number, width, original_roll_length, length_remaining, "
+                    + " inventory_units, box_number, material_number, roll_cost, price_per_sq_ft, is_locked, created, modified) values (@remote_id, @brand, "
+                    + " @film_type, @film_name, @lot_number, @width, @original_roll_length, @length_remaining, @inventory_units, @box_number, @material_number, "
+                    + " @roll_cost, @price_per_sq_ft, @is_locked, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP)"
+                : "update film_inventories set remote_id = @remote_id, film_brand = @brand, film_type = @film_type, film_name = @film_name, "
+                    + " lot_number = @lot_number, width = @width, original_roll_length = @original_roll_length, length_remaining = @length_remaining, "
+                    + " inventory_units = @inventory_units, box_number = @box_number, material_number = @material_number, roll_cost = @roll_cost, "
+                    + " price_per_sq_ft = @price_per_sq_ft, is_locked = @is_locked, modified = CURRENT_TIMESTAMP where id = @id";
+            try
+            {
+                using (SQLiteConnection conn = Connection.GetCustomerConnection(password))
+                using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
+                {
+                    conn.Open();
+                    cmd.Parameters.Add(new SQLiteParameter("@remote_id", film.Remote_Id));
+                    cmd.Parameters.Add(new SQLiteParameter("@brand", film.Brand ?? ""));
+                    cmd.Parameters.Add(new SQLiteParameter("@film_type", film.Category ?? ""));
+                    cmd.Parameters.Add(new SQLiteParameter("@film_name", film.Film_Name ?? ""));
+                    cmd.Parameters.Add(new SQLiteParameter("@lot_number", film.Lot_number ?? ""));
+                    cmd.Parameters.Add(new SQLiteParameter("@width", film.Film_width));
+                    cmd.Parameters.Add(new SQLiteParameter("@original_roll_length", film.Original_roll_length));
+                    cmd.Parameters.Add(new SQLiteParameter("@length_remaining", film.Remaining_length));
+                    cmd.Parameters.Add(new SQLiteParameter("@inventory_units", film.Inventory_units));
+                    cmd.Parameters.Add(new SQLiteParameter("@box_number", film.Box_number));
+                    cmd.Parameters.Add(new SQLiteParameter("@material_number", film.Material_number));
+                    cmd.Parameters.Add(new SQLiteParameter("@roll_cost", film.Roll_cost));
+                    cmd.Parameters.Add(new SQLiteParameter("@price_per_sq_ft", film.Price_per_sqr_foot));
+                    cmd.Parameters.Add(new SQLiteParameter("@is_locked", film.Is_locked ? 1 : 0));
+                    cmd.Parameters.Add(new SQLiteParameter("@id", film.Id));
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            catch (Exception ex)
+            {
+                throw new VehicleException("Error occured FilmInventoryController.AddUpdate function. " + ex.Message);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Removes the roll with this local id; false when there is none.
+        /// </summary>
+        public bool Delete(int id, string password)
+        {
+            using (SQLiteConnection conn = Connection.GetCustomerConnection(password))
+            using (SQLiteCommand cmd = new SQLiteCommand("delete from film_inventories where id = @id", conn))
+            {
+                conn.Open();
+                cmd.Parameters.Add(new SQLiteParameter("@id", id));
+                return cmd.ExecuteNonQuery() > 0;
+            }
+        }
+
+        /// <summary>
         /// Asks the server to lock the roll with this server id for this machine. True once it is
         /// locked; false when the server cannot be reached. A refusal (the roll is in use, or the
         /// machine is unknown) throws a VehicleException carrying the server's message.

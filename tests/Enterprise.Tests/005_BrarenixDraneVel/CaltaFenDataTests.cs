@@ -277,6 +277,24 @@ namespace Enterprise.Tests.CaltaFen
         }
 
         [Fact]
+        public void AFilmRollIsAddedChangedAndRemovedByItsLocalId()
+        {
+            var films = new FilmInventoryController();
+            Assert.True(films.AddUpdate(new FilmInventory { Brand = "3M", Category = "Wrap", Film_Name = "Gloss Black", Lot_number = "LOT1", Box_number = "B1", Film_width = 60 }, Pin));
+            Assert.True(films.AddUpdate(new FilmInventory { Brand = "3M", Category = "Wrap", Film_Name = "Matte Grey", Lot_number = "LOT2", Box_number = "B2" }, Pin));
+
+            // Rolls made here share server id 0: the local id alone decides which row changes.
+            FilmInventory roll = films.GetAll(Pin).First();
+            roll.Lot_number = "LOT3";
+            films.AddUpdate(roll, Pin);
+            Assert.Equal(new[] { "LOT3", "LOT2" }, films.GetAll(Pin).Select(f => f.Lot_number));
+
+            Assert.True(films.Delete(roll.Id, Pin));
+            Assert.False(films.Delete(roll.Id, Pin));
+            Assert.Equal("LOT2", films.GetAll(Pin).Single().Lot_number);
+        }
+
+        [Fact]
         public void CompanyInfoIsSavedOnlyWhenNameAndAddressAreGiven()
         {
             var company = new CustomerInfoController();
