@@ -74,6 +74,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
 
             // Inventory
             PopulateFilmInventorysLists();
+            PopulateFilmInventoryList();
 
             // job cut list
             PopulateCutLogList();
@@ -693,27 +694,168 @@ namespace Brarenix.DraneVel.CaltaFen.users
         }
 
 
+        /// <summary>
+        /// The roll picked in the stock list; null for a new roll.
+        /// </summary>
+        private FilmInventory selected_film_inventory = null;
+
+        private void PopulateFilmInventoryList()
+        {
+            FilmInventoryController m_FilmInventoryController = new FilmInventoryController();
+            FilmInventoryList.ItemsSource = m_FilmInventoryController.GetAll(pin);
+        }
+
         private void FilmInventory_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
+            ResetFieldColors_FilmInventory();
+
+            // A click that lands on no row leaves the form as it is.
+            FilmInventory selected_film = FilmInventoryList.CurrentItem as FilmInventory;
+            if (selected_film == null)
+            {
+                return;
+            }
+
+            selected_film_inventory = selected_film;
+            Film_brand.Text = selected_film.Brand;
+            Film_category.Text = selected_film.Category;
+            Film_name.Text = selected_film.Film_Name;
+            Film_width.Text = selected_film.Film_width.ToString();
+            Original_roll_legth.Text = selected_film.Original_roll_length.ToString();
+            Film_inventory_units.Text = selected_film.Inventory_units.ToString();
+            Box_number.Text = selected_film.Box_number;
+            Material_number.Text = selected_film.Material_number;
+            Lot_number.Text = selected_film.Lot_number;
+            Roll_cost.Text = selected_film.Roll_cost.ToString();
+            Sq_ft_inventory.Text = selected_film.Sqr_foot_of_inventory.ToString();
+            Roll_cost_per.Text = selected_film.Price_per_sqr_foot.ToString();
         }
 
         private void New_Film_Inventory_Click(object sender, RoutedEventArgs e)
         {
             ResetFieldColors_FilmInventory();
+
+            selected_film_inventory = null;
+            Film_brand.Text = "";
+            Film_category.Text = "";
+            Film_name.Text = "";
+            Film_width.Text = "";
+            Original_roll_legth.Text = "";
+            Film_inventory_units.Text = "";
+            Box_number.Text = "";
+            Material_number.Text = "";
+            Lot_number.Text = "";
+            Roll_cost.Text = "";
+            Sq_ft_inventory.Text = "";
+            Roll_cost_per.Text = "";
         }
 
         private void Save_Film_Inventory_Click(object sender, RoutedEventArgs e)
         {
             ResetFieldColors_FilmInventory();
+
+            // Every field is checked, so each bad one is coloured.
+            double width, length, units, cost;
+            bool m_error = !CheckFilmInventoryText(Film_name);
+            m_error |= !CheckFilmInventoryText(Lot_number);
+            m_error |= !CheckFilmInventoryText(Box_number);
+            m_error |= !CheckFilmInventoryNumber(Film_width, out width);
+            m_error |= !CheckFilmInventoryNumber(Original_roll_legth, out length);
+            m_error |= !CheckFilmInventoryNumber(Film_inventory_units, out units);
+            m_error |= !CheckFilmInventoryNumber(Roll_cost, out cost);
+
+            if (m_error)
+            {
+                System.Windows.MessageBox.Show(LocalizationManager.Instance.LocalizeString(Brarenix.DraneVel.Properties.Resources.CALTAFEN_FIELD_ERROR));
+                return;
+            }
+
+            // A picked roll keeps its ids, lock, remaining length and prices; a new roll is full.
+            FilmInventory m_film = selected_film_inventory ?? new FilmInventory { Remaining_length = length };
+            m_film.Brand = Film_brand.Text.Trim();
+            m_film.Category = Film_category.Text.Trim();
+            m_film.Film_Name = Film_name.Text.Trim();
+            m_film.Lot_number = Lot_number.Text.Trim();
+            m_film.Box_number = Box_number.Text.Trim();
+            m_film.Material_number = Material_number.Text.Trim();
+            m_film.Film_width = width;
+            m_film.Original_roll_length = length;
+            m_film.Inventory_units = units;
+            m_film.Roll_cost = cost;
+
+            FilmInventoryController m_FilmInventoryController = new FilmInventoryController();
+            m_FilmInventoryController.AddUpdate(m_film, pin);
+
+            PopulateFilmInventoryList();
+
+            New_Film_Inventory_Click(sender, e);
+        }
+
+        /// <summary>
+        /// The trimmed text must be 1 to 100 characters, the size of its column.
+        /// </summary>
+        private bool CheckFilmInventoryText(TextBox box)
+        {
+            if (box.Text.Trim() == "" || box.Text.Trim().Length > 100)
+            {
+                box.Background = Error_color;
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The text must be a number of 0 or more.
+        /// </summary>
+        private bool CheckFilmInventoryNumber(TextBox box, out double value)
+        {
+            if (!double.TryParse(box.Text.Trim(), out value) || value < 0)
+            {
+                box.Background = Error_color;
+                return false;
+            }
+            return true;
         }
 
         private void Remove_Film_Inventory_Click(object sender, RoutedEventArgs e)
         {
             ResetFieldColors_FilmInventory();
+
+            if (System.Windows.MessageBox.Show(LocalizationManager.Instance.LocalizeString(Brarenix.DraneVel.Properties.Resources.CALTAFEN_USER_CONFIRM_DELETE), LocalizationManager.Instance.LocalizeString(Brarenix.DraneVel.Properties.Resources.CALTAFEN_CONFIRM), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+            {
+                if (selected_film_inventory == null)
+                {
+                    System.Windows.MessageBox.Show(LocalizationManager.Instance.LocalizeString(Brarenix.DraneVel.Properties.Resources.CALTAFEN_NOTHING_SELECTED));
+                    return;
+                }
+
+                FilmInventoryController m_FilmInventoryController = new FilmInventoryController();
+                m_FilmInventoryController.Delete(selected_film_inventory.Id, pin);
+
+                PopulateFilmInventoryList();
+
+                New_Film_Inventory_Click(sender, e);
+            }
         }
 
+        /// <summary>
+        /// Writes the stock with the stock list's columns, every value quoted.
+        /// </summary>
         private void Export_Film_Inventory_Click(object sender, RoutedEventArgs e)
         {
+            System.Reflection.PropertyInfo[] columns = typeof(FilmInventory).GetProperties();
+            StringBuilder sb = new StringBuilder(string.Join(",", columns.Select(c => c.Name)) + "\n");
+            foreach (FilmInventory m_film in new FilmInventoryController().GetAll(pin))
+            {
+                sb.Append(string.Join(",", columns.Select(c => "\"" + Convert.ToString(c.GetValue(m_film)).Replace("\"", "\"\"") + "\"")) + "\n");
+            }
+
+            SaveFileDialog m_SaveFileDialog = new SaveFileDialog();
+            m_SaveFileDialog.Filter = "CSV|*.csv";
+            if (m_SaveFileDialog.ShowDialog() == true)
+            {
+                System.IO.File.WriteAllText(m_SaveFileDialog.FileName, sb.ToString());
+            }
         }
 
         private void ResetFieldColors_FilmInventory()
