@@ -1,7 +1,5 @@
 using System;
-using System.Data;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
 using Brarenix.DraneVel.Forms;
 using Xunit;
@@ -83,19 +81,14 @@ namespace Enterprise.Tests.BrarenixDraneVel
             }
         }
 
+        /// <summary>
+        /// Runs on the shipped SpotAppend.xml, and reopens it through the form after Save &amp; Exit.
+        /// </summary>
         [Fact]
         public void SpotTableLoadsRejectsOutOfRangeValuesAndSaves()
         {
-            using (HostData data = new HostData())
+            using (new HostData())
             {
-                string spotFile = Path.Combine(data.Folder, "SpotAppend.xml");
-                File.WriteAllText(spotFile,
-                    "<SpotColors>" +
-                    "<Spot><name>Paper</name><f1>95</f1><f2>0</f2><f3>-2</f3><f4>0</f4><type>2</type></Spot>" +
-                    "<Spot><name>Screen Red</name><f1>255</f1><f2>0</f2><f3>0</f3><f4>0</f4><type>0</type></Spot>" +
-                    "<Spot><name>Press Blue</name><f1>100</f1><f2>60</f2><f3>0</f3><f4>0</f4><type>1</type></Spot>" +
-                    "</SpotColors>");
-
                 using (SystemSpot form = new SystemSpot())
                 {
                     form.Show();
@@ -115,11 +108,14 @@ namespace Enterprise.Tests.BrarenixDraneVel
                     form.Button2.PerformClick();
                 }
 
-                DataSet saved = new DataSet();
-                saved.ReadXml(spotFile);
-                DataRow paper = saved.Tables[0].Select("name = 'Paper'").Single();
-                Assert.Equal("50", paper["f1"]);
-                Assert.Equal(3, saved.Tables[0].Rows.Count);
+                using (SystemSpot form = new SystemSpot())
+                {
+                    form.Show();
+                    Assert.Equal("50", form.DataGridView1.Rows[0].Cells["f1"].Value);
+                    Assert.Equal("Screen Red", form.DataGridView2.Rows[0].Cells["name"].Value);
+                    Assert.Equal("Press Blue", form.DataGridView3.Rows[0].Cells["name"].Value);
+                    form.Close();
+                }
             }
         }
     }
