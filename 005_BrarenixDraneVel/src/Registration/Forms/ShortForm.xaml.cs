@@ -1,5 +1,6 @@
 using Brarenix.DraneVel.Common;
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -32,9 +33,26 @@ namespace Brarenix.DraneVel.Registration.Forms
         private void Submit_Click(object sender, RoutedEventArgs e)
         {
             Registrant new_registrant = new Registrant();
+            new_registrant.Msn = parent.registrationType.Msn;
             // Trimming drops surrounding whitespace, such as spaces left by pasting a key.
             new_registrant.DongleNumber = DongleNumber.Text.Trim();
             new_registrant.SerialNumber = SerialNumber.Text.Trim();
+            if (IsValid(new_registrant))
+            {
+                Dictionary<string, string> output = manager.Register(new_registrant);
+                if (output["isRegistered"] == "yes")
+                {
+                    System.Windows.Forms.MessageBox.Show(LocalizationManager.Instance.LocalizeString(Properties.Resources.REG_SUCCESS));
+                }
+                else
+                {
+                    System.Windows.Forms.MessageBox.Show("Failed To Register. Message: " + output["message"]);
+                }
+            }
+            else
+            {
+                System.Windows.Forms.MessageBox.Show(LocalizationManager.Instance.LocalizeString(Properties.Resources.REG_INVALID_ENTRIES));
+            }
         }
 
         public bool IsValid(Registrant registrant)
