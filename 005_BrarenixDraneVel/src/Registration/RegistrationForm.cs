@@ -27,7 +27,7 @@ namespace Brarenix.DraneVel.Registration
                     Content = new ShortForm(this, endpoint);
                     break;
                 case "Nordanix":
-                    Content = new Nordanix(this);
+                    Content = new Nordanix(this, endpoint);
                     break;
                 default:
                     Content = new DefaultForm(this, endpoint);

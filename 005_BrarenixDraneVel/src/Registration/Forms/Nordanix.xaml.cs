@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using System.Windows;
 using System.Windows.Controls;
+using Brarenix.DraneVel.Registration.Models;
 
 namespace Brarenix.DraneVel.Registration.Forms
 {
@@ -13,16 +14,18 @@ namespace Brarenix.DraneVel.Registration.Forms
     {
         private RegistrationForm parent;
         private Dictionary<string, string> countries = new Dictionary<string, string>();
+        private RegistrationManager manager;
 
         /// <summary>
         /// Requires a non-null parent, because the country list is read from it before anything
         /// else is set up.
         /// </summary>
-        public Nordanix(RegistrationForm parent_in)
+        public Nordanix(RegistrationForm parent_in, string endpoint)
         {
             InitializeComponent();
 
             parent = parent_in;
+            manager = new RegistrationManager(endpoint);
 
             // Replaces the empty dictionary from the field initializer with the parent's set. Only
             // the values go into the combo box, so its items carry no keys.
@@ -66,6 +69,39 @@ namespace Brarenix.DraneVel.Registration.Forms
 
         private void Submit_Click(object sender, RoutedEventArgs e)
         {
+            Registrant registrant = new Registrant();
+            registrant.Msn = parent.registrationType.Msn;
+            registrant.DongleNumber = DongleNumber.Text.Trim();
+            registrant.SerialNumber = SerialNumber.Text.Trim();
+            registrant.Company = Company.Text.Trim();
+            registrant.FirstName = Firstname.Text.Trim();
+            registrant.LastName = Lastname.Text.Trim();
+            registrant.Address = Address.Text.Trim();
+            registrant.Address2 = Address2.Text.Trim();
+            registrant.City = City.Text.Trim();
+            if (Country.Text != "")
+            {
+                registrant.Country = Country.Text;
+            }
+            if (StateProv.Text != "")
+            {
+                registrant.StateProv = StateProv.Text;
+            }
+            registrant.ZipPostal = ZipPostal.Text.Trim();
+            registrant.Phone = Phone.Text.Trim();
+            registrant.PhoneExt = PhoneExt.Text.Trim();
+            registrant.Fax = Fax.Text.Trim();
+            registrant.Email = Email.Text.Trim();
+            registrant.EmailConfirmed = EmailConfirm.Text.Trim();
+            Dictionary<string, string> output = manager.Register(registrant);
+            if (output["isRegistered"] == "yes")
+            {
+                System.Windows.Forms.MessageBox.Show(LocalizationManager.Instance.LocalizeString(Properties.Resources.REG_SUCCESS));
+            }
+            else
+            {
+                System.Windows.Forms.MessageBox.Show("Failed To Register. Message: " + output["message"]);
+            }
         }
 
         /// <summary>
