@@ -1338,6 +1338,7 @@ namespace Brarenix.DraneVel.CaltaFen
                 
                 //Log this download activity >> to send when we log in
                 cutLog.Activity = "updated local db";
+                cutLog.Machine_sn = msn;
                 cutLog.Unique_name = "";
                 LogActivity("tvechicle_update", true);
 

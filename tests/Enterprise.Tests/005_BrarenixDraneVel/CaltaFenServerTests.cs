@@ -7,6 +7,7 @@ using System.Web.Script.Serialization;
 using Brarenix.DraneVel.CaltaFen;
 using Brarenix.DraneVel.CaltaFen.users;
 using CaltaFenServer;
+using ClrInterface;
 using Xunit;
 
 namespace Enterprise.Tests.CaltaFen
@@ -106,6 +107,24 @@ namespace Enterprise.Tests.CaltaFen
             Assert.Empty(again.Downloads);
             Assert.Contains(again.Load_logs, l => l.Message == "Removed a deleted record: Lib A-Ford-Ka");
             Assert.Equal(-1, vehicles.HasAccess(focus_design.Local_path + focus_design.Filename, Pin));
+        }
+
+        [Fact]
+        public void InitializesImportStoresItsOwnLog()
+        {
+            // The designs are in place, as the download would leave them (see above).
+            foreach (string design in new[] { "ford/F-100", "toyota/T-200" })
+            {
+                Directory.CreateDirectory(Connection.GetFileLocation() + Path.GetDirectoryName(design));
+                File.Copy(Path.Combine(data, "designs", Path.GetFileName(design), Path.GetFileName(design) + ".tcf"), Connection.GetFileLocation() + design + ".tcf");
+            }
+            CaltaFenManager.url = url;
+            CaltaFenManager.msn = Msn;
+            CaltaFenManager.pin = Pin;
+            CaltaFenManager.Instance.ImportData_(new ClrActionEvent(ClrActionEvent.ActionType.CALTAFEN, null), "2026-01-02 03:04:05", "77");
+
+            // Its "updated local db" log counts the run as a connection.
+            Assert.Equal(1, new CacheLogController().GetSummary(Pin)["all_connections"]);
         }
 
         [Fact]
