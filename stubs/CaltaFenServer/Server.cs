@@ -119,7 +119,17 @@ namespace CaltaFenServer
                     return new Dictionary<string, object> { { "success", 0 }, { "error", "The licence of this machine could not be validated." } };
                 case "log_activity":
                 case "log_customer_notes":
-                    Record(endpoint, json.DeserializeObject(body));
+                    object posted = json.DeserializeObject(body);
+                    Record(endpoint, posted);
+                    // A cut's log ends the lock its machine took on the roll for that cut.
+                    if (endpoint == "log_activity")
+                        foreach (Dictionary<string, object> log in (object[])posted)
+                            lock (sync)
+                            {
+                                int roll = Convert.ToInt32(log["Remote_film_inventory_id"]);
+                                if ((string)log["Type"] == "cut" && locks.ContainsKey(roll) && locks[roll] == (string)log["Machine_sn"])
+                                    locks.Remove(roll);
+                            }
                     return Ok();
                 case "vehicle_log_updates_v2":
                     if (!Known(args[0], args[1])) return Refused();

@@ -176,6 +176,11 @@ namespace Enterprise.Tests.CaltaFen
 
             Assert.True(films.RemoteUnLock(11, url, Msn, Pin));
             Assert.True(films.RemoteLock(11, url, "MSN-0002", "5678"));
+            // LoginWindow keeps the lock for the cut; the cut's log, which names the roll, ends it.
+            CaltaFenManager.url = url;
+            CaltaFenManager.Instance.SetCacheLog(new CacheLog { Remote_film_inventory_id = 11, Machine_sn = "MSN-0002", Activity = "Cut: unknown design" });
+            CaltaFenManager.Instance.LogActivity("cut", false);
+            Assert.True(films.RemoteLock(11, url, Msn, Pin));
             // Without the server the lock is not taken.
             server.Dispose();
             Assert.False(films.RemoteLock(12, url, Msn, Pin));
