@@ -1,8 +1,8 @@
 // Stand-in for the vendor's CaltaFen web service: an HttpListener on 127.0.0.1 that answers the
 // endpoints the plug-in calls from a data folder (machines, libraries, vehicles with their design
-// files, pattern statuses, deleted vehicles, users, film stock and rates), keeps what the plug-in
-// posts (activity logs, notes, custom design checksums) and locks film rolls per machine. The
-// licence check always refuses.
+// files, pattern statuses, deleted vehicles, users, film stock, rates and catalogue), keeps what the
+// plug-in posts (activity logs, notes, custom design checksums) and locks film rolls per machine until
+// the cut log names them. The licence check always refuses.
 using System;
 using System.Collections;
 using System.Collections.Generic;
