@@ -129,22 +129,30 @@ namespace Brarenix.DraneVel.Registration
             {
                 System.Console.WriteLine("VALID");
 
-                // Called on the UI thread, so the form does not respond until Register returns.
-                Dictionary<string, string> output = manager.Register(registrant);
-                // The result must contain "isRegistered", and "message" when registration fails.
-                // The Dictionary indexer throws KeyNotFoundException for a missing key.
-                if (output["isRegistered"] == "yes")
-                {
-                    System.Windows.Forms.MessageBox.Show(LocalizationManager.Instance.LocalizeString(Properties.Resources.REG_SUCCESS));
-                }
-                else
-                {
-                    System.Windows.Forms.MessageBox.Show("Failed To Register. Message: " + output["message"]);
-                }
+                Register(manager, registrant);
             }
             else
             {
                 System.Windows.Forms.MessageBox.Show(LocalizationManager.Instance.LocalizeString(Properties.Resources.REG_INVALID_ENTRIES));
+            }
+        }
+
+        /// <summary>
+        /// Registers the registrant and shows the answer; ShortForm and Nordanix submit through it too.
+        /// </summary>
+        internal static void Register(RegistrationManager manager, Registrant registrant)
+        {
+            // Called on the UI thread, so the form does not respond until Register returns.
+            Dictionary<string, string> output = manager.Register(registrant);
+            // The result must contain "isRegistered", and "message" when registration fails.
+            // The Dictionary indexer throws KeyNotFoundException for a missing key.
+            if (output["isRegistered"] == "yes")
+            {
+                System.Windows.Forms.MessageBox.Show(LocalizationManager.Instance.LocalizeString(Properties.Resources.REG_SUCCESS));
+            }
+            else
+            {
+                System.Windows.Forms.MessageBox.Show("Failed To Register. Message: " + output["message"]);
             }
         }
 

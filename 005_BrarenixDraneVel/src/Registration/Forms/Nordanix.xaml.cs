@@ -93,15 +93,7 @@ namespace Brarenix.DraneVel.Registration.Forms
             registrant.Fax = Fax.Text.Trim();
             registrant.Email = Email.Text.Trim();
             registrant.EmailConfirmed = EmailConfirm.Text.Trim();
-            Dictionary<string, string> output = manager.Register(registrant);
-            if (output["isRegistered"] == "yes")
-            {
-                System.Windows.Forms.MessageBox.Show(LocalizationManager.Instance.LocalizeString(Properties.Resources.REG_SUCCESS));
-            }
-            else
-            {
-                System.Windows.Forms.MessageBox.Show("Failed To Register. Message: " + output["message"]);
-            }
+            DefaultForm.Register(manager, registrant);
         }
 
         /// <summary>

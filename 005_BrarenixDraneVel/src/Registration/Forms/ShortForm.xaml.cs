@@ -1,6 +1,5 @@
 using Brarenix.DraneVel.Common;
 using System;
-using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -39,15 +38,7 @@ namespace Brarenix.DraneVel.Registration.Forms
             new_registrant.SerialNumber = SerialNumber.Text.Trim();
             if (IsValid(new_registrant))
             {
-                Dictionary<string, string> output = manager.Register(new_registrant);
-                if (output["isRegistered"] == "yes")
-                {
-                    System.Windows.Forms.MessageBox.Show(LocalizationManager.Instance.LocalizeString(Properties.Resources.REG_SUCCESS));
-                }
-                else
-                {
-                    System.Windows.Forms.MessageBox.Show("Failed To Register. Message: " + output["message"]);
-                }
+                DefaultForm.Register(manager, new_registrant);
             }
             else
             {
