@@ -769,14 +769,21 @@ namespace Brarenix.DraneVel.CaltaFen
         public const string CSV_HEADER = "Date,Machine,Activity,Type,Pushed,Vehicle,VIN,Order,Film brand,Film name,Sq ft,User";
 
         /// <summary>
-        /// One cut as a line of the export. Every field is quoted, a quote inside doubled, so a
-        /// comma in an activity or order number stays in its field.
+        /// One cut as a line of the export.
         /// </summary>
         public string CSVLine(CacheLog log)
         {
-            string[] fields = { log.Timestamp_str, log.Machine_sn, log.Activity, log.Type, log.Is_pushed.ToString(),
+            return CSVLine(new[] { log.Timestamp_str, log.Machine_sn, log.Activity, log.Type, log.Is_pushed.ToString(),
                 log.Years + " " + log.Vehicle.Make.Name + " " + log.Vehicle.Model.Name, log.VIN, log.OrderNumber,
-                log.FilmBrand, log.FilmName, log.TemplateSquareFt.ToString("0.##"), log.Username };
+                log.FilmBrand, log.FilmName, log.TemplateSquareFt.ToString("0.##"), log.Username });
+        }
+
+        /// <summary>
+        /// Fields as a line of an export. Every field is quoted, a quote inside doubled, so a
+        /// comma in an activity or order number stays in its field.
+        /// </summary>
+        public static string CSVLine(IEnumerable<string> fields)
+        {
             return string.Join(",", fields.Select(field => "\"" + (field ?? "").Replace("\"", "\"\"") + "\""));
         }
 

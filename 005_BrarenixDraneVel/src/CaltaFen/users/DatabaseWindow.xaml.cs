@@ -847,7 +847,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
             StringBuilder sb = new StringBuilder(string.Join(",", columns.Select(c => c.Name)) + "\n");
             foreach (FilmInventory m_film in new FilmInventoryController().GetAll(pin))
             {
-                sb.Append(string.Join(",", columns.Select(c => "\"" + Convert.ToString(c.GetValue(m_film)).Replace("\"", "\"\"") + "\"")) + "\n");
+                sb.Append(CacheLogController.CSVLine(columns.Select(c => Convert.ToString(c.GetValue(m_film)))) + "\n");
             }
 
             SaveFileDialog m_SaveFileDialog = new SaveFileDialog();
