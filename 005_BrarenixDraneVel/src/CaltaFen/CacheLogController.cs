@@ -716,10 +716,15 @@ namespace Brarenix.DraneVel.CaltaFen
                                 }
 
                                 // The cut stores the server's id of the user; the name is the local
-                                // account that carries that remote id.
+                                // account that carries that remote id. A cut made with nobody logged
+                                // in stores 0, the remote id of every local account, and names no user.
                                 if (!myReader.IsDBNull(myReader.GetOrdinal("remote_user_id")))
                                 {
                                     log.User_Remote_id = myReader.GetInt32(myReader.GetOrdinal("remote_user_id"));
+                                }
+
+                                if (log.User_Remote_id > 0)
+                                {
                                     SQLiteCommand userCmd = new SQLiteCommand("select username from users where remote_id = @remote_id", conn);
                                     userCmd.Parameters.Add(new SQLiteParameter("@remote_id", log.User_Remote_id));
                                     log.Username = userCmd.ExecuteScalar() as string;

@@ -109,9 +109,16 @@ namespace Enterprise.Tests.CaltaFen
             StoreCut(ford, new DateTime(2026, 4, 1, 9, 30, 0), new CacheLog { User_Remote_id = 7, VIN = "V1", OrderNumber = "O-1, rush",
                 FilmBrand = "3M", FilmName = "Gloss \"8\"", TemplateSquareFt = 12.5 });
 
+            // A cut made with nobody logged in stores remote user 0, as every local account does.
+            new UserController().Add(new User { First_name = "Cy", Last_name = "Clerk", Username = "clerk", Password = "", Email = "", Role = "User", Phone = "" }, Pin);
+            StoreCut(ford, new DateTime(2026, 4, 2, 10, 0, 0), new CacheLog { VIN = "V2" });
+
             var logs = new CacheLogController();
+            var cuts = logs.GetAllCuts(Pin).OrderBy(c => c.Timestamp).ToList();
             Assert.Equal("\"2026-04-01 09:30:00\",\"MSN1\",\"cut\",\"cut\",\"0\",\"2015 - 2018 Ford Focus\",\"V1\",\"O-1, rush\",\"3M\",\"Gloss \"\"8\"\"\",\"12.5\",\"ann\"",
-                logs.CSVLine(logs.GetAllCuts(Pin).Single()));
+                logs.CSVLine(cuts[0]));
+            Assert.EndsWith(",\"V2\",\"\",\"\",\"\",\"0\",\"\"", logs.CSVLine(cuts[1]));
+            Assert.Empty(logs.GetAllCuts(Pin, "clerk", "All"));
         }
 
         [Fact]
