@@ -27,11 +27,11 @@ namespace FileShuffler
             try
             {
                 // map: printmode _ mediaName _ slot _ sizeFixed(widthXheight) _ spaceFromRight(mm) _ spaceFromTop(mm)_ spaceFromLeft(mm)_ spaceFromBottom(mm) _ rightAlign_ centerVertical_ orientation
-                double x = Convert.ToDouble(nameParts[4]);
+                double x = Convert.ToDouble(nameParts[4], CultureInfo.InvariantCulture);
                 // Only positive values are scaled from mm to points, e.g. 10 mm becomes 28.35. A
                 // value of -1 is passed through unchanged, so it can still select an Offset
                 // position type.
-                double y = Convert.ToDouble(nameParts[5]);
+                double y = Convert.ToDouble(nameParts[5], CultureInfo.InvariantCulture);
 
                 // convert to PT
                 if (x > 0)
@@ -46,8 +46,8 @@ namespace FileShuffler
                     deleteFile = true,
                     printMode = nameParts[0],
                     mediaName = nameParts[1],
-                    x = x.ToString(),
-                    y = y.ToString()
+                    x = x.ToString(CultureInfo.InvariantCulture),
+                    y = y.ToString(CultureInfo.InvariantCulture)
                 });
             }
             catch (Exception ex)
@@ -300,7 +300,7 @@ namespace FileShuffler
                 else if (headerData.sizePerc != "")
                 {
                     decimal perc;
-                    if (!decimal.TryParse(headerData.sizePerc, out perc))
+                    if (!decimal.TryParse(headerData.sizePerc, NumberStyles.Number, CultureInfo.GetCultureInfo("en-US"), out perc))
                     {
                         throw new Exception(LocalizationManager.Localize("(*v*)Invalid numbers used for header file: size percent"));
                     }
@@ -311,9 +311,9 @@ namespace FileShuffler
 
                     headerFile.Append(" <Size SizeType=\"1\"");
                     headerFile.Append(" width=\"");
-                    headerFile.Append(perc);
+                    headerFile.Append(perc.ToString(CultureInfo.InvariantCulture));
                     headerFile.Append("\" height=\"");
-                    headerFile.Append(perc);
+                    headerFile.Append(perc.ToString(CultureInfo.InvariantCulture));
                     headerFile.Append("\" />\n");
                 }
 

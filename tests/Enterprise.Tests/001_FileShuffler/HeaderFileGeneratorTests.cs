@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using FileShuffler;
 using Xunit;
 
@@ -19,6 +21,25 @@ namespace Enterprise.Tests.FileShufflerTests
 
             string rightAligned = HeaderFileGenerator.GenerateNordevikHeaderFile(HeaderFileGenerator.ParseNordevikFilename("Draft_Vinyl_2_A4_-1_20"));
             Assert.Contains("<Offset PositionType=\"1\" x=\"-1\"", rightAligned);
+        }
+
+        [Fact]
+        public void NumbersInTheNameAndTheHeaderUseADecimalPointInEveryCulture()
+        {
+            CultureInfo old = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                string offset = HeaderFileGenerator.GenerateNordevikHeaderFile(HeaderFileGenerator.ParseNordevikFilename("Draft_Vinyl_2_A4_10.5_20"));
+                Assert.Contains(" x=\"" + (10.5 * 2.835).ToString(CultureInfo.InvariantCulture) + "\"", offset);
+
+                string size = HeaderFileGenerator.GenerateBrarenixHeaderFile(HeaderFileGenerator.ParseBrarenixFilename("SP;12.5"));
+                Assert.Contains("<Size SizeType=\"1\" width=\"0.125\" height=\"0.125\" />", size);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = old;
+            }
         }
 
         [Fact]
