@@ -20,10 +20,11 @@ namespace Brarenix.Compass {
         /// <summary>
         /// thread_count caps concurrent downloads; thread_current_count and remaining_count are
         /// changed under _syncLogObject and reach zero once every file has finished or failed.
+        /// They are volatile because the wait loops read them without the lock.
         /// </summary>
         static int thread_count = 1;
-        static int thread_current_count = 0;
-        static int remaining_count = 0;
+        static volatile int thread_current_count = 0;
+        static volatile int remaining_count = 0;
         static int file_count = 0;
 
         /// <summary>
