@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Media;
@@ -309,7 +310,7 @@ namespace CustomHelix.Shapes
             // Coordinates come from the mesh before its Transform is applied, so the exported
             // outline keeps the base centred on the origin rather than the shifted on-screen
             // position.
-            batSW.WriteLine($"s:MoveTo({geo.Positions.ElementAt(0).X / divider}, {geo.Positions.ElementAt(0).Y / divider})");
+            batSW.WriteLine(FormattableString.Invariant($"s:MoveTo({geo.Positions.ElementAt(0).X / divider}, {geo.Positions.ElementAt(0).Y / divider})"));
             double X, Y;
             // Walks the cross-shaped outline: for each base corner j it goes out along flap
             // vertices 2j+4 and 2j+5, then on to the next corner, wrapping to corner 0 after the
@@ -318,24 +319,24 @@ namespace CustomHelix.Shapes
             {
                 X = geo.Positions.ElementAt(j).X;
                 Y = geo.Positions.ElementAt(j).Y;
-                batSW.WriteLine($"s:LineTo({X / divider}, {Y / divider})");
+                batSW.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
                 X = geo.Positions.ElementAt(j * 2 + 4).X;
                 Y = geo.Positions.ElementAt(j * 2 + 4).Y;
-                batSW.WriteLine($"s:LineTo({X / divider}, {Y / divider})");
+                batSW.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
                 X = geo.Positions.ElementAt(j * 2 + 5).X;
                 Y = geo.Positions.ElementAt(j * 2 + 5).Y;
-                batSW.WriteLine($"s:LineTo({X / divider}, {Y / divider})");
+                batSW.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
                 if(j != 3)
                 {
                     X = geo.Positions.ElementAt(j + 1).X;
                     Y = geo.Positions.ElementAt(j + 1).Y;
-                    batSW.WriteLine($"s:LineTo({X / divider}, {Y / divider})");
+                    batSW.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
                 }
                 else
                 {
                     X = geo.Positions.ElementAt(0).X;
                     Y = geo.Positions.ElementAt(0).Y;
-                    batSW.WriteLine($"s:LineTo({X / divider}, {Y / divider})");
+                    batSW.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
                 }
             }
             batSW.WriteLine($"s:CloseTo()");
@@ -350,10 +351,10 @@ namespace CustomHelix.Shapes
                 batSW.WriteLine($"s:SetLineWidth(0.0)");
                 // Vertices 12 to 15 exist only when the lid was added, so this block must keep the
                 // same openTop condition as createUnfoldedBox.
-                batSW.WriteLine($"s:MoveTo({geo.Positions.ElementAt(12).X / divider}, {geo.Positions.ElementAt(12).Y / divider})");
-                batSW.WriteLine($"s:LineTo({geo.Positions.ElementAt(13).X / divider}, {geo.Positions.ElementAt(13).Y / divider})");
-                batSW.WriteLine($"s:LineTo({geo.Positions.ElementAt(14).X / divider}, {geo.Positions.ElementAt(14).Y / divider})");
-                batSW.WriteLine($"s:LineTo({geo.Positions.ElementAt(15).X / divider}, {geo.Positions.ElementAt(15).Y / divider})");
+                batSW.WriteLine(FormattableString.Invariant($"s:MoveTo({geo.Positions.ElementAt(12).X / divider}, {geo.Positions.ElementAt(12).Y / divider})"));
+                batSW.WriteLine(FormattableString.Invariant($"s:LineTo({geo.Positions.ElementAt(13).X / divider}, {geo.Positions.ElementAt(13).Y / divider})"));
+                batSW.WriteLine(FormattableString.Invariant($"s:LineTo({geo.Positions.ElementAt(14).X / divider}, {geo.Positions.ElementAt(14).Y / divider})"));
+                batSW.WriteLine(FormattableString.Invariant($"s:LineTo({geo.Positions.ElementAt(15).X / divider}, {geo.Positions.ElementAt(15).Y / divider})"));
                 batSW.WriteLine($"s:CloseTo()");
                 batSW.WriteLine($"s:AppendToDrawing()");
                 batSW.WriteLine($"end\n");

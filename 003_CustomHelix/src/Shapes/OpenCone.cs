@@ -252,7 +252,7 @@ namespace CustomHelix.Shapes
             batSW.WriteLine("function Custom()");
             batSW.WriteLine($"local s = GroupedShapesV1:new(\"Custom\")");
             batSW.WriteLine($"s:SetLineWidth(0.0)");
-            batSW.WriteLine($"s:MoveTo({geo.Positions.ElementAt(0).X / divider}, {geo.Positions.ElementAt(0).Y / divider})");
+            batSW.WriteLine(FormattableString.Invariant($"s:MoveTo({geo.Positions.ElementAt(0).X / divider}, {geo.Positions.ElementAt(0).Y / divider})"));
             double X, Y;
             // Walks the base edge (even positions) to the far end of the seam, then the top edge
             // (odd positions) back to the start.
@@ -260,13 +260,13 @@ namespace CustomHelix.Shapes
             {
                 X = geo.Positions.ElementAt(j).X;
                 Y = geo.Positions.ElementAt(j).Y;
-                batSW.WriteLine($"s:LineTo({X / divider}, {Y / divider})");
+                batSW.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
             }
             for(int j = geo.Positions.Count - 1; j > 0; j -= 2)
             {
                 X = geo.Positions.ElementAt(j).X;
                 Y = geo.Positions.ElementAt(j).Y;
-                batSW.WriteLine($"s:LineTo({X / divider}, {Y / divider})");
+                batSW.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
             }
             batSW.WriteLine($"s:CloseTo()");
 
