@@ -500,11 +500,11 @@ namespace CustomHelix.Shapes
                     minus = Math.Sqrt(Math.Pow(cTRadius * Math.Sin(angle * i), 2) + Math.Pow(largerRadius * Math.Cos(angle * i - Math.PI), 2));
                     if (i > 90 && i < 270)
                     {
-                        squareRoot = -(Math.Sqrt(Math.Pow(minus, 2) - Math.Pow((cTDiameter - 2 * cTWallDepth) / 2, 2)));
+                        squareRoot = -(Math.Sqrt(Math.Round(Math.Pow(minus, 2) - Math.Pow((cTDiameter - 2 * cTWallDepth) / 2, 2), 3)));
                     }
                     else
                     {
-                        squareRoot = (Math.Sqrt(Math.Pow(minus, 2) - Math.Pow((cTDiameter - 2 * cTWallDepth) / 2, 2)));
+                        squareRoot = (Math.Sqrt(Math.Round(Math.Pow(minus, 2) - Math.Pow((cTDiameter - 2 * cTWallDepth) / 2, 2), 3)));
                     }
 
                     mg.Positions.Add(temppoint);
@@ -603,14 +603,14 @@ namespace CustomHelix.Shapes
                 file.WriteLine("s:SetLineWidth(0.0)");//don't forget the line width
                 // Only odd positions are outline points, which is why MoveTo starts at index 1 and
                 // the loop steps by 2 through 719, covering all 360 samples.
-                file.WriteLine("s:MoveTo(" + geoRT.Positions.ElementAt(1).X / divide + ", " + geoRT.Positions.ElementAt(1).Y / divide + ")");
+                file.WriteLine(FormattableString.Invariant($"s:MoveTo({geoRT.Positions.ElementAt(1).X / divide}, {geoRT.Positions.ElementAt(1).Y / divide})"));
                 double x;
                 double y;
                 for (int k = 1; k <= 720; k += 2)
                 {
                     x = geoRT.Positions.ElementAt(k).X;
                     y = geoRT.Positions.ElementAt(k).Y;
-                    file.WriteLine("s:LineTo(" + x / divide + ", " + y / divide + ")");
+                    file.WriteLine(FormattableString.Invariant($"s:LineTo({x / divide}, {y / divide})"));
                 }
                 // The outline of the other tube is closed. The cut tube template gets no CloseTo,
                 // which matches its open seam.
@@ -623,14 +623,14 @@ namespace CustomHelix.Shapes
                 file.WriteLine("function CT()");
                 file.WriteLine("local s = GroupedShapesV1:new(\"Custom\")");
                 file.WriteLine("s:SetLineWidth(0.0)");//don't forget the line width
-                file.WriteLine("s:MoveTo(" + geoCT.Positions.ElementAt(1).X / divide + ", " + geoCT.Positions.ElementAt(1).Y / divide + ")");
+                file.WriteLine(FormattableString.Invariant($"s:MoveTo({geoCT.Positions.ElementAt(1).X / divide}, {geoCT.Positions.ElementAt(1).Y / divide})"));
                 double x;
                 double y;
                 for (int k = 1; k <= 720; k += 2)
                 {
                     x = geoCT.Positions.ElementAt(k).X;
                     y = geoCT.Positions.ElementAt(k).Y;
-                    file.WriteLine("s:LineTo(" + x / divide + ", " + y / divide + ")");
+                    file.WriteLine(FormattableString.Invariant($"s:LineTo({x / divide}, {y / divide})"));
                 }
                 file.WriteLine("s:AppendToDrawing()");
                 file.WriteLine("end\n");
