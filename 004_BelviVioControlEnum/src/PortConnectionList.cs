@@ -263,7 +263,7 @@ public PortConnectionList(System.Collections.ICollection c) : this() {
 
   private PortConnection getitemcopyWrapped(int index) {
     IntPtr cPtr = SyriTraPINVOKE.PortConnectionList_getitemcopy(swigCPtr, index);
-    PortConnection ret = (cPtr == IntPtr.Zero) ? null : SyriTraPINVOKE.instantiateConcretePortConnection(cPtr, false);
+    PortConnection ret = (cPtr == IntPtr.Zero) ? null : SyriTraPINVOKE.instantiateConcretePortConnection(cPtr, true);
     if (SyriTraPINVOKE.SWIGPendingException.Pending) throw SyriTraPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }
