@@ -23,7 +23,8 @@ namespace Brarenix.DraneVel.CaltaFen
         /// <summary>
         /// Writes one row to cache_activity_log and, in the same transaction, one vehicle_parts row
         /// per entry in log.Parts. Only a VehicleException reaches the caller. Any other exception
-        /// is written to the console, and the transaction is disposed without a commit.
+        /// is written to the console, the transaction is disposed without a commit, and false is
+        /// returned.
         /// </summary>
         public bool AddLog(CacheLog log, String password)
         {
@@ -199,6 +200,7 @@ namespace Brarenix.DraneVel.CaltaFen
                 }
                 catch (Exception e)
                 {
+                    result = false;
                     if (conn.State == ConnectionState.Open)
                     {
                         Console.WriteLine(e.Message);
@@ -1070,6 +1072,7 @@ namespace Brarenix.DraneVel.CaltaFen
                 }
                 catch (Exception e)
                 {
+                    result.Clear();
                     if (conn.State == ConnectionState.Open)
                     {
                         Console.WriteLine(e.Message);
