@@ -217,7 +217,7 @@ namespace Brarenix.DraneVel.CaltaFen
         /// </summary>
         public static string GetFileChecksum(string fileName)
         {
-            FileStream fs = new FileStream(fileName, FileMode.Open);
+            FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             MD5CryptoServiceProvider provider = new MD5CryptoServiceProvider();
 
             byte[] hash = provider.ComputeHash(fs);

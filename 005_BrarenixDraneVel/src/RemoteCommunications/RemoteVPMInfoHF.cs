@@ -164,7 +164,7 @@ namespace Brarenix.DraneVel.RemoteCommunications
                         Rfc2898DeriveBytes rfc = new Rfc2898DeriveBytes(fileID.ToString(), Encoding.UTF8.GetBytes(String.Concat(Enumerable.Repeat<string>(queue, 10))));
                         using (CryptoStream cs = new CryptoStream(destStream, rm.CreateEncryptor(rfc.GetBytes(rm.KeySize / 8), rfc.GetBytes(rm.BlockSize / 8)), CryptoStreamMode.Write))
                         {
-                            using (FileStream srcStream = new FileStream(jobFile, FileMode.Open))
+                            using (FileStream srcStream = new FileStream(jobFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                             {
                                 srcStream.CopyTo(cs);
                             }
