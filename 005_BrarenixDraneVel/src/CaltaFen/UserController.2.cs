@@ -141,9 +141,9 @@ namespace Brarenix.DraneVel.CaltaFen
                                         catch (Exception ex)
                                         {
                                             Console.WriteLine(ex.Message);
-                                            // One bad record does not abort the import. The
-                                            // skipped user still falls under the DELETE below.
-                                            continue;
+                                            // A failed record aborts the import, so no user is
+                                            // deleted for lack of an id in the list.
+                                            throw;
                                         }
                                     }
                                 }
@@ -154,8 +154,7 @@ namespace Brarenix.DraneVel.CaltaFen
                                 {
                                     cmd.Transaction = trnas;
                                     // Removes every local user not added or updated in this run,
-                                    // apart from id 1. A user whose AddUpdate threw is not in the
-                                    // list, so that user is deleted too.
+                                    // apart from id 1.
                                     cmd.CommandText = "DELETE FROM users WHERE id not in (" + userIdListSB.ToString() + ")";
                                     cmd.ExecuteNonQuery();
                                     cmd.Dispose();
