@@ -74,8 +74,10 @@ namespace Brarenix.DraneVel.CaltaFen
             Mod_date = mod_date;
             Preview_modified = preview_modified;
             Last_publish_date = last_publish_date;
-            // This constructor leaves Make and Model null, so SetDisplayName throws unless they
-            // are assigned first.
+            // Make and Model are created empty so SetDisplayName can read their names
+            // without a null check.
+            Make = new VehicleMake();
+            Model = new VehicleModel();
             PatternStatus = new VehiclePatternStatus();
             Created = created;
             Modified = modified;
