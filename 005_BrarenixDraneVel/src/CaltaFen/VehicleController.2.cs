@@ -160,6 +160,7 @@ namespace Brarenix.DraneVel.CaltaFen
                     {
                         transaction.Rollback();
                     }
+                    return false;
                 }
                 finally
                 {
@@ -289,12 +290,13 @@ namespace Brarenix.DraneVel.CaltaFen
                 }
                 catch (Exception ex)
                 {
-                    // Non-vehicle errors are rolled back and logged to the console only.
+                    // Non-vehicle errors are rolled back, logged to the console and reported as false.
                     if (conn.State == System.Data.ConnectionState.Open)
                     {
                         transaction.Rollback();
                         Console.WriteLine(ex.Message);
                     }
+                    return false;
                 }
                 finally
                 {
