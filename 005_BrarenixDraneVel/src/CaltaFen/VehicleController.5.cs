@@ -126,9 +126,9 @@ namespace Brarenix.DraneVel.CaltaFen
                                         vehicle.Design_file_path = reader.GetString(reader.GetOrdinal("design_file_path"));
                                         vehicle.Part_number = reader.GetString(reader.GetOrdinal("part_number"));
                                         vehicle.Start_year = reader.GetString(reader.GetOrdinal("start"));
-                                        // Unlike the display name above, End_year is read with
-                                        // GetString directly, so a NULL end column throws here.
-                                        vehicle.End_year = reader.GetString(reader.GetOrdinal("end"));
+                                        // A NULL end column is stored as an empty End_year, the
+                                        // same open range the display name shows as "now".
+                                        vehicle.End_year = reader.IsDBNull(reader.GetOrdinal("end")) ? "" : reader.GetString(reader.GetOrdinal("end"));
                                         vehicle.Library.Name = reader.GetString(reader.GetOrdinal("library_name"));
                                         vehicle.Make.Name = reader.GetString(reader.GetOrdinal("make_name"));
                                         vehicle.Model.Name = reader.GetString(reader.GetOrdinal("model_name"));
@@ -172,7 +172,7 @@ namespace Brarenix.DraneVel.CaltaFen
                                     vehicle.Design_file_path = reader.GetString(reader.GetOrdinal("design_file_path"));
                                     vehicle.Part_number = reader.GetString(reader.GetOrdinal("part_number"));
                                     vehicle.Start_year = reader.GetString(reader.GetOrdinal("start"));
-                                    vehicle.End_year = reader.GetString(reader.GetOrdinal("end"));
+                                    vehicle.End_year = reader.IsDBNull(reader.GetOrdinal("end")) ? "" : reader.GetString(reader.GetOrdinal("end"));
                                     if (!reader.IsDBNull(reader.GetOrdinal("software_notes")))
                                     {
                                         vehicle.Software_notes = reader.GetString(reader.GetOrdinal("software_notes"));
