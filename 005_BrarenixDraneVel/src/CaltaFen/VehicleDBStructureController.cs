@@ -91,13 +91,13 @@ namespace Brarenix.DraneVel.CaltaFen
                 {
                     // Each step's script is an embedded resource, so version 1.4 maps to the name
                     // ending db_changes_1_4.txt.
-                    string change = "Brarenix.DraneVel.CaltaFen.Resources.db_changes_" + start_version.ToString().Replace(".", "_") + ".txt";
+                    string change = "Brarenix.DraneVel.CaltaFen.Resources.db_changes_" + start_version.ToString(CultureInfo.InvariantCulture).Replace(".", "_") + ".txt";
 
                     // A whole version such as 2.0 prints as "2" under ToString, so the "_0" suffix
                     // is added to give db_changes_2_0.txt instead of db_changes_2.txt.
                     if (start_version % 1.0 == 0)
                     {
-                        change = "Brarenix.DraneVel.CaltaFen.Resources.db_changes_" + start_version.ToString().Replace(".", "_") + "_0.txt";
+                        change = "Brarenix.DraneVel.CaltaFen.Resources.db_changes_" + start_version.ToString(CultureInfo.InvariantCulture).Replace(".", "_") + "_0.txt";
                     }
 
                     // The first version with no embedded script ends the walk, so scripts must be
@@ -105,7 +105,7 @@ namespace Brarenix.DraneVel.CaltaFen
                     if (!ResourceExists(change))
                         break;
 
-                    AlterStructure(start_version.ToString(), pin2);
+                    AlterStructure(start_version.ToString(CultureInfo.InvariantCulture), pin2);
                 }
 
                 // Adding 0.1 in floating point drifts (1.4 + 0.1 does not give exactly 1.5), so
@@ -452,7 +452,7 @@ namespace Brarenix.DraneVel.CaltaFen
 
             // The ".0" naming rule here must match the one in CheckForUpdates, or a whole version
             // would look up a resource that does not exist.
-            if (Convert.ToDouble(version) % 1.0 == 0)
+            if (Convert.ToDouble(version, CultureInfo.InvariantCulture) % 1.0 == 0)
             {
                 change = "Brarenix.DraneVel.CaltaFen.Resources.db_changes_" + version.Replace(".", "_") + "_0.txt";
             }
