@@ -22,13 +22,13 @@ namespace Brarenix.DraneVel.CaltaFen
         /// drops below this value.
         /// </summary>
         protected static int thread_count = 6;
-        protected static int thread_current_count = 0;
+        protected static volatile int thread_current_count = 0;
         /// <summary>
         /// Counts downloads not yet finished. The caller's wait loops exit only when this and
         /// thread_current_count both reach zero, so every path through a download must decrement
-        /// both exactly once.
+        /// both exactly once. Both are volatile because the wait loops read them without the lock.
         /// </summary>
-        protected static int remaining_count = 0;
+        protected static volatile int remaining_count = 0;
         protected static int file_count = 0;
         protected static int zip_count = 0;
         protected static int skip_count = 0;
@@ -76,8 +76,8 @@ namespace Brarenix.DraneVel.CaltaFen
                     // a stale value in it.
                     thread_current_count = 0;
                     // The retried downloads can add to failed_downloads from their own completion
-                    // handlers while this loop is still enumerating it.
-                    foreach (VehicleDownload v in failed_downloads)
+                    // handlers, so this loop enumerates a copy of it.
+                    foreach (VehicleDownload v in failed_downloads.ToList())
                     {
                         this.StartDownload(v, true);
                     }
@@ -130,7 +130,7 @@ namespace Brarenix.DraneVel.CaltaFen
 
                     remaining_count = failed_downloads.Count;
                     thread_current_count = 0;
-                    foreach (VehicleDownload v in failed_downloads)
+                    foreach (VehicleDownload v in failed_downloads.ToList())
                     {
                         StartDownload(v, true, "ProgressBar");
                     }
@@ -321,8 +321,8 @@ namespace Brarenix.DraneVel.CaltaFen
         }
 
         /// <summary>
-        /// Unlike downloadFile, this never skips on the checksum and never decrements the counters
-        /// on failure, so DownloadMissingFile waits forever if the download fails to start.
+        /// Unlike downloadFile, this never skips on the checksum. If the download fails to start,
+        /// the counters are released here so that DownloadMissingFile can return.
         /// </summary>
         public void downloadMissingFile(VehicleDownload vehicleDownload)
         {
@@ -357,6 +357,11 @@ namespace Brarenix.DraneVel.CaltaFen
                 catch (Exception e)
                 {
                     Console.WriteLine(e.Message);
+                    lock (_syncLogObject)
+                    {
+                        thread_current_count = thread_current_count - 1;
+                        remaining_count = remaining_count - 1;
+                    }
                 }
             }
         }
@@ -502,9 +507,9 @@ namespace Brarenix.DraneVel.CaltaFen
                                     throw new InvalidDataException("Archive entry outside of target folder: " + entry.FullName);
                                 }
 
-                                // Existing files are not overwritten and count as success without
-                                // a checksum check, and the zip is kept.
-                                if (!File.Exists(folder + entry.FullName))
+                                // Existing files are not overwritten unless the download is forced,
+                                // and otherwise count as success without a checksum check, and the zip is kept.
+                                if (!File.Exists(folder + entry.FullName) || force_download == "1")
                                 {
                                     entry.ExtractToFile(Path.Combine(folder, entry.FullName), true);
                                     // Incremented outside the lock, so concurrent handlers can
