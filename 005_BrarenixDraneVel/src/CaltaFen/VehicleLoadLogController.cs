@@ -313,9 +313,9 @@ namespace Brarenix.DraneVel.CaltaFen
             int total = 0;
             try
             {
-                // Summary rows are counted here but kept by the delete below, so a run that has
-                // summary rows still counts toward the five even after its detail rows are gone.
-                string text = "select count(distinct(load_count)) as num from vehicle_load_logs";
+                // Only detail rows are counted here, since summary rows are kept by the delete
+                // below; a run whose detail rows are gone no longer counts toward the five.
+                string text = "select count(distinct(load_count)) as num from vehicle_load_logs where is_summary = 0";
                 SQLiteCommand comm = new SQLiteCommand();
                 comm.Transaction = transaction;
                 comm.CommandText = text;
@@ -337,7 +337,7 @@ namespace Brarenix.DraneVel.CaltaFen
                 {
 
                     int min_load_count = 0;
-                    text = "select min(load_count) as num from vehicle_load_logs";
+                    text = "select min(load_count) as num from vehicle_load_logs where is_summary = 0";
                     comm = new SQLiteCommand();
                     comm.Transaction = transaction;
                     comm.CommandText = text;
