@@ -134,7 +134,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
                     }
                 }
             }
-            return true;
+            return false;
         }
 
 
