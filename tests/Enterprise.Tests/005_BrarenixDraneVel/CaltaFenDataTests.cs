@@ -265,6 +265,18 @@ namespace Enterprise.Tests.CaltaFen
             Assert.Equal(1234, length.Material_Number);
             Assert.Equal(1234, new FilmLengthController().GetByFilmWidth(150, 60, "Gloss Black", "Wrap", "3M", Pin).Material_Number);
 
+            // A fractional width or length from the server comes back as it was stored.
+            using (SQLiteConnection conn = Connection.GetVehicleConnection(Pin))
+            {
+                conn.Open();
+                SQLiteTransaction tx = conn.BeginTransaction();
+                new FilmWidthController().AddUpdate(new FilmWidth { Remote_Id = 41, Remote_Film_Name_Id = 30, Value = 54.5 }, tx);
+                new FilmLengthController().AddUpdate(new FilmLength { Remote_Id = 51, Remote_Film_Width_Id = 40, Value = 12.5 }, tx);
+                tx.Commit();
+            }
+            Assert.Equal(new[] { 54.5, 60 }, new FilmWidthController().GetByFilmName("Gloss Black", "Wrap", "3M", Pin).Select(w => w.Value));
+            Assert.Equal(new[] { 12.5, 150 }, new FilmLengthController().GetByFilmWidth(60, "Gloss Black", "Wrap", "3M", Pin).Select(l => l.Value));
+
             // Local edits: a renamed type and a new name under it stay in the same catalogue.
             category.Name = "Wrap Film";
             Assert.True(new FilmCategoryController().Update(category, Pin));

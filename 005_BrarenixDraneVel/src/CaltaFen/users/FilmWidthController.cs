@@ -137,8 +137,8 @@ namespace Brarenix.DraneVel.CaltaFen.users
                         FilmWidth width = new FilmWidth();
                         width.Id = reader.GetInt32(reader.GetOrdinal("id"));
                         width.Film_name_Id = reader.GetInt32(reader.GetOrdinal("film_name_id"));
-                        // Value is read as a 32-bit integer, so widths are whole numbers here.
-                        width.Value = reader.GetInt32(reader.GetOrdinal("value"));
+                        // Value is read as a double, so fractional widths are kept.
+                        width.Value = reader.GetDouble(reader.GetOrdinal("value"));
                         widths.Add(width);
                     }
                 }
