@@ -152,9 +152,9 @@ namespace Brarenix.DraneVel.CaltaFen.users
                         FilmLength filmLength = new FilmLength();
                         filmLength.Id = reader.GetInt32(reader.GetOrdinal("id"));
                         filmLength.Film_name_Id = reader.GetInt32(reader.GetOrdinal("film_width_id"));
-                        // The value is read as an integer, so a stored length of 12.5 would not
-                        // come back as 12.5.
-                        filmLength.Value = reader.GetInt32(reader.GetOrdinal("value"));
+                        // The value is read as a double, so a stored length of 12.5 comes back
+                        // as 12.5.
+                        filmLength.Value = reader.GetDouble(reader.GetOrdinal("value"));
                         filmLength.Material_Number = reader.GetInt32(reader.GetOrdinal("material_number"));
                         list.Add(filmLength);
                     }
@@ -187,7 +187,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
                     {
                         filmLength.Id = reader.GetInt32(reader.GetOrdinal("id"));
                         filmLength.Film_name_Id = reader.GetInt32(reader.GetOrdinal("film_width_id"));
-                        filmLength.Value = reader.GetInt32(reader.GetOrdinal("value"));
+                        filmLength.Value = reader.GetDouble(reader.GetOrdinal("value"));
                         filmLength.Material_Number = reader.GetInt32(reader.GetOrdinal("material_number"));
                     }
                 }
