@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 using System.Drawing;
+using System.Globalization;
 
 using Brarenix.DraneVel.Utilities;
 using Brarenix.DraneVel.Properties;
@@ -409,7 +410,7 @@ namespace Brarenix.DraneVel.Forms
 					{
 						double temp = Convert.ToDouble(Tint1TextBox.Text)/100;
 
-						swOutFile.WriteLine("/MyTint " + temp.ToString() + " def");
+						swOutFile.WriteLine("/MyTint " + temp.ToString(CultureInfo.InvariantCulture) + " def");
 					}
 
 
@@ -422,18 +423,18 @@ namespace Brarenix.DraneVel.Forms
 					// With the default tints 10, 25, 50 and 75 this writes 0.1, 0.25, 0.5 and
 					// 0.75.
 					double dTemp = Convert.ToDouble(Tint1TextBox.Text)/100;
-					swOutFile.WriteLine("/MyTint1 " + dTemp.ToString() + " def");
+					swOutFile.WriteLine("/MyTint1 " + dTemp.ToString(CultureInfo.InvariantCulture) + " def");
 					dTemp = Convert.ToDouble(Tint2TextBox.Text)/100;
-					swOutFile.WriteLine("/MyTint2 " + dTemp.ToString() + " def");
+					swOutFile.WriteLine("/MyTint2 " + dTemp.ToString(CultureInfo.InvariantCulture) + " def");
 					dTemp = Convert.ToDouble(Tint3TextBox.Text)/100;
-					swOutFile.WriteLine("/MyTint3 " + dTemp.ToString() + " def");
+					swOutFile.WriteLine("/MyTint3 " + dTemp.ToString(CultureInfo.InvariantCulture) + " def");
 					dTemp = Convert.ToDouble(Tint4TextBox.Text)/100;
-					swOutFile.WriteLine("/MyTint4 " + dTemp.ToString() + " def");
+					swOutFile.WriteLine("/MyTint4 " + dTemp.ToString(CultureInfo.InvariantCulture) + " def");
 				}
 				else if(Cmy1SpotRadioButton.Checked || Cmyk1SpotRadioButton.Checked)
 				{
 					double dTemp = Convert.ToDouble(Tint1TextBox.Text)/100;
-					swOutFile.WriteLine("/MyTint " + dTemp.ToString() + " def");
+					swOutFile.WriteLine("/MyTint " + dTemp.ToString(CultureInfo.InvariantCulture) + " def");
 				}
 
 				// The definitions above are written ahead of the template body, so they exist when

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using Brarenix.DraneVel.Forms;
 using Xunit;
@@ -38,6 +40,9 @@ namespace Enterprise.Tests.BrarenixDraneVel
         {
             string hotFolder = Path.Combine(Path.GetTempPath(), "swatch-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(hotFolder);
+            CultureInfo old = Thread.CurrentThread.CurrentCulture;
+            // The PostScript numbers keep a decimal point under a comma-decimal culture.
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             using (new HostData())
             try
             {
@@ -57,12 +62,13 @@ namespace Enterprise.Tests.BrarenixDraneVel
                 string job = File.ReadAllText(Path.Combine(hotFolder, "Proof.ps"));
                 Assert.StartsWith("%!PS-Adobe-3.0", job);
                 Assert.Contains("/Primary1 (Warm Red) def", job);
-                Assert.Contains("/MyTint " + 0.4.ToString() + " def", job);
+                Assert.Contains("/MyTint 0.4 def", job);
                 Assert.Contains("/PrintNoBlack {", job);
                 Assert.EndsWith("/MyBlack 1 def" + Environment.NewLine + "PrintNoBlack" + Environment.NewLine + "\u0004" + Environment.NewLine, job);
             }
             finally
             {
+                Thread.CurrentThread.CurrentCulture = old;
                 Directory.Delete(hotFolder, true);
             }
         }
