@@ -304,6 +304,7 @@ namespace Brarenix.DraneVel.MachineCamera
             this.groupRightCtrls.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.focusSlider)).EndInit();
             this.ResumeLayout(false);
+            this.ResumeLayout(false);
             this.PerformLayout();
         }
 
