@@ -66,6 +66,12 @@ namespace Emgu.CV
             }
         }
 
+        /// <summary>True when a file serves this camera's frames.</summary>
+        public bool IsOpened
+        {
+            get { return m_still != null || (m_video != null && m_video.IsOpened()); }
+        }
+
         /// <summary>Frame width and height are those of the frames served; the camera keeps its other values.</summary>
         public bool SetCaptureProperty(CapProp property, double value)
         {

@@ -425,7 +425,7 @@ namespace Brarenix.DraneVel.MachineCamera
             // means the same as the DsDevice list filling the combo. For example, the third entry
             // (index 2) opens as 702.
             m_capture = new VideoCapture(m_nCurrentIndex + DSHOW);
-            if (m_capture == null)
+            if (m_capture == null || !m_capture.IsOpened)
             {
                 m_bAbort = true;
                 return;
