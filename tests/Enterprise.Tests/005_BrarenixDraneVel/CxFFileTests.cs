@@ -53,15 +53,20 @@ namespace Enterprise.Tests.BrarenixDraneVel
                 "<cc:R>10.5</cc:R><cc:G>20</cc:G><cc:B>30</cc:B></cc:ColorRGB></cc:DeviceColorValues></cc:Object>");
             string commaed = WriteCxF("<cc:Object Name=\"B\" Id=\"b\"><cc:DeviceColorValues><cc:ColorRGB>" +
                 "<cc:R>40,5</cc:R><cc:G>50</cc:G><cc:B>60</cc:B></cc:ColorRGB></cc:DeviceColorValues></cc:Object>");
+            // The first value is whole, so only a later one shows the separator.
+            string commaLater = WriteCxF("<cc:Object Name=\"C\" Id=\"c\"><cc:DeviceColorValues><cc:ColorRGB>" +
+                "<cc:R>70</cc:R><cc:G>80,5</cc:G><cc:B>90</cc:B></cc:ColorRGB></cc:DeviceColorValues></cc:Object>");
             try
             {
                 Assert.Equal(10.5m, new CxFFile(dotted).m_CxFColors.Single().ColorValuesRGB[0].Item2);
+                Assert.Equal(80.5m, new CxFFile(commaLater).m_CxFColors.Single().ColorValuesRGB[1].Item2);
                 Assert.Equal(40.5m, new CxFFile(commaed).m_CxFColors.Single().ColorValuesRGB[0].Item2);
             }
             finally
             {
                 File.Delete(dotted);
                 File.Delete(commaed);
+                File.Delete(commaLater);
             }
         }
     }

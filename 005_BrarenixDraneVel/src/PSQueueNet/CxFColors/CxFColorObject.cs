@@ -43,8 +43,8 @@ namespace PSQueueNet.CxFColors
         public string ColorID { get; set; }
 
         /// <summary>
-        /// Only indexes up to this object's counts, so a longer list on the other side is ignored,
-        /// and a shorter one throws ArgumentOutOfRangeException.
+        /// Component lists of different lengths compare unequal; otherwise values are compared
+        /// pairwise in order.
         /// </summary>
         public bool Equals(CxFColorObject other)
         {
@@ -54,6 +54,11 @@ namespace PSQueueNet.CxFColors
             bool bObjEquals = ColorName.Equals(other.ColorName);
             bObjEquals &= ColorNameFogra.Equals(other.ColorNameFogra);
             bObjEquals &= ColorID.Equals(other.ColorID);
+
+            if (ColorValuesLAB.Count != other.ColorValuesLAB.Count || ColorValuesFogra.Count != other.ColorValuesFogra.Count
+                || ColorValuesCMYK.Count != other.ColorValuesCMYK.Count || ColorValuesCMYKN.Count != other.ColorValuesCMYKN.Count
+                || ColorValuesRGB.Count != other.ColorValuesRGB.Count)
+                return false;
 
             for (int nCheck = 0; nCheck < ColorValuesLAB.Count; ++nCheck) bObjEquals &= ColorValuesLAB[nCheck].Equals(other.ColorValuesLAB[nCheck]);
             for (int nCheck = 0; nCheck < ColorValuesFogra.Count; ++nCheck) bObjEquals &= ColorValuesFogra[nCheck].Equals(other.ColorValuesFogra[nCheck]);
@@ -142,7 +147,7 @@ namespace PSQueueNet.CxFColors
 
         private void LoadColorValues(XmlNode node, ref List<Tuple<string, decimal>> ColorValues)
         {
-            // Detection looks only at the first child's text: a dot selects en-US and a comma
+            // Detection looks at the text of all the node's children: a dot selects en-US and a comma
             // selects fr-FR; with neither, the previous culture stays in place and detection runs
             // again on the next node.
             if (!cultureFlag)
@@ -151,11 +156,11 @@ namespace PSQueueNet.CxFColors
                 // NOTE, does not play nice with mixed colors per file. this will take the first one we can
                 Boolean dotted = false;
                 Boolean commaed = false;
-                // Throws if the node has no children, so an empty colour element cannot be read.
-                Boolean hasDot = node.ChildNodes[0].InnerText.IndexOf('.') != -1;
+                // An empty colour element has no text, so detection runs again on the next node.
+                Boolean hasDot = node.InnerText.IndexOf('.') != -1;
                 dotted = hasDot;
 
-                Boolean hasComma = node.ChildNodes[0].InnerText.IndexOf(',') != -1;
+                Boolean hasComma = node.InnerText.IndexOf(',') != -1;
                 commaed = hasComma;
 
                 if (dotted)
