@@ -55,8 +55,8 @@ namespace Brarenix.DraneVel
                 {
                     // With no materials and no installer codes there is nothing to ask, so the cut
                     // proceeds without showing the dialog and with an empty result. A null
-                    // materials list throws here.
-                    if (data.materials.Count > 0 || data.installer_codes.Count > 0)
+                    // materials list counts as empty.
+                    if ((data.materials?.Count ?? 0) > 0 || data.installer_codes.Count > 0)
                     {
                         PreCutWindow preCutWindow = new PreCutWindow(data, cut_length_str);
                         if (preCutWindow.ShowDialog() == true)
@@ -114,7 +114,7 @@ namespace Brarenix.DraneVel
                 // machine's settings.
                 cut_length = Convert.ToDouble(length_str);
 
-                if (data.materials.Count == 0 && data.installer_codes.Count == 0)
+                if ((data.materials?.Count ?? 0) == 0 && data.installer_codes.Count == 0)
                 {
                     // Setting DialogResult before the window is shown throws, so this path and the
                     // catch below rely on ShowWindow never building the window with both lists
@@ -127,7 +127,7 @@ namespace Brarenix.DraneVel
                 // Placeholder with id 0; Cut_Click treats id 0 as "nothing selected", so real
                 // materials must not use id 0.
                 rollitems.Add(new Material(0, "-Select-", 0, 0));
-                for (int i = 0; i < data.materials.Count; i++)
+                for (int i = 0; i < (data.materials?.Count ?? 0); i++)
                 {
                     rollitems.Add(new Material(
                         data.materials[i].id, 
@@ -138,7 +138,7 @@ namespace Brarenix.DraneVel
                 Roll.ItemsSource = rollitems;
                 Roll.SelectedIndex = 0;
 
-                if (data.materials.Count == 0)
+                if ((data.materials?.Count ?? 0) == 0)
                 {
                     Label_Roll.IsEnabled = false;
                     Roll.IsEnabled = false;
