@@ -35,8 +35,8 @@ namespace Brarenix.DraneVel.UI
         }
 
         public static string[] ColorScheme = null;
-        public static string[] PaletteColorsPassedIn = null;
-        public static string[] PaletteColorsHexValUC = null;
+        public static string[] PaletteColorsPassedIn = new string[0];
+        public static string[] PaletteColorsHexValUC = new string[0];
 
         /// <summary>
         /// The in-data layout is: [0] is the parent passed to SetParent, [1] is the comma-separated
@@ -223,7 +223,7 @@ namespace Brarenix.DraneVel.UI
                 val = (uint)(defaultHexVal != 0 ? defaultHexVal : 0xFFFFFF);
 
             bool bFound = false;
-            foreach (ColorModel color in picker.WorkspaceColors)
+            foreach (ColorModel color in picker.WorkspaceColors.OfType<ColorModel>())
             {
                 if (color.ColorHexaValue == val)
                 {
@@ -241,7 +241,7 @@ namespace Brarenix.DraneVel.UI
 
                 val = defaultColorVal;
 
-                foreach (ColorModel color in picker.WorkspaceColors)
+                foreach (ColorModel color in picker.WorkspaceColors.OfType<ColorModel>())
                 {
                     if (color.ColorHexaValue == val)
                     {
