@@ -70,7 +70,7 @@ namespace Brarenix.Compass {
                 try {
                     string[] slashparts = zipFile.Split(new char[] { '/' });
 
-                    string addy = server + "download_zip_file.php?msn=" + WebUtility.UrlEncode(msn) + "&file=" + WebUtility.UrlEncode(zipFile);
+                    string downloadUrl = server + "download_zip_file.php?msn=" + WebUtility.UrlEncode(msn) + "&file=" + WebUtility.UrlEncode(zipFile);
                     string download_file = slashparts[slashparts.Length - 1];
 
                     // No proxy is used, so the request goes directly to the server.
@@ -80,7 +80,7 @@ namespace Brarenix.Compass {
                     // The local path is stored on the client so the completion handler can find
                     // the file it must verify.
                     client.QueryString.Add("zipfile", extractToFolder + download_file);
-                    client.DownloadFileAsync(new Uri(addy), extractToFolder + download_file);
+                    client.DownloadFileAsync(new Uri(downloadUrl), extractToFolder + download_file);
                 }
                 catch (Exception e) {
                     // A failure before the async download starts frees the slot here, because
@@ -110,12 +110,12 @@ namespace Brarenix.Compass {
             }
 
             string zipfile = wb.QueryString["zipfile"];
-            WebHeaderCollection dd = wb.ResponseHeaders;
+            WebHeaderCollection responseHeaders = wb.ResponseHeaders;
             string incoming_md5 = "";
             string local_md5 = "";
-            for (int i = 0; i < dd.Count; i++) {
-                if (dd.GetKey(i) == "HashValue") {
-                    incoming_md5 = dd.Get(i);
+            for (int i = 0; i < responseHeaders.Count; i++) {
+                if (responseHeaders.GetKey(i) == "HashValue") {
+                    incoming_md5 = responseHeaders.Get(i);
                 }
             }
 
