@@ -279,14 +279,14 @@ namespace FileShuffler
 
             List<int> rule_ids = new List<int>();
             List<Rule> rules = Rule.GetAllForProcessing("manual");
-            int RowCount = 1;
+            int minSecondsBetweenRuns = 1;
             bool is_successful = false;
             foreach (Rule r in rules)
             {
                 DateTime now = DateTime.UtcNow;
-                // RowCount stays at 1, so a manual rule is skipped if it was processed within the
-                // last second.
-                if (r.LastProcessedDate.AddSeconds(RowCount) < now)
+                // minSecondsBetweenRuns stays at 1, so a manual rule is skipped if it was
+                // processed within the last second.
+                if (r.LastProcessedDate.AddSeconds(minSecondsBetweenRuns) < now)
                 {
                     return_results.Rule_Ids.Add(r.Id);
                     int transactionId = ProcessRule(r, barcode);
@@ -314,7 +314,7 @@ namespace FileShuffler
             List<Rule> rules = Rule.GetAllForProcessing("single", rule_id);
             if (rules.Count > 0)
             {
-                int transactionId = ProcessRule(rules[0]);
+                ProcessRule(rules[0]);
                 Pause();
             }
         }
@@ -1587,10 +1587,10 @@ namespace FileShuffler
                                         {
                                             string xmlPath = localPathTempPath + "tmpPDF-" + ProcessedFile.RandomString(10, true) + ".xml";
 
-                                            Process P = new System.Diagnostics.Process();
-                                            System.Diagnostics.ProcessStartInfo PsI = new System.Diagnostics.ProcessStartInfo();
-                                            PsI.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
-                                            PsI.FileName = ownPDFLocation;
+                                            Process splitProcess = new System.Diagnostics.Process();
+                                            System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo();
+                                            startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+                                            startInfo.FileName = ownPDFLocation;
 
                                             // The wait passed to the splitter is capped at 60
                                             // seconds, even when the copy delay is larger.
@@ -1606,11 +1606,11 @@ namespace FileShuffler
                                             // already ends with a backslash, so another "\\" is
                                             // added before the closing quote. Without it, the
                                             // trailing backslash would escape the quote.
-                                            PsI.Arguments = "split_pdf " + sourceFile.pdfPageCount + " \"" + fileName + "\" \"" + xmlPath + "\" \"" + folder_in + "\\\" " + waitSecs;
-                                            P.StartInfo = PsI;
-                                            P.Start();
+                                            startInfo.Arguments = "split_pdf " + sourceFile.pdfPageCount + " \"" + fileName + "\" \"" + xmlPath + "\" \"" + folder_in + "\\\" " + waitSecs;
+                                            splitProcess.StartInfo = startInfo;
+                                            splitProcess.Start();
 
-                                            P.WaitForExit();
+                                            splitProcess.WaitForExit();
 
                                             List<string> pdfFiles = GetPDFSplitFiles(xmlPath);
                                             ProcessedFile p = new ProcessedFile(rule.Id, l_header.From, wasFTP, cs.Hash, cs.FileModified);
@@ -1918,10 +1918,9 @@ namespace FileShuffler
         {
             // The cutoff is compared as a yyyyMMdd string. For example, 3 months back from
             // 20240515 gives 20240215.
-            DateTime dt = DateTime.Now.AddMonths(-months);
-            string dtString = dt.ToString("yyyyMMdd");
-            ProcessedFile.DeleteEntriesOlderThan(dtString);
-            Log.DeleteEntriesOlderThan(dtString);
+            string cutoffDay = DateTime.Now.AddMonths(-months).ToString("yyyyMMdd");
+            ProcessedFile.DeleteEntriesOlderThan(cutoffDay);
+            Log.DeleteEntriesOlderThan(cutoffDay);
         }
 
         public static List<string> GetPDFSplitFiles(string path_xml)
