@@ -1627,7 +1627,7 @@ namespace FileShuffler
                                             }
                                             // After a split, only type 1 actions delete the local
                                             // source. Remote sources are never deleted.
-                                            if (t.Type.Id == 1 && !wasFTP) sourceFilesToDelete.Add(l_header.From);
+                                            if (t.Type.Id == (int)ACTION_TYPES.MOVE && !wasFTP) sourceFilesToDelete.Add(l_header.From);
                                             p.Log_Id = l_header.Id;
                                             processedFiles.Add(p);
 
@@ -1669,7 +1669,7 @@ namespace FileShuffler
                                             File.Delete(l_header.To);
                                             l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File replaced");
                                         }
-                                        else if (t.Type.Id != 2 && !wasFTP) l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File moved");
+                                        else if (t.Type.Id != (int)ACTION_TYPES.COPY && !wasFTP) l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File moved");
                                         else l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File copied");
 
                                         if (wasFTP)
@@ -1684,7 +1684,7 @@ namespace FileShuffler
                                         // This test differs from the one in the branch below. Here
                                         // any action type except 2 queues the local source for
                                         // deletion, while below only type 1 does.
-                                        if (t.Type.Id != 2 && !wasFTP) sourceFilesToDelete.Add(l_header.From);
+                                        if (t.Type.Id != (int)ACTION_TYPES.COPY && !wasFTP) sourceFilesToDelete.Add(l_header.From);
 
                                         l_header = Log.Add(l_header);
                                         transaction_id = l_header.Transaction_Id;
@@ -1704,7 +1704,7 @@ namespace FileShuffler
                                             File.Copy(l_header.From, l_header.To);
                                         }
 
-                                        if (t.Type.Id == 1 && !wasFTP)
+                                        if (t.Type.Id == (int)ACTION_TYPES.MOVE && !wasFTP)
                                         {
                                             sourceFilesToDelete.Add(l_header.From);
                                             l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File moved");
@@ -1760,7 +1760,7 @@ namespace FileShuffler
                                                     File.Copy(l_header.From, l_header.To);
                                                 }
 
-                                                if (t.Type.Id == 1 && !wasFTP)
+                                                if (t.Type.Id == (int)ACTION_TYPES.MOVE && !wasFTP)
                                                 {
                                                     sourceFilesToDelete.Add(l_header.From);
                                                     l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File moved");
