@@ -283,12 +283,12 @@ namespace CustomHelix.Shapes
             // The first six characters of units.ini are skipped and the rest must be exactly "in"
             // or "mm"; any other value, including trailing whitespace or a newline, leaves
             // coordinates unscaled.
-            string temp = File.ReadAllText($@"units.ini").Substring(6);
+            string units = File.ReadAllText($@"units.ini").Substring(6);
             double divider = 1;
             // Dividing by 0.393701 turns each coordinate into a value about 2.54 times larger,
             // e.g. 10 becomes about 25.4; "mm" divides by 10, so 10 becomes 1.
-            if(temp == "in") divider = 0.393701;
-            else if(temp == "mm") divider = 10;
+            if(units == "in") divider = 0.393701;
+            else if(units == "mm") divider = 10;
 
             int i = 0;
 
@@ -299,18 +299,18 @@ namespace CustomHelix.Shapes
                 i++;
             }
 
-            StreamWriter batSW = new StreamWriter($@"scripts\ExternalLua\Custom{i}.lua");
+            StreamWriter luaWriter = new StreamWriter($@"scripts\ExternalLua\Custom{i}.lua");
 
             //Write comment and declaration
-            batSW.WriteLine("--Box");
-            batSW.WriteLine("module(...,package.seeall)");
-            batSW.WriteLine("function Custom()");
-            batSW.WriteLine($"local s = GroupedShapesV1:new(\"Custom\")");
-            batSW.WriteLine($"s:SetLineWidth(0.0)");
+            luaWriter.WriteLine("--Box");
+            luaWriter.WriteLine("module(...,package.seeall)");
+            luaWriter.WriteLine("function Custom()");
+            luaWriter.WriteLine($"local s = GroupedShapesV1:new(\"Custom\")");
+            luaWriter.WriteLine($"s:SetLineWidth(0.0)");
             // Coordinates come from the mesh before its Transform is applied, so the exported
             // outline keeps the base centred on the origin rather than the shifted on-screen
             // position.
-            batSW.WriteLine(FormattableString.Invariant($"s:MoveTo({geo.Positions.ElementAt(0).X / divider}, {geo.Positions.ElementAt(0).Y / divider})"));
+            luaWriter.WriteLine(FormattableString.Invariant($"s:MoveTo({geo.Positions.ElementAt(0).X / divider}, {geo.Positions.ElementAt(0).Y / divider})"));
             double X, Y;
             // Walks the cross-shaped outline: for each base corner j it goes out along flap
             // vertices 2j+4 and 2j+5, then on to the next corner, wrapping to corner 0 after the
@@ -319,53 +319,53 @@ namespace CustomHelix.Shapes
             {
                 X = geo.Positions.ElementAt(j).X;
                 Y = geo.Positions.ElementAt(j).Y;
-                batSW.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
+                luaWriter.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
                 X = geo.Positions.ElementAt(j * 2 + 4).X;
                 Y = geo.Positions.ElementAt(j * 2 + 4).Y;
-                batSW.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
+                luaWriter.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
                 X = geo.Positions.ElementAt(j * 2 + 5).X;
                 Y = geo.Positions.ElementAt(j * 2 + 5).Y;
-                batSW.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
+                luaWriter.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
                 if(j != 3)
                 {
                     X = geo.Positions.ElementAt(j + 1).X;
                     Y = geo.Positions.ElementAt(j + 1).Y;
-                    batSW.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
+                    luaWriter.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
                 }
                 else
                 {
                     X = geo.Positions.ElementAt(0).X;
                     Y = geo.Positions.ElementAt(0).Y;
-                    batSW.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
+                    luaWriter.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
                 }
             }
-            batSW.WriteLine($"s:CloseTo()");
+            luaWriter.WriteLine($"s:CloseTo()");
 
-            batSW.WriteLine($"s:AppendToDrawing()");
-            batSW.WriteLine($"end\n");
+            luaWriter.WriteLine($"s:AppendToDrawing()");
+            luaWriter.WriteLine($"end\n");
 
             if(!openTop)
             {
-                batSW.WriteLine("function CustomTop()");
-                batSW.WriteLine($"local s = GroupedShapesV1:new(\"CustomTop\")");
-                batSW.WriteLine($"s:SetLineWidth(0.0)");
+                luaWriter.WriteLine("function CustomTop()");
+                luaWriter.WriteLine($"local s = GroupedShapesV1:new(\"CustomTop\")");
+                luaWriter.WriteLine($"s:SetLineWidth(0.0)");
                 // Vertices 12 to 15 exist only when the lid was added, so this block must keep the
                 // same openTop condition as createUnfoldedBox.
-                batSW.WriteLine(FormattableString.Invariant($"s:MoveTo({geo.Positions.ElementAt(12).X / divider}, {geo.Positions.ElementAt(12).Y / divider})"));
-                batSW.WriteLine(FormattableString.Invariant($"s:LineTo({geo.Positions.ElementAt(13).X / divider}, {geo.Positions.ElementAt(13).Y / divider})"));
-                batSW.WriteLine(FormattableString.Invariant($"s:LineTo({geo.Positions.ElementAt(14).X / divider}, {geo.Positions.ElementAt(14).Y / divider})"));
-                batSW.WriteLine(FormattableString.Invariant($"s:LineTo({geo.Positions.ElementAt(15).X / divider}, {geo.Positions.ElementAt(15).Y / divider})"));
-                batSW.WriteLine($"s:CloseTo()");
-                batSW.WriteLine($"s:AppendToDrawing()");
-                batSW.WriteLine($"end\n");
+                luaWriter.WriteLine(FormattableString.Invariant($"s:MoveTo({geo.Positions.ElementAt(12).X / divider}, {geo.Positions.ElementAt(12).Y / divider})"));
+                luaWriter.WriteLine(FormattableString.Invariant($"s:LineTo({geo.Positions.ElementAt(13).X / divider}, {geo.Positions.ElementAt(13).Y / divider})"));
+                luaWriter.WriteLine(FormattableString.Invariant($"s:LineTo({geo.Positions.ElementAt(14).X / divider}, {geo.Positions.ElementAt(14).Y / divider})"));
+                luaWriter.WriteLine(FormattableString.Invariant($"s:LineTo({geo.Positions.ElementAt(15).X / divider}, {geo.Positions.ElementAt(15).Y / divider})"));
+                luaWriter.WriteLine($"s:CloseTo()");
+                luaWriter.WriteLine($"s:AppendToDrawing()");
+                luaWriter.WriteLine($"end\n");
             }
 
-            batSW.WriteLine("function Draw()");
-            batSW.WriteLine("Custom()");
+            luaWriter.WriteLine("function Draw()");
+            luaWriter.WriteLine("Custom()");
             if(!openTop)
-                batSW.WriteLine("CustomTop()");
-            batSW.WriteLine("end");
-            batSW.Close();
+                luaWriter.WriteLine("CustomTop()");
+            luaWriter.WriteLine("end");
+            luaWriter.Close();
         }
 
         public Model3D Model

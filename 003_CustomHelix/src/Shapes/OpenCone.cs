@@ -231,10 +231,10 @@ namespace CustomHelix.Shapes
         {
             // The first six characters of units.ini are skipped and the rest must be exactly "in"
             // or "mm"; any other value leaves coordinates unscaled.
-            string temp = File.ReadAllText($@"units.ini").Substring(6);
+            string units = File.ReadAllText($@"units.ini").Substring(6);
             double divider = 1;
-            if(temp == "in") divider = 0.393701;
-            else if(temp == "mm") divider = 10;
+            if(units == "in") divider = 0.393701;
+            else if(units == "mm") divider = 10;
 
             int i = 0;
 
@@ -244,15 +244,15 @@ namespace CustomHelix.Shapes
                 i++;
             }
 
-            StreamWriter batSW = new StreamWriter($@"scripts\ExternalLua\Custom{i}.lua");
+            StreamWriter luaWriter = new StreamWriter($@"scripts\ExternalLua\Custom{i}.lua");
 
             //Write comment and declaration
-            batSW.WriteLine("--Open Cone");
-            batSW.WriteLine("module(...,package.seeall)");
-            batSW.WriteLine("function Custom()");
-            batSW.WriteLine($"local s = GroupedShapesV1:new(\"Custom\")");
-            batSW.WriteLine($"s:SetLineWidth(0.0)");
-            batSW.WriteLine(FormattableString.Invariant($"s:MoveTo({geo.Positions.ElementAt(0).X / divider}, {geo.Positions.ElementAt(0).Y / divider})"));
+            luaWriter.WriteLine("--Open Cone");
+            luaWriter.WriteLine("module(...,package.seeall)");
+            luaWriter.WriteLine("function Custom()");
+            luaWriter.WriteLine($"local s = GroupedShapesV1:new(\"Custom\")");
+            luaWriter.WriteLine($"s:SetLineWidth(0.0)");
+            luaWriter.WriteLine(FormattableString.Invariant($"s:MoveTo({geo.Positions.ElementAt(0).X / divider}, {geo.Positions.ElementAt(0).Y / divider})"));
             double X, Y;
             // Walks the base edge (even positions) to the far end of the seam, then the top edge
             // (odd positions) back to the start.
@@ -260,23 +260,23 @@ namespace CustomHelix.Shapes
             {
                 X = geo.Positions.ElementAt(j).X;
                 Y = geo.Positions.ElementAt(j).Y;
-                batSW.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
+                luaWriter.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
             }
             for(int j = geo.Positions.Count - 1; j > 0; j -= 2)
             {
                 X = geo.Positions.ElementAt(j).X;
                 Y = geo.Positions.ElementAt(j).Y;
-                batSW.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
+                luaWriter.WriteLine(FormattableString.Invariant($"s:LineTo({X / divider}, {Y / divider})"));
             }
-            batSW.WriteLine($"s:CloseTo()");
+            luaWriter.WriteLine($"s:CloseTo()");
 
-            batSW.WriteLine($"s:AppendToDrawing()");
-            batSW.WriteLine($"end\n");
+            luaWriter.WriteLine($"s:AppendToDrawing()");
+            luaWriter.WriteLine($"end\n");
 
-            batSW.WriteLine("function Draw()");
-            batSW.WriteLine("Custom()");
-            batSW.WriteLine("end");
-            batSW.Close();
+            luaWriter.WriteLine("function Draw()");
+            luaWriter.WriteLine("Custom()");
+            luaWriter.WriteLine("end");
+            luaWriter.Close();
         }
 
         public Model3D Model
