@@ -564,7 +564,6 @@ namespace CustomHelix.Shapes
         /*this function dynamically creates a sign lab file to lauch the shapes created by formatted coordinates */
         public void createBatchFile(MeshGeometry3D geoRT, MeshGeometry3D geoCT, bool viewRT, bool viewCT)
         {
-            string path = System.Environment.CurrentDirectory;
             // Everything after the first six characters of units.ini is the unit name, compared
             // exactly. Any trailing newline or space falls to the default divisor of 1, and a file
             // shorter than six characters throws.
