@@ -17,7 +17,7 @@ namespace Brarenix.Compass {
             InitializeComponent();
             result_file = r_filename;
 
-            System.Windows.Forms.WebBrowser wb = (System.Windows.Forms.WebBrowser)pvo_website.Child as System.Windows.Forms.WebBrowser;
+            System.Windows.Forms.WebBrowser wb = (System.Windows.Forms.WebBrowser)pvo_website.Child;
 
             wb.Navigate(url);
             // Context menu and drag-and-drop are off so the page can only be left through its own
@@ -72,11 +72,11 @@ namespace Brarenix.Compass {
             System.Windows.Forms.HtmlElement targetElement = MainWebBrwoser.Document.ActiveElement;
             try {
                 string outText = targetElement.OuterHtml;
-                int f = outText.IndexOf("href=");
-                if (f > -1 && outText.Length > f + 6) {
-                    string target = outText.Substring(f + 6);
-                    int u = target.IndexOf("\"");
-                    target = target.Substring(0, u);
+                int hrefIndex = outText.IndexOf("href=");
+                if (hrefIndex > -1 && outText.Length > hrefIndex + 6) {
+                    string target = outText.Substring(hrefIndex + 6);
+                    int closingQuoteIndex = target.IndexOf("\"");
+                    target = target.Substring(0, closingQuoteIndex);
         
                     // Only absolute http and https targets are opened in the default browser;
                     // anything else is ignored.
