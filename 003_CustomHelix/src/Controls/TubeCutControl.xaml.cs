@@ -98,17 +98,17 @@ namespace CustomHelix.Controls
             ((TextBox)this.FindName("cutTubeWallDepth")).TextChanged += new TextChangedEventHandler(textBox_TextChanged);
             ((TextBox)this.FindName("angleOfIntersection")).TextChanged += new TextChangedEventHandler(textBox_TextChanged);
             ((TextBox)this.FindName("recipientTubeDiameter")).TextChanged += new TextChangedEventHandler(textBox_TextChanged);
-            CheckBox sectChecked = (CheckBox)this.FindName("intersectingSurface");
-            sectChecked.Checked += new RoutedEventHandler(intSurface_Checked);
-            sectChecked.Unchecked += new RoutedEventHandler(intSurface_Unchecked);
-            if (sectChecked.IsChecked.Value)
-                intSurface_Checked(sectChecked, null);
-            CheckBox check = (CheckBox)this.FindName("viewRecTube");
-            check.Checked += new RoutedEventHandler(checkBox_Changed);
-            check.Unchecked += new RoutedEventHandler(checkBox_Changed);
-            CheckBox check1 = (CheckBox)this.FindName("viewCutTube");
-            check1.Checked += new RoutedEventHandler(checkBox_Changed);
-            check1.Unchecked += new RoutedEventHandler(checkBox_Changed);
+            CheckBox intersectingSurfaceBox = (CheckBox)this.FindName("intersectingSurface");
+            intersectingSurfaceBox.Checked += new RoutedEventHandler(intSurface_Checked);
+            intersectingSurfaceBox.Unchecked += new RoutedEventHandler(intSurface_Unchecked);
+            if (intersectingSurfaceBox.IsChecked.Value)
+                intSurface_Checked(intersectingSurfaceBox, null);
+            CheckBox viewRecTubeBox = (CheckBox)this.FindName("viewRecTube");
+            viewRecTubeBox.Checked += new RoutedEventHandler(checkBox_Changed);
+            viewRecTubeBox.Unchecked += new RoutedEventHandler(checkBox_Changed);
+            CheckBox viewCutTubeBox = (CheckBox)this.FindName("viewCutTube");
+            viewCutTubeBox.Checked += new RoutedEventHandler(checkBox_Changed);
+            viewCutTubeBox.Unchecked += new RoutedEventHandler(checkBox_Changed);
 
             reloadShape();
             repositionCamera();
