@@ -25,7 +25,7 @@ namespace Brarenix.DraneVel.CaltaFen
         public int import_users(string msn, string pin, string remote_url)
         {
             string connection_pin = pin;
-            int errId = 0;
+            int tracking_reporting = 0;
             VehicleLibraryController vehiclelibrarycontroller = new VehicleLibraryController();
             VehicleDownloadController vehicledownloadcontroller = new VehicleDownloadController();
             VehicleLoadLogController vehicleloadlogcontroller = new VehicleLoadLogController();
@@ -34,13 +34,13 @@ namespace Brarenix.DraneVel.CaltaFen
             StringBuilder userIdListSB = new StringBuilder("1");
             using (SQLiteConnection conn = Connection.GetVehicleConnection(connection_pin))
             {
-                SQLiteTransaction trnas = null;
+                SQLiteTransaction transaction = null;
                 List<VehicleDownload> download_log = new List<VehicleDownload>();
                 List<VehicleLoadLog> load_log_data = new List<VehicleLoadLog>();
                 try
                 {
                     conn.Open();
-                    trnas = conn.BeginTransaction();
+                    transaction = conn.BeginTransaction();
                     Uri myUri = new Uri(remote_url);
                     // Only the host of remote_url is used. Its scheme, port and path are replaced
                     // by a fixed HTTPS endpoint.
@@ -79,9 +79,9 @@ namespace Brarenix.DraneVel.CaltaFen
                             if (data["message"] != null && data["message"] != "")
                             {
 
-                                if (trnas != null)
+                                if (transaction != null)
                                 {
-                                    trnas.Dispose();
+                                    transaction.Dispose();
                                 }
                                 conn.Close();
                                 GC.Collect();
@@ -97,46 +97,46 @@ namespace Brarenix.DraneVel.CaltaFen
                                     // are also removed by the DELETE.
                                     if (data["users"][i]["User"]["username"] != null && data["users"][i]["User"]["username"] != "")
                                     {
-                                        User users = new User();
+                                        User user = new User();
                                         // Imported users always get the local role "User". The
                                         // server's role name is kept separately in Remote_Role.
-                                        users.Role = "User";
-                                        users.Is_Synced = false;
+                                        user.Role = "User";
+                                        user.Is_Synced = false;
                                         if (data["users"][i]["User"]["id"] != null)
                                         {
-                                            users.Remote_Id = Convert.ToInt32(data["users"][i]["User"]["id"]);
+                                            user.Remote_Id = Convert.ToInt32(data["users"][i]["User"]["id"]);
                                         }
-                                        users.Username = data["users"][i]["User"]["username"];
+                                        user.Username = data["users"][i]["User"]["username"];
                                         if (data["users"][i]["User"]["password"] != null)
                                         {
-                                            users.Password = data["users"][i]["User"]["password"];
+                                            user.Password = data["users"][i]["User"]["password"];
                                         }
                                         if (data["users"][i]["User"]["first_name"] != null)
                                         {
-                                            users.First_name = data["users"][i]["User"]["first_name"];
+                                            user.First_name = data["users"][i]["User"]["first_name"];
                                         }
                                         if (data["users"][i]["User"]["last_name"] != null)
                                         {
-                                            users.Last_name = data["users"][i]["User"]["last_name"];
+                                            user.Last_name = data["users"][i]["User"]["last_name"];
                                         }
                                         if (data["users"][i]["User"]["email"] != null)
                                         {
-                                            users.Email = data["users"][i]["User"]["email"];
+                                            user.Email = data["users"][i]["User"]["email"];
                                         }
                                         if (data["users"][i]["User"]["phone"] != null)
                                         {
-                                            users.Phone = data["users"][i]["User"]["phone"];
+                                            user.Phone = data["users"][i]["User"]["phone"];
                                         }
 
                                         if (data["users"][i]["Role"]["role_name"] != null)
                                         {
-                                            users.Remote_Role = data["users"][i]["Role"]["role_name"];
+                                            user.Remote_Role = data["users"][i]["Role"]["role_name"];
                                         }
 
                                         try
                                         {
-                                            users = AddUpdate(users, trnas);
-                                            userIdListSB.Append(",").Append(users.Id);
+                                            user = AddUpdate(user, transaction);
+                                            userIdListSB.Append(",").Append(user.Id);
                                         }
                                         catch (Exception ex)
                                         {
@@ -152,7 +152,7 @@ namespace Brarenix.DraneVel.CaltaFen
                             {
                                 using (SQLiteCommand cmd = new SQLiteCommand())
                                 {
-                                    cmd.Transaction = trnas;
+                                    cmd.Transaction = transaction;
                                     // Removes every local user not added or updated in this run,
                                     // apart from id 1.
                                     cmd.CommandText = "DELETE FROM users WHERE id not in (" + userIdListSB.ToString() + ")";
@@ -187,23 +187,23 @@ namespace Brarenix.DraneVel.CaltaFen
                                 {
                                     if (data["customer"]["Customer"]["tracking_reporting"] != null)
                                     {
-                                        // errId carries this value out as the return value. If the
-                                        // conversion throws, Tracking_reporting stays unset and
-                                        // errId keeps its previous value.
-                                        errId = Convert.ToInt16(data["customer"]["Customer"]["tracking_reporting"]);
-                                        customerInfo.Tracking_reporting = errId;
+                                        // tracking_reporting carries this value out as the return
+                                        // value. If the conversion throws, Tracking_reporting stays
+                                        // unset and tracking_reporting keeps its previous value.
+                                        tracking_reporting = Convert.ToInt16(data["customer"]["Customer"]["tracking_reporting"]);
+                                        customerInfo.Tracking_reporting = tracking_reporting;
                                     }
                                 }
                                 catch (Exception)
                                 {
 
                                 }
-                                customerInfoController.Update(customerInfo, trnas);
+                                customerInfoController.Update(customerInfo, transaction);
                             }
                             // Users, deletions and customer details become visible together, or
                             // not at all.
-                            trnas.Commit();
-                            trnas.Dispose();
+                            transaction.Commit();
+                            transaction.Dispose();
                         }
 
 
@@ -218,19 +218,19 @@ namespace Brarenix.DraneVel.CaltaFen
                     // Busy and locked errors return quietly. The finally block disposes the
                     // transaction without committing, so nothing from this run is kept.
                     if (ex.ErrorCode == (int)SQLiteErrorCode.Busy)
-                        return errId;
+                        return tracking_reporting;
                     else if (ex.ErrorCode == (int)SQLiteErrorCode.Locked)
-                        return errId;
+                        return tracking_reporting;
                     else
                         throw new VehicleException("Database Error: " + ex.Message);
                 }
                 catch (Exception ex)
                 {
                     // Other errors are rolled back and rethrown only while the connection is open.
-                    // Otherwise the exception is swallowed and errId is returned.
+                    // Otherwise the exception is swallowed and tracking_reporting is returned.
                     if (conn.State == System.Data.ConnectionState.Open)
                     {
-                        if (trnas != null) trnas.Rollback();
+                        if (transaction != null) transaction.Rollback();
                         throw new VehicleException("Error occured Vehicle.import_users function. " + ex.Message);
                     }
                 }
@@ -239,9 +239,9 @@ namespace Brarenix.DraneVel.CaltaFen
                 {
                     // Runs on every path, including the early returns for busy or locked errors.
                     // An uncommitted transaction is discarded here.
-                    if (trnas != null)
+                    if (transaction != null)
                     {
-                        trnas.Dispose();
+                        transaction.Dispose();
                     }
                     conn.Close();
                     GC.Collect();
@@ -251,7 +251,7 @@ namespace Brarenix.DraneVel.CaltaFen
                 }
                 conn.Dispose();
             }
-            return errId;
+            return tracking_reporting;
         }
 
     }
