@@ -33,7 +33,7 @@ namespace Brarenix.DraneVel.CaltaFen
                 trial_pass = Connection.GetDefaultPassword();
             }
 
-            int index_ds = 0;
+            int processed_count = 0;
             VehicleLibraryController vehicle_library_controller = new VehicleLibraryController();
             VehicleDownloadController vehicle_download_controller = new VehicleDownloadController();
             VehicleLoadLogController vehicle_load_log_controller = new VehicleLoadLogController();
@@ -55,7 +55,7 @@ namespace Brarenix.DraneVel.CaltaFen
                     conn.Open();
                     // Stays empty if params has no database_setup_date row. If several rows match,
                     // the last non-null value read wins.
-                    string currect_date = "";
+                    string setup_date = "";
                     string param_date = "";
                     string command_text = "select value from params where name = 'database_setup_date'";
                     using (SQLiteCommand cmd = new SQLiteCommand(command_text, conn))
@@ -66,18 +66,16 @@ namespace Brarenix.DraneVel.CaltaFen
                             {
                                 if (!dr.IsDBNull(dr.GetOrdinal("value")))
                                 {
-                                    currect_date = dr.GetString(dr.GetOrdinal("value"));
+                                    setup_date = dr.GetString(dr.GetOrdinal("value"));
                                     // Colons become underscores, so "12:30:05" is stored as
                                     // "12_30_05" before it is used as a fallback date.
-                                    currect_date = currect_date.Replace(":", "_");
+                                    setup_date = setup_date.Replace(":", "_");
                                 }
                             }
                         }
                     }
 
-                    string my_url = remote_url;
-
-                    HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(my_url + "/export_for_signlab_libraries/");
+                    HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(remote_url + "/export_for_signlab_libraries/");
                     httpWebRequest.ContentType = "application/json";
                     httpWebRequest.Method = "POST";
 
@@ -132,7 +130,7 @@ namespace Brarenix.DraneVel.CaltaFen
 
                         // CHECK FOR NEW OR DELETES LIBRARIES
 
-                        List<string> old_such_libraries = vehicle_library_controller.GetAllLibraryNames(transaction);
+                        List<string> old_library_names = vehicle_library_controller.GetAllLibraryNames(transaction);
                         // This runs before the library loop, so every library starts this run
                         // deactivated.
                         vehicle_library_controller.Deactivate_all(transaction);
@@ -190,8 +188,8 @@ namespace Brarenix.DraneVel.CaltaFen
                             if (name != null && name != "")
                             {
 
-                                string such_name = res["libraries"][library_index]["name"];
-                                string such_id = res["libraries"][library_index]["id"];
+                                string library_name = res["libraries"][library_index]["name"];
+                                string library_id = res["libraries"][library_index]["id"];
                                 string old_id = "";
                                 try
                                 {
@@ -217,12 +215,12 @@ namespace Brarenix.DraneVel.CaltaFen
                                 // The library id, name and run date from the first response are
                                 // passed on, along with the same serializer, so its int.MaxValue
                                 // length limit also applies there.
-                                VehicleAddResult add_library_result = this.AddLibrary(such_id, such_name, old_id, sort_order, param_date, my_url, msn, pin, ser, in_batch, 0, transaction);
+                                VehicleAddResult add_library_result = this.AddLibrary(library_id, library_name, old_id, sort_order, param_date, remote_url, msn, pin, ser, in_batch, 0, transaction);
                                 downloads.AddRange(add_library_result.Downloads);
                                 load_logs.AddRange(add_library_result.Load_logs);
-                                // index_ds accumulates every record counted in this run. It is
-                                // later reported in the summary log.
-                                index_ds += add_library_result.Processed_count;
+                                // processed_count accumulates every record counted in this run.
+                                // It is later reported in the summary log.
+                                processed_count += add_library_result.Processed_count;
                                 if (add_library_result.Libraries.Count > 0)
                                 {
                                     // Only the first library from each AddLibrary result is added
@@ -250,12 +248,12 @@ namespace Brarenix.DraneVel.CaltaFen
                         // Deleted vehicles are requested from the oldest library date when one
                         // exists. Otherwise the setup date read at the start is used, which may be
                         // empty.
-                        string get_deleted_date = currect_date;
+                        string get_deleted_date = setup_date;
                         if (oldest_date != "")
                         {
                             get_deleted_date = oldest_date;
                         }
-                        HttpWebRequest httpWebRequest2 = (HttpWebRequest)WebRequest.Create(my_url + "/export_deleted_vehicles/");
+                        HttpWebRequest httpWebRequest2 = (HttpWebRequest)WebRequest.Create(remote_url + "/export_deleted_vehicles/");
                         httpWebRequest2.ContentType = "application/json";
                         httpWebRequest2.Method = "POST";
 
@@ -296,16 +294,16 @@ namespace Brarenix.DraneVel.CaltaFen
                                     // trim is added only when the array is non-empty and its name
                                     // is not null. For example, library L, make A, model B and
                                     // trim C give "L-A-B-C".
-                                    string so_make = res2["Vehicles"][i]["VehicleMake"][0]["name"];
-                                    string so_model = res2["Vehicles"][i]["VehicleModel"][0]["name"];
-                                    string so_name = library_name + "-" + so_make + "-" + so_model;
+                                    string deleted_make = res2["Vehicles"][i]["VehicleMake"][0]["name"];
+                                    string deleted_model = res2["Vehicles"][i]["VehicleModel"][0]["name"];
+                                    string deleted_name = library_name + "-" + deleted_make + "-" + deleted_model;
 
                                     if (res2["Vehicles"][i]["VehicleTrim"].Length > 0)
                                     {
-                                        string so_trim = res2["Vehicles"][i]["VehicleTrim"][0]["name"];
-                                        if (so_trim != null)
+                                        string deleted_trim = res2["Vehicles"][i]["VehicleTrim"][0]["name"];
+                                        if (deleted_trim != null)
                                         {
-                                            so_name = so_name + "-" + so_trim;
+                                            deleted_name = deleted_name + "-" + deleted_trim;
                                         }
                                     }
 
@@ -313,7 +311,7 @@ namespace Brarenix.DraneVel.CaltaFen
                                     {
                                         load_log_temp.Vehicle_id = 0;
                                         load_log_temp.Is_valid = 1;
-                                        load_log_temp.Message = "Removed a deleted record: " + so_name;
+                                        load_log_temp.Message = "Removed a deleted record: " + deleted_name;
                                     }
 
                                     // The removal is logged and counted only if Delete reports
@@ -321,7 +319,7 @@ namespace Brarenix.DraneVel.CaltaFen
                                     if (Delete(deleted_id, transaction) == true)
                                     {
                                         createLog.Add(load_log_temp);
-                                        index_ds++;
+                                        processed_count++;
                                     }
 
                                 }
@@ -330,18 +328,18 @@ namespace Brarenix.DraneVel.CaltaFen
 
 
                         // CHECK IF NEW AND DELETED LIBRARIES
-                        List<string> new_such_libraries = vehicle_library_controller.GetAllLibraryNames(transaction);
+                        List<string> new_library_names = vehicle_library_controller.GetAllLibraryNames(transaction);
                         // Both differences are by name. For example, old {A, B} and new {B, C}
                         // give deleted {A} and added {C}.
-                        List<string> real_deleted_libs = old_such_libraries.Except(new_such_libraries).ToList();
-                        foreach (string such_temp_name in new_such_libraries.Except(old_such_libraries).ToList())
+                        List<string> real_deleted_libs = old_library_names.Except(new_library_names).ToList();
+                        foreach (string added_library_name in new_library_names.Except(old_library_names).ToList())
                         {
                             //add log
                             VehicleLoadLog load_log_temp = new VehicleLoadLog();
                             {
                                 load_log_temp.Vehicle_id = 0;
                                 load_log_temp.Is_valid = 1;
-                                load_log_temp.Message = "Added Library: " + such_temp_name;
+                                load_log_temp.Message = "Added Library: " + added_library_name;
                                 load_log_temp.Vehicle = "";
                             }
                             // Library messages are inserted at the front of createLog, ahead of
@@ -351,24 +349,24 @@ namespace Brarenix.DraneVel.CaltaFen
                             createLog.Insert(0, load_log_temp);
 
 
-                            index_ds++;
+                            processed_count++;
 
                         }
                         //DELETED LIBS
-                        foreach (string such_temp_name_delete in real_deleted_libs)
+                        foreach (string removed_library_name in real_deleted_libs)
                         {
                             //add log
                             VehicleLoadLog load_log_temp = new VehicleLoadLog();
                             {
                                 load_log_temp.Vehicle_id = 0;
                                 load_log_temp.Is_valid = 1;
-                                load_log_temp.Message = "Removed Library: " + such_temp_name_delete;
+                                load_log_temp.Message = "Removed Library: " + removed_library_name;
                                 load_log_temp.Vehicle = "";
                             }
                             createLog.Insert(0, load_log_temp);
 
 
-                            index_ds++;
+                            processed_count++;
 
                         }
 
@@ -379,7 +377,7 @@ namespace Brarenix.DraneVel.CaltaFen
                             load_log_temp2.Is_valid = 1;
                             // For example, 10 records from AddLibrary, 2 vehicle deletions, 1
                             // added library and 1 removed library give "Processed 14 records."
-                            load_log_temp2.Message = "Processed " + index_ds + " records.";
+                            load_log_temp2.Message = "Processed " + processed_count + " records.";
                             load_log_temp2.Is_summary = 1;
                         }
                         // The summary is appended last, so it follows every other entry in
