@@ -343,7 +343,6 @@ namespace Brarenix.DraneVel.CaltaFen
                 {
                     conn.Open();
                     string max_file_date = "";
-                    string by = remote_url;
                     var js = new System.Web.Script.Serialization.JavaScriptSerializer();
                     // Raised to the maximum so large catalogue payloads are not rejected by the
                     // serializer's default length limit.
@@ -363,22 +362,22 @@ namespace Brarenix.DraneVel.CaltaFen
 
                     for (int s = 0; s < corpSearchResult.Libraries.Count; s++)
                     {
-                        System.Boolean downloadFiles = true;
-                        // Passed to AddLibrary as its batch size; the same value is used for every
+                        System.Boolean in_batch = true;
+                        // Passed to AddLibrary as its sort order; the same value is used for every
                         // library.
-                        int default_commit_size = 99;
+                        int sort_order = 99;
 
                         VehicleAddResult result = AddLibrary(
                         corpSearchResult.Libraries[s].Id.ToString(),
                         corpSearchResult.Libraries[s].Name,
                         corpSearchResult.Libraries[s].Old_Ids,
-                        default_commit_size,
+                        sort_order,
                         corpSearchResult.Libraries[s].Last_Updated.ToString("yyyy-MM-dd HH:mm:ss"),
-                        by,
+                        remote_url,
                         msn,
                         pin,
                         js,
-                        downloadFiles,
+                        in_batch,
                         template_ignore_end_year, transaction);
 
                         downloads.AddRange(result.Downloads);
@@ -401,12 +400,12 @@ namespace Brarenix.DraneVel.CaltaFen
 
                     // Downloads run after all libraries are added but before commit, so a failed
                     // download rolls back the whole import.
-                    System.Collections.Generic.List<VehicleLoadLog> devModeLoadLogs = c_d.process_downloads(downloads, max_file_date, bw, we);
+                    System.Collections.Generic.List<VehicleLoadLog> download_logs = c_d.process_downloads(downloads, max_file_date, bw, we);
                     // An empty "Processed 0 records." entry at the head of the download logs is
                     // dropped; the summary added below replaces it.
-                    if (devModeLoadLogs.Count > 0 && devModeLoadLogs[0].Message == "Processed 0 records.")
+                    if (download_logs.Count > 0 && download_logs[0].Message == "Processed 0 records.")
                     {
-                        devModeLoadLogs.RemoveAt(0);
+                        download_logs.RemoveAt(0);
                     }
 
                     System.Collections.Generic.List<string> libNames = c_l.GetAllLibraryNames(transaction);
@@ -419,7 +418,7 @@ namespace Brarenix.DraneVel.CaltaFen
                         vll.Is_valid = 1;
                         vll.Message = "Added Library: " + libName;
                         vll.Vehicle = "";
-                        devModeLoadLogs.Insert(0, vll);
+                        download_logs.Insert(0, vll);
                     }
 
                     if (load_logs.Count > 0)
@@ -436,11 +435,11 @@ namespace Brarenix.DraneVel.CaltaFen
                     // files.
                     summary.Message = "Processed" + " " + total_processes_count + " " + "records";
                     summary.Is_summary = 1;
-                    devModeLoadLogs.Add(summary);
+                    download_logs.Add(summary);
 
-                    c_v.AddLogs(devModeLoadLogs, total_load_count + 1, transaction);
+                    c_v.AddLogs(download_logs, total_load_count + 1, transaction);
 
-                    load_logs.AddRange(devModeLoadLogs);
+                    load_logs.AddRange(download_logs);
 
                     // Only invalid entries reach the caller; valid ones stay in the stored log.
                     for (int e = 0; e < load_logs.Count; e++)
