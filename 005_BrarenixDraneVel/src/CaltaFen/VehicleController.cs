@@ -152,14 +152,14 @@ namespace Brarenix.DraneVel.CaltaFen
                         }
 
                         // Trims
-                        bool delete_trims = true;
+                        bool is_new_vehicle = true;
 
-                        // An existing row was found, so this is an update. delete_trims is set to
-                        // false so that the old trims and types get cleared below before the new
-                        // ones are written.
+                        // An existing row was found, so this is an update. is_new_vehicle is set
+                        // to false so that the old trims and types get cleared below before the
+                        // new ones are written.
                         if (vehicle_id != -1)
                         {
-                            delete_trims = false;
+                            is_new_vehicle = false;
 
                             // The update writes every column from the object. Nullable fields on
                             // Vehicle overwrite the stored values as they are. last_loaded_date is
@@ -272,7 +272,7 @@ namespace Brarenix.DraneVel.CaltaFen
                         vehicleModelController.AddUpdate(vehicle.Model, transaction);
 
                         // Trim(s)
-                        if (delete_trims == false)
+                        if (is_new_vehicle == false)
                         {
                             vehicleTrimController.Delete(vehicle_id, transaction);
                         }
@@ -284,7 +284,7 @@ namespace Brarenix.DraneVel.CaltaFen
                         }
 
                         // Type(s)
-                        if (delete_trims == false)
+                        if (is_new_vehicle == false)
                         {
                             vehicleTypeController.Delete(vehicle_id, transaction);
                         }
