@@ -365,7 +365,7 @@ namespace Brarenix.DraneVel.CaltaFen
                 }
                 else
                 {
-                    // v1.2 : Fix for custom designs no longer showing after pressing "Show All" - PI#9
+                    // v1.2 : Fix for custom designs no longer showing after pressing "Show All"
                     sql = "select Vehicle.*, Libraries.name as Lib_name FROM vehicles as Vehicle " +
                             "LEFT JOIN vehicle_models AS Models ON (Models.vehicle_id = Vehicle.id) " +
                             "LEFT JOIN vehicle_makes AS Makes ON(Makes.vehicle_id = Vehicle.id) " +
