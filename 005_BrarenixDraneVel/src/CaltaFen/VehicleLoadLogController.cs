@@ -253,7 +253,7 @@ namespace Brarenix.DraneVel.CaltaFen
                     {
                         if (!(result.IsDBNull(result.GetOrdinal("num"))))
                         {
-                            load_count = (int)result.GetInt32(result.GetOrdinal("num"));
+                            load_count = result.GetInt32(result.GetOrdinal("num"));
                         }
                     }
                     comm.Dispose();
@@ -326,7 +326,7 @@ namespace Brarenix.DraneVel.CaltaFen
                 {
                     if (!(result.IsDBNull(result.GetOrdinal("num"))))
                     {
-                        total = (int)result.GetInt32(result.GetOrdinal("num"));
+                        total = result.GetInt32(result.GetOrdinal("num"));
                     }
                 }
 
@@ -348,7 +348,7 @@ namespace Brarenix.DraneVel.CaltaFen
                     {
                         if (!(result.IsDBNull(result.GetOrdinal("num"))))
                         {
-                            min_load_count = (int)result.GetInt32(result.GetOrdinal("num"));
+                            min_load_count = result.GetInt32(result.GetOrdinal("num"));
                         }
                     }
 
