@@ -1012,7 +1012,7 @@ namespace Brarenix.DraneVel.CaltaFen
                             // The part rows are matched on the log's own id, which AddLog stored
                             // as cache_activity_log_id.
                             int part_log_id = myReader.GetInt32(myReader.GetOrdinal("id"));
-                            cmd2.Parameters.Add(new SQLiteParameter("@log_id", myReader.GetInt32(myReader.GetOrdinal("id"))));
+                            cmd2.Parameters.Add(new SQLiteParameter("@log_id", part_log_id));
                             SQLiteDataReader myReader2 = cmd2.ExecuteReader();
                             while ( myReader2.Read())
                             {
