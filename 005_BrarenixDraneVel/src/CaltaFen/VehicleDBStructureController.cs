@@ -16,18 +16,18 @@ namespace Brarenix.DraneVel.CaltaFen
 
         public static void CheckForUpdates(string pin, bool is_trial, bool is_corp)
         {
-            string pin2 = pin;
+            string db_password = pin;
             // Trial and corporate installs open the vehicle database with the default password
             // instead of the given pin.
             if ((is_trial || is_corp))
             {
-                pin2 = Connection.GetDefaultPassword();
+                db_password = Connection.GetDefaultPassword();
             }
             // Stays "1" when the params row is missing, null or the read throws, which makes all
             // steps from 1.1 onward run.
             string version = "1";
             bool has_version = false;
-            using (SQLiteConnection conn = Connection.GetVehicleConnection(pin2))
+            using (SQLiteConnection conn = Connection.GetVehicleConnection(db_password))
             {
                 try
                 {
@@ -68,17 +68,17 @@ namespace Brarenix.DraneVel.CaltaFen
             // below 1.1 all three fixed steps run in this order.
             if (1.10 > db_version) //pass all before 1.1
             {
-                AlterStructureV1_1(db_version, has_version, pin2);
+                AlterStructureV1_1(db_version, has_version, db_password);
             }
 
             if (1.20 > db_version) //pass all before 1.2
             {
-                AlterStructureV1_2(db_version, pin2);
+                AlterStructureV1_2(db_version, db_password);
             }
 
             if (1.30 > db_version)
             {
-                AlterStructureV1_3(db_version, pin2);
+                AlterStructureV1_3(db_version, db_password);
             }
 
             double start_version = 1.4;
@@ -105,7 +105,7 @@ namespace Brarenix.DraneVel.CaltaFen
                     if (!ResourceExists(change))
                         break;
 
-                    AlterStructure(start_version.ToString(CultureInfo.InvariantCulture), pin2);
+                    AlterStructure(start_version.ToString(CultureInfo.InvariantCulture), db_password);
                 }
 
                 // Adding 0.1 in floating point drifts (1.4 + 0.1 does not give exactly 1.5), so
