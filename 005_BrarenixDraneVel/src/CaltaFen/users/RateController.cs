@@ -87,12 +87,12 @@ namespace Brarenix.DraneVel.CaltaFen.users
                     else
                     {
                         // created and modified start equal, and later updates move only modified.
-                        string sqlcommand = "insert into film_rates ( remote_id, film_type, revenue, car_type, flag_rate, modified, created ) " +
+                        string insert_sql = "insert into film_rates ( remote_id, film_type, revenue, car_type, flag_rate, modified, created ) " +
                             " values ( @remote_id, @film_type, @revenue, @car_type, @flag_rate, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP )";
                         using (SQLiteCommand cmd = new SQLiteCommand())
                         {
                             cmd.Transaction = transaction;
-                            cmd.CommandText = sqlcommand;
+                            cmd.CommandText = insert_sql;
                             cmd.Parameters.Add(new SQLiteParameter("@remote_id", rate.Remote_Id));
                             cmd.Parameters.Add(new SQLiteParameter("@film_type", rate.Film_Type));
                             cmd.Parameters.Add(new SQLiteParameter("@revenue", rate.Revenue));
@@ -122,12 +122,12 @@ namespace Brarenix.DraneVel.CaltaFen.users
         {
             try
             {
-                string sqlcommand = "";
+                string delete_sql = "";
                 List<SQLiteParameter> parameters = new List<SQLiteParameter>();
 
                 if(ids == "")
                 {
-                    sqlcommand = "delete from film_rates" ;
+                    delete_sql = "delete from film_rates" ;
                 }else
                 {
                     // Each id gets its own parameter, giving "@id0, @id1, ..."; for "4, 7" the
@@ -146,13 +146,13 @@ namespace Brarenix.DraneVel.CaltaFen.users
                         // so it protects nothing from deletion.
                         parameters.Add(new SQLiteParameter(name, long.TryParse(part, out value) ? (object)value : part));
                     }
-                    sqlcommand = "delete from film_rates where remote_id not in (" + string.Join(", ", names) + ")" ;
+                    delete_sql = "delete from film_rates where remote_id not in (" + string.Join(", ", names) + ")" ;
                 }
 
                 using (SQLiteCommand sqlCommand = new SQLiteCommand())
                 {
                     sqlCommand.Transaction = transaction;
-                    sqlCommand.CommandText = sqlcommand;
+                    sqlCommand.CommandText = delete_sql;
                     sqlCommand.Parameters.AddRange(parameters.ToArray());
                     sqlCommand.ExecuteNonQuery();
                     sqlCommand.Dispose();
