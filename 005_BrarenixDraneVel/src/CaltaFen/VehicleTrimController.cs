@@ -103,9 +103,9 @@ namespace Brarenix.DraneVel.CaltaFen
                 int year_value;
                 // A numeric year is matched as falling inside each vehicle's start-end range. Any
                 // other text must equal start or end exactly.
-                bool report_it = Int32.TryParse(year, out year_value);
+                bool year_is_int = Int32.TryParse(year, out year_value);
                 string query = "";
-                if (report_it)
+                if (year_is_int)
                 {
                     query = "select distinct(Trims.name) FROM vehicle_models " +
                     "LEFT JOIN vehicle_trims AS Trims ON (Trims.vehicle_id = vehicle_models.vehicle_id) " +
