@@ -85,7 +85,7 @@ namespace Brarenix.DraneVel.CaltaFen
                         // The hash is always computed, but it is stored only when the trimmed
                         // password is non-empty; otherwise the password column is left out of the
                         // insert and gets whatever default the table defines.
-                        string password = Connection.GetHashString(user.Password.Trim());
+                        string password_hash = Connection.GetHashString(user.Password.Trim());
 
                         // The column and value lists are built in parallel, so the optional
                         // password column and its @password value must be appended at the same
@@ -123,7 +123,7 @@ namespace Brarenix.DraneVel.CaltaFen
 
                         if (user.Password.Trim() != "")
                         {
-                            command4.Parameters.Add(new SQLiteParameter("@password", password));
+                            command4.Parameters.Add(new SQLiteParameter("@password", password_hash));
                         }
 
                         command4.ExecuteNonQuery();
