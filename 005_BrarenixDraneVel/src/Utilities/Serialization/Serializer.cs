@@ -841,10 +841,10 @@ public class Serializer<T> where T : class, new()
                 // e.g. Assembly = "mscorlib"
                 // e.g. Type = "System.String"
 
-                int nTypeIndex = Int32.Parse(assemblyString.Value);
-                int nAssemblyIndex = Int32.Parse(typeName.Value);
+                int nAssemblyIndex = Int32.Parse(assemblyString.Value);
+                int nTypeIndex = Int32.Parse(typeName.Value);
 
-                t = Assembly.Load(Assemblies[nTypeIndex]).GetType(Types[nAssemblyIndex]);
+                t = Assembly.Load(Assemblies[nAssemblyIndex]).GetType(Types[nTypeIndex]);
             }
 
             catch (Exception ex)
