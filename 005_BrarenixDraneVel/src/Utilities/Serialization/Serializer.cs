@@ -87,8 +87,7 @@ public class Serializer<T> where T : class, new()
             SerializingElement parent = new SerializingElement(MakeXMLCompliant(t.Name));
             SerializeObject(parent, toSerialize, t);
             SerializeTypes(parent);
-            string valor = parent.ToString();
-            return valor;
+            return parent.ToString();
         }
         finally
         {
@@ -378,8 +377,6 @@ public class Serializer<T> where T : class, new()
     /// <param name="toSerialize">Dictionary to serialize</param>
     protected void SerializeDictionary(SerializingElement parent, object toSerialize)
     {
-        Type t = toSerialize.GetType();
-
         foreach (DictionaryEntry de in toSerialize as IDictionary)
         {
             SerializingElement item = new SerializingElement("item");
@@ -407,8 +404,6 @@ public class Serializer<T> where T : class, new()
     /// <param name="toSerialize">Object to serialize</param>
     protected void SerializeCollection(SerializingElement parent, object toSerialize)
     {
-        Type t = toSerialize.GetType();
-
         foreach (object o in toSerialize as ICollection)
         {
             SerializingElement item = new SerializingElement("item");
@@ -498,8 +493,7 @@ public class Serializer<T> where T : class, new()
         catch (Exception)
         {
             // If we're a double, it might be a culture issue. Try & replce . & , & try again
-            double d = 0;
-            if (outputType.Equals(d.GetType()))
+            if (outputType.Equals(typeof(double)))
             {
                 string s = input.ToString();
                 s = s.Replace(",", ".");
@@ -525,9 +519,7 @@ public class Serializer<T> where T : class, new()
             SerializingElement parent = new SerializingElement(System.Xml.Linq.XElement.Parse(s));
 
             DeserializeTypes(parent);
-            var temp = DeserializeObject(parent, tType);
-
-            return (T)temp;
+            return (T)DeserializeObject(parent, tType);
         }
         finally
         {
@@ -891,8 +883,6 @@ public class Serializer<T> where T : class, new()
     /// <returns>Instance of the created object</returns>
     protected object CreateInstance(Type t)
     {
-        bool isGeneric = t.IsGenericType;
-
         return Activator.CreateInstance(t);
     }
     #endregion
