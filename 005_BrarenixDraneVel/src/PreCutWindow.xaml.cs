@@ -202,7 +202,7 @@ namespace Brarenix.DraneVel
 
         private void Cut_Click(object sender, RoutedEventArgs e)
         {
-            StringBuilder CheckTheForm = new StringBuilder();
+            StringBuilder formErrors = new StringBuilder();
             // Always set, because the placeholder is selected at start, so the id is read safely
             // even when the combo box is disabled.
             Material selectedRoll = (Material)Roll.SelectedItem;
@@ -211,17 +211,17 @@ namespace Brarenix.DraneVel
             {
                 if (selectedRoll.id == 0)
                 {
-                    CheckTheForm.Append("- ");
-                    CheckTheForm.Append("Select Material");
+                    formErrors.Append("- ");
+                    formErrors.Append("Select Material");
                 }else if (selectedRoll.remaining_length < this.cut_length)
                 {
-                    CheckTheForm.Append("- ");
-                    CheckTheForm.Append("Selected material's length remaining: ");
-                    CheckTheForm.Append(selectedRoll.remaining_length.ToString(
+                    formErrors.Append("- ");
+                    formErrors.Append("Selected material's length remaining: ");
+                    formErrors.Append(selectedRoll.remaining_length.ToString(
                         "#,##0.00", System.Globalization.CultureInfo.CurrentCulture
                         ));
-                    CheckTheForm.Append(". Length required for cut: ");
-                    CheckTheForm.Append(this.cut_length);
+                    formErrors.Append(". Length required for cut: ");
+                    formErrors.Append(this.cut_length);
                 }
                 else if (selectedRoll.remaining_length <= selectedRoll.warning_length)
                 {
@@ -260,39 +260,39 @@ namespace Brarenix.DraneVel
                 // An empty entry also counts as invalid when codes are required.
                 if (!codeFound)
                 {
-                    if (CheckTheForm.ToString() != "")
+                    if (formErrors.ToString() != "")
                     {
-                        CheckTheForm.Append("\n");
+                        formErrors.Append("\n");
                     }
-                    CheckTheForm.Append("- ");
-                    CheckTheForm.Append("Invalid Installation Code");
+                    formErrors.Append("- ");
+                    formErrors.Append("Invalid Installation Code");
                 }
             }
 
             if (cut_requires_vin && VIN.Text.Trim() == "")
             {
-                if (CheckTheForm.ToString() != "")
+                if (formErrors.ToString() != "")
                 {
-                    CheckTheForm.Append("\n");
+                    formErrors.Append("\n");
                 }
-                CheckTheForm.Append("- ");
-                CheckTheForm.Append("VIN is required");
+                formErrors.Append("- ");
+                formErrors.Append("VIN is required");
             }
 
             if (cut_requires_work_order_num && WorkOrder.Text.Trim() == "")
             {
-                if (CheckTheForm.ToString() != "")
+                if (formErrors.ToString() != "")
                 {
-                    CheckTheForm.Append("\n");
+                    formErrors.Append("\n");
                 }
-                CheckTheForm.Append("- ");
-                CheckTheForm.Append("Work Order number is required");
+                formErrors.Append("- ");
+                formErrors.Append("Work Order number is required");
             }
 
 
-            if (CheckTheForm.ToString() != "")
+            if (formErrors.ToString() != "")
             {
-                MessageBox.Show(CheckTheForm.ToString());
+                MessageBox.Show(formErrors.ToString());
                 return;
             }
 
