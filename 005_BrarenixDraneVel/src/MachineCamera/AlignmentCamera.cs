@@ -483,13 +483,13 @@ namespace Brarenix.DraneVel.MachineCamera
 			noErrors &= m_capture.SetCaptureProperty(CapProp.FrameHeight, m_nCameraHeight);
 
 			if (m_dBrightness != -1)
-				noErrors &= m_capture.SetCaptureProperty(CapProp.Brightness, (double)m_dBrightness);
+				noErrors &= m_capture.SetCaptureProperty(CapProp.Brightness, m_dBrightness);
 			if (m_dContrast != -1)
-				noErrors &= m_capture.SetCaptureProperty(CapProp.Contrast, (double)m_dContrast);
+				noErrors &= m_capture.SetCaptureProperty(CapProp.Contrast, m_dContrast);
 			if (m_dSaturation != -1)
-				noErrors &= m_capture.SetCaptureProperty(CapProp.Saturation, (double)m_dSaturation);
+				noErrors &= m_capture.SetCaptureProperty(CapProp.Saturation, m_dSaturation);
 			if (m_dSharpness != -1)
-				noErrors &= m_capture.SetCaptureProperty(CapProp.Sharpness, (double)m_dSharpness);
+				noErrors &= m_capture.SetCaptureProperty(CapProp.Sharpness, m_dSharpness);
 			// Autofocus takes precedence. Manual focus is applied only when autofocus is off and a
 			// focus value is given.
 			if (m_bAutoFocus)
@@ -497,7 +497,7 @@ namespace Brarenix.DraneVel.MachineCamera
 			if (m_dFocus != -1 && !m_bAutoFocus)
 			{
 				noErrors &= m_capture.SetCaptureProperty(CapProp.Autofocus, 0);
-				noErrors &= m_capture.SetCaptureProperty(CapProp.Focus, (double)m_dFocus);
+				noErrors &= m_capture.SetCaptureProperty(CapProp.Focus, m_dFocus);
 			}
 
 			Thread.Sleep(2000);
@@ -609,17 +609,17 @@ namespace Brarenix.DraneVel.MachineCamera
 
             PointF[] ptDst = FindCorners(true, true, true);
 
-            MCvPoint3D32f[][] p3 = new MCvPoint3D32f[1][];
-            p3[0] = new MCvPoint3D32f[this.m_ptDst.Length];
+            MCvPoint3D32f[][] objectPoints = new MCvPoint3D32f[1][];
+            objectPoints[0] = new MCvPoint3D32f[this.m_ptDst.Length];
             for (int i = 0; i < this.m_ptDst.Length; i++)
             {
-                p3[0][i] = new MCvPoint3D32f(this.m_ptDst[i].X, this.m_ptDst[i].Y, 0);
+                objectPoints[0][i] = new MCvPoint3D32f(this.m_ptDst[i].X, this.m_ptDst[i].Y, 0);
             }
 
 
             Mat cameraMatrix = Mat.Eye(3, 3, DepthType.Cv64F, 1);
             Mat distCoeffs = Mat.Zeros(8, 1, DepthType.Cv64F, 1);
-            PointF[][] p2 = new PointF[1][] { ptDst };
+            PointF[][] imagePoints = new PointF[1][] { ptDst };
 
 
             Mat mat_src44Corners = new Mat();
@@ -639,25 +639,25 @@ namespace Brarenix.DraneVel.MachineCamera
                     handle_src44Corners.Free();
             }
 
-            CvInvoke.CalibrateCamera(p3, p2, m_bgrImg.Size, cameraMatrix, distCoeffs, CalibType.Default, new MCvTermCriteria(), out Mat[] rvecs, out Mat[] tvecs);
+            CvInvoke.CalibrateCamera(objectPoints, imagePoints, m_bgrImg.Size, cameraMatrix, distCoeffs, CalibType.Default, new MCvTermCriteria(), out Mat[] rvecs, out Mat[] tvecs);
 
             CvInvoke.Undistort(m_bgrImg, uimageOutput, cameraMatrix, distCoeffs);
 
             Mat dstkp = new Mat();
 
-            PointF[] asd2 = new PointF[ptDst.Length];
+            PointF[] undistortedPoints = new PointF[ptDst.Length];
 
             // Passing cameraMatrix as the new projection keeps the undistorted points in pixel
             // coordinates rather than normalised ones. That lets them feed GetPerspectiveTransform
             // next to the media-unit destinations.
             CvInvoke.UndistortPoints(mat_src44Corners, dstkp, cameraMatrix, distCoeffs, null, cameraMatrix);
-            dstkp.CopyTo(asd2);
+            dstkp.CopyTo(undistortedPoints);
 
             PointF[] src44Corners = new PointF[] {
-            asd2[0],
-            asd2[1],
-            asd2[2],
-            asd2[3]
+            undistortedPoints[0],
+            undistortedPoints[1],
+            undistortedPoints[2],
+            undistortedPoints[3]
             };
             PointF[] dst44Corners = new PointF[]
             {
@@ -1846,11 +1846,11 @@ namespace Brarenix.DraneVel.MachineCamera
 		/// </summary>
 		private void resetButton_Click(object sender, EventArgs e)
         {
-			string strTitle = LocalizationManager.Instance.LocalizeString("(*v*)Warning, this will reset the current positions of the calibration points.");
+			string strMessage = LocalizationManager.Instance.LocalizeString("(*v*)Warning, this will reset the current positions of the calibration points.");
 			string strCaption = LocalizationManager.Instance.LocalizeString("(*v*)Reset Points");
 			MessageBoxButtons btnStyle = MessageBoxButtons.OKCancel;
 
-			if (System.Windows.Forms.MessageBox.Show(strTitle, strCaption, btnStyle) == DialogResult.OK)
+			if (System.Windows.Forms.MessageBox.Show(strMessage, strCaption, btnStyle) == DialogResult.OK)
             {
 				m_nCurrentPlacementPoint = 0;
 				for (int i = 0; i < m_rcCornerPoints.Length; i++)
