@@ -145,9 +145,9 @@ namespace Brarenix.DraneVel.UI
             store.Read("Preferences", "ShadowScaler", out var shadowScaler);
             // The shadow row is hidden when ShadowScaler is missing, unparsable or 0. Any other
             // integer shows it.
-            if (!int.TryParse(shadowScaler, out var tempShadoScaler))
-                tempShadoScaler = 0;
-            if (tempShadoScaler == 0)
+            if (!int.TryParse(shadowScaler, out var shadowScalerValue))
+                shadowScalerValue = 0;
+            if (shadowScalerValue == 0)
             {
                 SBShadowPicker.Visibility = Visibility.Collapsed;
                 SBShadowText.Visibility = Visibility.Collapsed;
@@ -220,7 +220,7 @@ namespace Brarenix.DraneVel.UI
             uint val = 0;
 
             if (!uint.TryParse(colorValue, out val))
-                val = (uint)(defaultHexVal != 0 ? defaultHexVal : 0xFFFFFF);
+                val = defaultHexVal != 0 ? defaultHexVal : 0xFFFFFF;
 
             bool bFound = false;
             foreach (ColorModel color in picker.WorkspaceColors.OfType<ColorModel>())
