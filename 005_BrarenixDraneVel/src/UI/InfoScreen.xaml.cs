@@ -24,10 +24,10 @@ namespace Brarenix.DraneVel.UI
         {
             //First check if we are going to show the screen
             bool bShow = true;
-            string path;
-            if (store.Read("InfoDialog", "Show", out path))
+            string showSetting;
+            if (store.Read("InfoDialog", "Show", out showSetting))
             {
-                if (!bool.TryParse(path, out bShow))
+                if (!bool.TryParse(showSetting, out bShow))
                 {
                     bShow = true;
                 }
@@ -47,8 +47,7 @@ namespace Brarenix.DraneVel.UI
                 }
                 actionEvent.SetOutData(retVal);
 
-                bool temp = !screen.DoNotShowAgain;
-                store.Write("InfoDialog", "Show", temp.ToString());
+                store.Write("InfoDialog", "Show", (!screen.DoNotShowAgain).ToString());
             }
             return true;
         }
