@@ -157,11 +157,8 @@ namespace PSQueueNet.CxFColors
                 Boolean dotted = false;
                 Boolean commaed = false;
                 // An empty colour element has no text, so detection runs again on the next node.
-                Boolean hasDot = node.InnerText.IndexOf('.') != -1;
-                dotted = hasDot;
-
-                Boolean hasComma = node.InnerText.IndexOf(',') != -1;
-                commaed = hasComma;
+                dotted = node.InnerText.IndexOf('.') != -1;
+                commaed = node.InnerText.IndexOf(',') != -1;
 
                 if (dotted)
                 {
@@ -200,20 +197,20 @@ namespace PSQueueNet.CxFColors
 
                 // A Name attribute that does not contain "FOGRA" is skipped, so named non-Fogra
                 // Lab entries are never loaded.
-                foreach (XmlNode ColorXXXNode in ColorCIELabNodeList)
+                foreach (XmlNode labNode in ColorCIELabNodeList)
                 {
-                    XmlAttribute ColorAttrib = (XmlAttribute)ColorXXXNode.Attributes.GetNamedItem("Name");
+                    XmlAttribute ColorAttrib = (XmlAttribute)labNode.Attributes.GetNamedItem("Name");
 
                     // CIE LAB COLOR
 
                     if (ColorAttrib == null)
                     {
-                        LoadColorValues(ColorXXXNode, ref ColorValuesLAB);
+                        LoadColorValues(labNode, ref ColorValuesLAB);
                     }
                     // FOGRA-39L COLOR
                     else if (ColorAttrib.Value.ToUpper().Contains("FOGRA"))
                     {
-                        LoadColorValues(ColorXXXNode, ref ColorValuesFogra);
+                        LoadColorValues(labNode, ref ColorValuesFogra);
                         // If several Fogra entries appear, their values all accumulate in one list
                         // and the last name wins, which then fails the count check of 3.
                         ColorNameFogra = ColorAttrib.Value;
