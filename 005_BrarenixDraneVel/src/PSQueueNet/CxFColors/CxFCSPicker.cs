@@ -19,11 +19,11 @@ namespace PSQueueNet.CxFColors
         public CxFCSPicker(CxFFile cxf_File, ref List<string> args)
         {
             // need to deteremine the color space(s) availble
-            string message = args.Count() > 0 ? args[0] : "";
+            string title = args.Count() > 0 ? args[0] : "";
             string colorSpaceNotAvailMessage = args.Count() > 1 ? args[1] : "";
             string noColorSpacesMessage = args.Count() > 2 ? args[2] : "";
 
-            CxFCSPickerDlg cxfCSPickerDlg = new CxFCSPickerDlg(message);
+            CxFCSPickerDlg cxfCSPickerDlg = new CxFCSPickerDlg(title);
             if (cxf_File.m_CxFColors.Count() > 0)
             {// get colour spaces from file
                 // Availability is judged from the first colour only, so later colours may lack the
