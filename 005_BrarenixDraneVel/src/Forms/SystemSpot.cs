@@ -54,11 +54,11 @@ namespace Brarenix.DraneVel.Forms
         /// </summary>
         private void SetColumsName(ref DataGridView dataGridView, string szCurCol, string szNewCol, int nMinimumWidth)
         {
-            DataGridViewColumn columns = dataGridView.Columns[szCurCol];
-            columns.HeaderText = szNewCol;
-            columns.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleCenter;
-            columns.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
-            columns.MinimumWidth = nMinimumWidth;
+            DataGridViewColumn column = dataGridView.Columns[szCurCol];
+            column.HeaderText = szNewCol;
+            column.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleCenter;
+            column.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
+            column.MinimumWidth = nMinimumWidth;
         }
 
         private void OnLoadForm(object sender, EventArgs e)
