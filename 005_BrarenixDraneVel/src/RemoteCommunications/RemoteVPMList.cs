@@ -93,10 +93,10 @@ namespace Brarenix.DraneVel.RemoteCommunications
                 // Save the info
                 index += 1;
                 store.Write(REMOTE_HEADER, "VPM" + index, item.Key.ToString());
-                string spot = REMOTE_HEADER + "-" + item.Key.ToString();
-                store.Write(spot, "IsLocal", item.Value.IsLocal.ToString());
-                store.Write(spot, "Name", item.Value.VPMName);
-                store.Write(spot, "type", item.Value.GetType().ToString());
+                string section = REMOTE_HEADER + "-" + item.Key.ToString();
+                store.Write(section, "IsLocal", item.Value.IsLocal.ToString());
+                store.Write(section, "Name", item.Value.VPMName);
+                store.Write(section, "type", item.Value.GetType().ToString());
             }
             store.Write(REMOTE_HEADER, "Number of Remote", index.ToString());
         }
@@ -134,10 +134,10 @@ namespace Brarenix.DraneVel.RemoteCommunications
                     {
                         try
                         {
-                            string spot = REMOTE_HEADER + "-" + uri.ToString();
+                            string section = REMOTE_HEADER + "-" + uri.ToString();
 
                             string typeStr;
-                            store.Read(spot, "type", out typeStr);
+                            store.Read(section, "type", out typeStr);
 
                             Type type = Type.GetType(typeStr);
 
@@ -160,9 +160,9 @@ namespace Brarenix.DraneVel.RemoteCommunications
                                         remoteInfo.Info = null;
 
                                         string readIsLocal;
-                                        store.Read(spot, "IsLocal", out readIsLocal);
+                                        store.Read(section, "IsLocal", out readIsLocal);
                                         string readName;
-                                        store.Read(spot, "Name", out readName);
+                                        store.Read(section, "Name", out readName);
                                         remoteInfo.CachedVPMName = readName;
                                         bool isLocal = false;
                                         if (bool.TryParse(readIsLocal, out isLocal))
