@@ -30,8 +30,8 @@ namespace Brarenix.DraneVel.OEM
         {
             try
             {
-                string default_file_dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Brarenix\\kitcut.ini");
-                IniFile ini = new IniFile(default_file_dir);
+                string ini_file_path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Brarenix\\kitcut.ini");
+                IniFile ini = new IniFile(ini_file_path);
                 ini.Write("I_BOX_PRT", this.IBoxPrtTextBox.Text.Trim(), "DEFAULTS");
                 ini.Write("I_CR_PRT", this.ICrPrtTextBox.Text.Trim(), "DEFAULTS");
                 ini.Write("I_CSLOC", this.ICslocTextBox.Text.Trim(), "DEFAULTS");

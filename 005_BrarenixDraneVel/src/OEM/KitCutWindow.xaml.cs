@@ -70,7 +70,7 @@ break;
             // DestroyWindow clears Instance.
             if (Instance != null) return;
 
-            string default_file_dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Brarenix\\kitcut.ini");
+            string ini_file_path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Brarenix\\kitcut.ini");
             string I_BOX_PRT = "NO23";
             string I_CR_PRT = "NO24";
             string I_CSLOC = "PPSF";
@@ -84,14 +84,14 @@ break;
             {
                 // The ini file is written with every default only when it is absent. The checks
                 // below also restore any single key that is present but blank.
-                if (!File.Exists(default_file_dir))
+                if (!File.Exists(ini_file_path))
                 {
-                    string dir = Path.GetDirectoryName(default_file_dir);
+                    string dir = Path.GetDirectoryName(ini_file_path);
                     if (!Directory.Exists(dir))
                     {
                         Directory.CreateDirectory(dir);
                     }
-                    using (StreamWriter fs = File.AppendText(default_file_dir))
+                    using (StreamWriter fs = File.AppendText(ini_file_path))
                     {
                         fs.WriteLine("[DEFAULTS]");
                         fs.WriteLine("I_BOX_PRT=" + I_BOX_PRT);
@@ -108,7 +108,7 @@ break;
 
                 // Each key is read, rewritten with the built-in value if empty, then read again.
                 // KitCutParams therefore never receives an empty string from the file.
-                IniFile ini = new IniFile(default_file_dir);
+                IniFile ini = new IniFile(ini_file_path);
                 //I_BOX_PRT
                 if (ini.Read("I_BOX_PRT", "DEFAULTS") == "")
                 {
