@@ -63,18 +63,18 @@ namespace InstallCompanion
 
         static void VisionQueue(string iniFilePath)
         {
-            IPGlobalProperties myEnvironment = IPGlobalProperties.GetIPGlobalProperties();
+            IPGlobalProperties ipProperties = IPGlobalProperties.GetIPGlobalProperties();
             // Mono on Linux reports "(none)" when the machine has no domain.
-            string myName = myEnvironment.HostName + "." + myEnvironment.DomainName.Replace("(none)", "");
+            string fullHostName = ipProperties.HostName + "." + ipProperties.DomainName.Replace("(none)", "");
 
             IniFile myIni = new IniFile(iniFilePath);
             
             myIni.Write("Number of Remote", "1", "Remote VPMS");
-            myIni.Write("VPM1", "net.tcp://" + myName + ":1314/mex", "remote VPMS");
+            myIni.Write("VPM1", "net.tcp://" + fullHostName + ":1314/mex", "remote VPMS");
 
-            string iniSection = "Remote VPMS-net.tcp://" + myName + ":1314/mex";
+            string iniSection = "Remote VPMS-net.tcp://" + fullHostName + ":1314/mex";
             myIni.Write("IsLocal", "True", iniSection);
-            myIni.Write("Name", "Production Spooler - " + myEnvironment.HostName, iniSection);
+            myIni.Write("Name", "Production Spooler - " + ipProperties.HostName, iniSection);
             myIni.Write("type", "Brarenix.DraneVel.RemoteCommunications.RemoteVPMInfo", iniSection);
         }
     }
