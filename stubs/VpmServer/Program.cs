@@ -31,9 +31,9 @@ namespace VpmServer
             ServiceEndpoint mex = host.AddServiceEndpoint(typeof(IMetadataExchange), MetadataExchangeBindings.CreateMexTcpBinding(), mexAddress);
             if (discovery)
             {
-                var scopes = new EndpointDiscoveryBehavior();
-                scopes.Scopes.Add(new Uri("net.tcp://www.vendor.example/vpm"));
-                mex.Behaviors.Add(scopes);
+                var discoveryBehavior = new EndpointDiscoveryBehavior();
+                discoveryBehavior.Scopes.Add(new Uri("net.tcp://www.vendor.example/vpm"));
+                mex.Behaviors.Add(discoveryBehavior);
                 host.Description.Behaviors.Add(new ServiceDiscoveryBehavior());
                 host.AddServiceEndpoint(new UdpDiscoveryEndpoint());
             }
