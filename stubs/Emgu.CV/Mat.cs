@@ -65,7 +65,7 @@ namespace Emgu.CV
         public void CopyTo<T>(T[] data) where T : struct
         {
             OpenCvSharp.Mat src = CvMat.IsContinuous() ? CvMat : CvMat.Clone();
-            int bytes = (int)Math.Min((long)src.Total() * src.ElemSize(), (long)data.Length * Marshal.SizeOf(typeof(T)));
+            int bytes = (int)Math.Min(src.Total() * src.ElemSize(), (long)data.Length * Marshal.SizeOf(typeof(T)));
             byte[] buffer = new byte[bytes];
             Marshal.Copy(src.Data, buffer, 0, bytes);
             GCHandle handle = GCHandle.Alloc(data, GCHandleType.Pinned);
