@@ -1411,8 +1411,8 @@ namespace FileShuffler
                         if (t.Type.IsHeaderFile()) headerType = t; //Have to create it last, because the filename is in the {LabelFilename}
                         else
                         {
-                            Log l_header = new Log(rule.Id);
-                            l_header.Transaction_Id = transaction_id;
+                            Log fileLog = new Log(rule.Id);
+                            fileLog.Transaction_Id = transaction_id;
 
                             foreach (ShufflerFile sourceFile in matchingFiles)
                             {
@@ -1439,7 +1439,7 @@ namespace FileShuffler
                                         Directory.CreateDirectory(folder_in);
                                     }
 
-                                    l_header.From = sourceFile.Filename;
+                                    fileLog.From = sourceFile.Filename;
                                     cs.Calculate(sourceFile, localPathTempPath);
                                     // generating header file:
                                     string filenameOnly = System.IO.Path.GetFileNameWithoutExtension(sourceFile.Filename);
@@ -1460,19 +1460,19 @@ namespace FileShuffler
                                             case (int)HEADER_FILETYPE.PREDEFINED: //Pre-Defined.jhdr
                                                 string dest_folder_predefined = NormalizeDirectory(headerType.Folder);
                                                 destHeaderFile = dest_folder_predefined + filenameOnly + ".jhdr";
-                                                l_header = new Log(rule.Id);
-                                                l_header.From = ActionPath + headerType.Action_filename + ".jhdr"; //original filename for pre-configured header files in actions
-                                                l_header.Transaction_Id = transaction_id;
-                                                l_header.To = destHeaderFile;
-                                                l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Copied Header File from") + ":" + " " + l_header.From;
-                                                if (File.Exists(l_header.To))
+                                                fileLog = new Log(rule.Id);
+                                                fileLog.From = ActionPath + headerType.Action_filename + ".jhdr"; //original filename for pre-configured header files in actions
+                                                fileLog.Transaction_Id = transaction_id;
+                                                fileLog.To = destHeaderFile;
+                                                fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Copied Header File from") + ":" + " " + fileLog.From;
+                                                if (File.Exists(fileLog.To))
                                                 {
-                                                    File.Delete(l_header.To);
+                                                    File.Delete(fileLog.To);
                                                 }
-                                                File.Copy(l_header.From, l_header.To);
+                                                File.Copy(fileLog.From, fileLog.To);
 
-                                                l_header = Log.Add(l_header);
-                                                transaction_id = l_header.Transaction_Id;
+                                                fileLog = Log.Add(fileLog);
+                                                transaction_id = fileLog.Transaction_Id;
 
                                                 Pause();
                                                 break;
@@ -1486,13 +1486,13 @@ namespace FileShuffler
                                                 }
                                                 catch (Exception ex2)
                                                 {
-                                                    l_header = new Log(rule.Id);
-                                                    l_header.From = sourceFile.Filename;
-                                                    l_header.Transaction_Id = transaction_id;
-                                                    l_header.To = "";
-                                                    l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Failed to create Nordevik Header File for") + ":" + " " + l_header.From;
-                                                    l_header = Log.Add(l_header);
-                                                    transaction_id = l_header.Transaction_Id;
+                                                    fileLog = new Log(rule.Id);
+                                                    fileLog.From = sourceFile.Filename;
+                                                    fileLog.Transaction_Id = transaction_id;
+                                                    fileLog.To = "";
+                                                    fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Failed to create Nordevik Header File for") + ":" + " " + fileLog.From;
+                                                    fileLog = Log.Add(fileLog);
+                                                    transaction_id = fileLog.Transaction_Id;
                                                     continue;
                                                 }
                                                 string dest_folder_nordevik = NormalizeDirectory(headerType.Folder);
@@ -1503,13 +1503,13 @@ namespace FileShuffler
                                                 }
                                                 File.WriteAllText(destHeaderFile, headerContents);
 
-                                                l_header = new Log(rule.Id);
-                                                l_header.From = sourceFile.Filename;
-                                                l_header.Transaction_Id = transaction_id;
-                                                l_header.To = destHeaderFile;
-                                                l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Created Nordevik Header File for") + ":" + " " + l_header.From;
-                                                l_header = Log.Add(l_header);
-                                                transaction_id = l_header.Transaction_Id;
+                                                fileLog = new Log(rule.Id);
+                                                fileLog.From = sourceFile.Filename;
+                                                fileLog.Transaction_Id = transaction_id;
+                                                fileLog.To = destHeaderFile;
+                                                fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Created Nordevik Header File for") + ":" + " " + fileLog.From;
+                                                fileLog = Log.Add(fileLog);
+                                                transaction_id = fileLog.Transaction_Id;
 
                                                 Pause();
                                                 break;
@@ -1542,13 +1542,13 @@ namespace FileShuffler
                                                 }
                                                 catch (Exception ex1)
                                                 {
-                                                    l_header = new Log(rule.Id);
-                                                    l_header.From = sourceFile.Filename;
-                                                    l_header.Transaction_Id = transaction_id;
-                                                    l_header.To = "";
-                                                    l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Failed to create BrareNix Header file for") + ":" + " " + l_header.From + " . " + ex1.Message;
-                                                    l_header = Log.Add(l_header);
-                                                    transaction_id = l_header.Transaction_Id;
+                                                    fileLog = new Log(rule.Id);
+                                                    fileLog.From = sourceFile.Filename;
+                                                    fileLog.Transaction_Id = transaction_id;
+                                                    fileLog.To = "";
+                                                    fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Failed to create BrareNix Header file for") + ":" + " " + fileLog.From + " . " + ex1.Message;
+                                                    fileLog = Log.Add(fileLog);
+                                                    transaction_id = fileLog.Transaction_Id;
                                                     continue;
                                                 }
                                                 string dest_folder2 = NormalizeDirectory(headerType.Folder);
@@ -1559,13 +1559,13 @@ namespace FileShuffler
                                                 }
                                                 File.WriteAllText(destHeaderFile, headerContents);
 
-                                                l_header = new Log(rule.Id);
-                                                l_header.From = sourceFile.Filename;
-                                                l_header.Transaction_Id = transaction_id;
-                                                l_header.To = destHeaderFile;
-                                                l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Created BrareNix Header File for") + ":" + " " + l_header.From;
-                                                l_header = Log.Add(l_header);
-                                                transaction_id = l_header.Transaction_Id;
+                                                fileLog = new Log(rule.Id);
+                                                fileLog.From = sourceFile.Filename;
+                                                fileLog.Transaction_Id = transaction_id;
+                                                fileLog.To = destHeaderFile;
+                                                fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Created BrareNix Header File for") + ":" + " " + fileLog.From;
+                                                fileLog = Log.Add(fileLog);
+                                                transaction_id = fileLog.Transaction_Id;
 
                                                 Pause();
                                                 break;
@@ -1573,7 +1573,7 @@ namespace FileShuffler
                                     }
                                     // done generating header file
 
-                                    l_header.From = sourceFile.Filename;
+                                    fileLog.From = sourceFile.Filename;
                                     // generating copy or move file
                                     filenameOnly = System.IO.Path.GetFileNameWithoutExtension(sourceFile.Filename);
                                     if (sourceFile.RenameToFilename != "")
@@ -1613,31 +1613,31 @@ namespace FileShuffler
                                             splitProcess.WaitForExit();
 
                                             List<string> pdfFiles = GetPDFSplitFiles(xmlPath);
-                                            ProcessedFile p = new ProcessedFile(rule.Id, l_header.From, wasFTP, cs.Hash, cs.FileModified);
+                                            ProcessedFile p = new ProcessedFile(rule.Id, fileLog.From, wasFTP, cs.Hash, cs.FileModified);
                                             foreach (string file in pdfFiles)
                                             {
                                                 string simpleFilename = Path.GetFileName(file);
-                                                l_header = new Log(rule.Id);
-                                                l_header.From = sourceFile.Filename;
-                                                l_header.Transaction_Id = transaction_id;
-                                                l_header.To = folder_in + simpleFilename;
-                                                l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Create PDF file(split)");
-                                                l_header = Log.Add(l_header);
-                                                transaction_id = l_header.Transaction_Id;
+                                                fileLog = new Log(rule.Id);
+                                                fileLog.From = sourceFile.Filename;
+                                                fileLog.Transaction_Id = transaction_id;
+                                                fileLog.To = folder_in + simpleFilename;
+                                                fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Create PDF file(split)");
+                                                fileLog = Log.Add(fileLog);
+                                                transaction_id = fileLog.Transaction_Id;
                                             }
                                             // After a split, only type 1 actions delete the local
                                             // source. Remote sources are never deleted.
-                                            if (t.Type.Id == (int)ACTION_TYPES.MOVE && !wasFTP) sourceFilesToDelete.Add(l_header.From);
-                                            p.Log_Id = l_header.Id;
+                                            if (t.Type.Id == (int)ACTION_TYPES.MOVE && !wasFTP) sourceFilesToDelete.Add(fileLog.From);
+                                            p.Log_Id = fileLog.Id;
                                             processedFiles.Add(p);
 
                                             File.Delete(xmlPath);
                                         }
                                         catch (Exception ex)
                                         {
-                                            l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)PDF file") + " " + Brarenix.Localize.LocalizationManager.Localize("(*v*)Error") + ": " + ex.Message;
-                                            l_header = Log.Add(l_header);
-                                            transaction_id = l_header.Transaction_Id;
+                                            fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)PDF file") + " " + Brarenix.Localize.LocalizationManager.Localize("(*v*)Error") + ": " + ex.Message;
+                                            fileLog = Log.Add(fileLog);
+                                            transaction_id = fileLog.Transaction_Id;
                                         }
 
                                         cs.Cleanup();
@@ -1650,70 +1650,70 @@ namespace FileShuffler
 
                                     if (sourceFile.RenameToFilename != "")
                                     {
-                                        l_header.To = sourceFile.RenameToFilename;
+                                        fileLog.To = sourceFile.RenameToFilename;
                                     }
                                     else
                                     {
-                                        l_header.To = folder_in + filename;
+                                        fileLog.To = folder_in + filename;
                                     }
-                                    bool fileExists = File.Exists(l_header.To);
+                                    bool fileExists = File.Exists(fileLog.To);
                                     // A name chosen in the pre-pass also takes this branch. The
                                     // fileExists check therefore runs against the renamed path,
                                     // which did not exist when it was chosen.
                                     if (t.FileExistsAction == "overwrite" || sourceFile.RenameToFilename != "")
                                     {
-                                        ProcessedFile p = new ProcessedFile(rule.Id, l_header.From, wasFTP, cs.Hash, cs.FileModified);
+                                        ProcessedFile p = new ProcessedFile(rule.Id, fileLog.From, wasFTP, cs.Hash, cs.FileModified);
 
                                         if (fileExists)
                                         {
-                                            File.Delete(l_header.To);
-                                            l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File replaced");
+                                            File.Delete(fileLog.To);
+                                            fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File replaced");
                                         }
-                                        else if (t.Type.Id != (int)ACTION_TYPES.COPY && !wasFTP) l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File moved");
-                                        else l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File copied");
+                                        else if (t.Type.Id != (int)ACTION_TYPES.COPY && !wasFTP) fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File moved");
+                                        else fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File copied");
 
                                         if (wasFTP)
                                         {
-                                            File.Copy(cs.Filename, l_header.To);
+                                            File.Copy(cs.Filename, fileLog.To);
                                         }
                                         else
                                         {
-                                            File.Copy(l_header.From, l_header.To);
+                                            File.Copy(fileLog.From, fileLog.To);
                                         }
 
                                         // This test differs from the one in the branch below. Here
                                         // any action type except 2 queues the local source for
                                         // deletion, while below only type 1 does.
-                                        if (t.Type.Id != (int)ACTION_TYPES.COPY && !wasFTP) sourceFilesToDelete.Add(l_header.From);
+                                        if (t.Type.Id != (int)ACTION_TYPES.COPY && !wasFTP) sourceFilesToDelete.Add(fileLog.From);
 
-                                        l_header = Log.Add(l_header);
-                                        transaction_id = l_header.Transaction_Id;
-                                        p.Log_Id = l_header.Id;
+                                        fileLog = Log.Add(fileLog);
+                                        transaction_id = fileLog.Transaction_Id;
+                                        p.Log_Id = fileLog.Id;
                                         processedFiles.Add(p);
                                     }
                                     else if (!fileExists)
                                     {
-                                        ProcessedFile p = new ProcessedFile(rule.Id, l_header.From, wasFTP, cs.Hash, cs.FileModified);
+                                        ProcessedFile p = new ProcessedFile(rule.Id, fileLog.From, wasFTP, cs.Hash, cs.FileModified);
 
                                         if (wasFTP)
                                         {
-                                            File.Copy(cs.Filename, l_header.To);
+                                            File.Copy(cs.Filename, fileLog.To);
                                         }
                                         else
                                         {
-                                            File.Copy(l_header.From, l_header.To);
+                                            File.Copy(fileLog.From, fileLog.To);
                                         }
 
                                         if (t.Type.Id == (int)ACTION_TYPES.MOVE && !wasFTP)
                                         {
-                                            sourceFilesToDelete.Add(l_header.From);
-                                            l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File moved");
+                                            sourceFilesToDelete.Add(fileLog.From);
+                                            fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File moved");
                                         }
-                                        else l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File copied");
+                                        else fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File copied");
 
-                                        l_header = Log.Add(l_header);
-                                        transaction_id = l_header.Transaction_Id;
-                                        p.Log_Id = l_header.Id;
+                                        fileLog = Log.Add(fileLog);
+                                        transaction_id = fileLog.Transaction_Id;
+                                        p.Log_Id = fileLog.Id;
                                         processedFiles.Add(p);
                                     }
                                     else
@@ -1721,15 +1721,15 @@ namespace FileShuffler
                                         switch (t.FileExistsAction)
                                         {
                                             case "skip":
-                                                l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File skipped");
-                                                ProcessedFile p = new ProcessedFile(rule.Id, l_header.From, wasFTP, cs.Hash, cs.FileModified);
-                                                l_header = Log.Add(l_header);
-                                                transaction_id = l_header.Transaction_Id;
-                                                p.Log_Id = l_header.Id;
+                                                fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File skipped");
+                                                ProcessedFile p = new ProcessedFile(rule.Id, fileLog.From, wasFTP, cs.Hash, cs.FileModified);
+                                                fileLog = Log.Add(fileLog);
+                                                transaction_id = fileLog.Transaction_Id;
+                                                p.Log_Id = fileLog.Id;
                                                 processedFiles.Add(p);
                                                 break;
                                             case "rename":
-                                                FileInfo fi = new FileInfo(l_header.To);
+                                                FileInfo fi = new FileInfo(fileLog.To);
                                                 StringBuilder rootName = new StringBuilder(fi.DirectoryName + "\\");
                                                 string[] chunks = fi.Name.Split('.');
                                                 // As in the pre-pass above, "a.b.c.pdf" gives the
@@ -1749,27 +1749,27 @@ namespace FileShuffler
                                                     newName = rootName.ToString() + copyCount + fi.Extension;
                                                     copyCount++;
                                                 }
-                                                l_header.To = newName;
-                                                ProcessedFile p2 = new ProcessedFile(rule.Id, l_header.From, wasFTP, cs.Hash, cs.FileModified);
+                                                fileLog.To = newName;
+                                                ProcessedFile p2 = new ProcessedFile(rule.Id, fileLog.From, wasFTP, cs.Hash, cs.FileModified);
                                                 if (wasFTP)
                                                 {
-                                                    File.Copy(cs.Filename, l_header.To);
+                                                    File.Copy(cs.Filename, fileLog.To);
                                                 }
                                                 else
                                                 {
-                                                    File.Copy(l_header.From, l_header.To);
+                                                    File.Copy(fileLog.From, fileLog.To);
                                                 }
 
                                                 if (t.Type.Id == (int)ACTION_TYPES.MOVE && !wasFTP)
                                                 {
-                                                    sourceFilesToDelete.Add(l_header.From);
-                                                    l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File moved");
+                                                    sourceFilesToDelete.Add(fileLog.From);
+                                                    fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File moved");
                                                 }
-                                                else l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File copied");
+                                                else fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File copied");
 
-                                                l_header = Log.Add(l_header);
-                                                transaction_id = l_header.Transaction_Id;
-                                                p2.Log_Id = l_header.Id;
+                                                fileLog = Log.Add(fileLog);
+                                                transaction_id = fileLog.Transaction_Id;
+                                                p2.Log_Id = fileLog.Id;
                                                 processedFiles.Add(p2);
                                                 break;
                                         }
@@ -1789,14 +1789,14 @@ namespace FileShuffler
                                     switch (t.Type.Id)//export
                                     {
                                         case (int)ACTION_TYPES.MOVE: //move
-                                            l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Failed to move file:") + " " + l_header.From + " " + Brarenix.Localize.LocalizationManager.Localize("(*v*)To") + ": " + l_header.To + " " + Brarenix.Localize.LocalizationManager.Localize("(*v*)Error") + ": " + ex.Message;
-                                            l_header = Log.Add(l_header);
-                                            transaction_id = l_header.Transaction_Id;
+                                            fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Failed to move file:") + " " + fileLog.From + " " + Brarenix.Localize.LocalizationManager.Localize("(*v*)To") + ": " + fileLog.To + " " + Brarenix.Localize.LocalizationManager.Localize("(*v*)Error") + ": " + ex.Message;
+                                            fileLog = Log.Add(fileLog);
+                                            transaction_id = fileLog.Transaction_Id;
                                             break;
                                         case (int)ACTION_TYPES.COPY: //copy
-                                            l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Failed to copy file:") + " " + l_header.From + " " + Brarenix.Localize.LocalizationManager.Localize("(*v*)To") + ": " + l_header.To + " " + Brarenix.Localize.LocalizationManager.Localize("(*v*)Error") + ": " + ex.Message;
-                                            l_header = Log.Add(l_header);
-                                            transaction_id = l_header.Transaction_Id;
+                                            fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Failed to copy file:") + " " + fileLog.From + " " + Brarenix.Localize.LocalizationManager.Localize("(*v*)To") + ": " + fileLog.To + " " + Brarenix.Localize.LocalizationManager.Localize("(*v*)Error") + ": " + ex.Message;
+                                            fileLog = Log.Add(fileLog);
+                                            transaction_id = fileLog.Transaction_Id;
                                             break;
                                     }
                                 }
@@ -1898,20 +1898,20 @@ namespace FileShuffler
 
         public static int CopyActionFile(int rule_id, int transaction_id, string fromFile, string toFile)
         {
-            Log l_header = new Log(rule_id);
-            l_header.From = fromFile;
-            l_header.Transaction_Id = transaction_id;
-            l_header.To = toFile;
-            l_header.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Copied Action File") + ":" + " " + l_header.From;
+            Log fileLog = new Log(rule_id);
+            fileLog.From = fromFile;
+            fileLog.Transaction_Id = transaction_id;
+            fileLog.To = toFile;
+            fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Copied Action File") + ":" + " " + fileLog.From;
             if (File.Exists(toFile))
             {
                 File.Delete(toFile);
             }
             File.Copy(fromFile, toFile);
 
-            l_header = Log.Add(l_header);
+            fileLog = Log.Add(fileLog);
 
-            return l_header.Transaction_Id;
+            return fileLog.Transaction_Id;
         }
 
         public static void Cleanup(int months)
