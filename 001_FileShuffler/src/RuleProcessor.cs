@@ -336,7 +336,7 @@ namespace FileShuffler
             {
                 foreach (Folder f in rule.Folders)
                 {
-                    List<ShufflerFile> matchingFolders = new List<ShufflerFile>();
+                    List<ShufflerFile> fileMatches = new List<ShufflerFile>();
 
                     if (f.Path.ToLower().StartsWith("sftp")
                         || f.Path.ToLower().StartsWith("ftp"))
@@ -510,7 +510,7 @@ namespace FileShuffler
                                     // modified holds one entry for each name in list and in the
                                     // same order. FTP entries use default(DateTime) because the
                                     // listing gives no dates.
-                                    matchingFolders.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[fileCntr]));
+                                    fileMatches.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[fileCntr]));
 
                                     fileCntr++;
                                 }
@@ -520,7 +520,7 @@ namespace FileShuffler
                                 int conditionLoopCounter = 0;
                                 foreach (RuleCondition c in rule.Conditions)
                                 {
-                                    List<ShufflerFile> conditionMatchingFolders = new List<ShufflerFile>();
+                                    List<ShufflerFile> conditionMatches = new List<ShufflerFile>();
                                     string[] conditionMatchingFiles = new string[0];
                                     switch (c.Type.Id)
                                     {
@@ -534,25 +534,25 @@ namespace FileShuffler
                                                         {
                                                             // list.IndexOf returns the first match, so a name
                                                             // listed twice gets the date of its first entry.
-                                                            conditionMatchingFolders.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
+                                                            conditionMatches.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
                                                         }
                                                         break;
                                                     case 2: //equal
                                                         if (System.IO.Path.GetFileNameWithoutExtension(name).ToLower() == c.Text.ToLower())
                                                         {
-                                                            conditionMatchingFolders.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
+                                                            conditionMatches.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
                                                         }
                                                         break;
                                                     case 3: //starts with
                                                         if (name.ToLower().StartsWith(c.Text.ToLower()))
                                                         {
-                                                            conditionMatchingFolders.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
+                                                            conditionMatches.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
                                                         }
                                                         break;
                                                     case 4: //ends with
                                                         if (System.IO.Path.GetFileNameWithoutExtension(name).ToLower().EndsWith(c.Text.ToLower()))
                                                         {
-                                                            conditionMatchingFolders.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
+                                                            conditionMatches.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
                                                         }
                                                         break;
                                                 }
@@ -572,7 +572,7 @@ namespace FileShuffler
 
                                                     if (fileExtension.ToLower() == checkExtentsion)
                                                     {
-                                                        conditionMatchingFolders.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
+                                                        conditionMatches.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
                                                     }
                                                 }
                                             }
@@ -632,7 +632,7 @@ namespace FileShuffler
                                                     if (fileDate < from_date
                                                         && fileDate <= to_date)
                                                     {
-                                                        conditionMatchingFolders.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
+                                                        conditionMatches.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
                                                     }
                                                 }
                                                 else // newer than
@@ -640,7 +640,7 @@ namespace FileShuffler
                                                     if (fileDate > from_date
                                                         && fileDate <= to_date)
                                                     {
-                                                        conditionMatchingFolders.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
+                                                        conditionMatches.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
                                                     }
                                                 }
                                             }
@@ -654,25 +654,25 @@ namespace FileShuffler
                                                     case 1: //contains
                                                         if (name.ToLower().IndexOf(barcode.ToLower()) > -1)
                                                         {
-                                                            conditionMatchingFolders.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
+                                                            conditionMatches.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
                                                         }
                                                         break;
                                                     case 2: //equal
                                                         if (System.IO.Path.GetFileNameWithoutExtension(name).ToLower() == barcode.ToLower())
                                                         {
-                                                            conditionMatchingFolders.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
+                                                            conditionMatches.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
                                                         }
                                                         break;
                                                     case 3: //starts with
                                                         if (name.ToLower().StartsWith(barcode.ToLower()))
                                                         {
-                                                            conditionMatchingFolders.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
+                                                            conditionMatches.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
                                                         }
                                                         break;
                                                     case 4: //ends with
                                                         if (System.IO.Path.GetFileNameWithoutExtension(name).ToLower().EndsWith(barcode.ToLower()))
                                                         {
-                                                            conditionMatchingFolders.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
+                                                            conditionMatches.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
                                                         }
                                                         break;
                                                 }
@@ -708,7 +708,7 @@ namespace FileShuffler
                                                         ShufflerFile safile = new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]);
                                                         safile.pdfPageCount = pageCount;
                                                         safile.IsPDFSplit = true;
-                                                        conditionMatchingFolders.Add(safile);
+                                                        conditionMatches.Add(safile);
                                                     }
                                                 }
                                             }
@@ -719,13 +719,13 @@ namespace FileShuffler
                                         // The first condition seeds the set. Later barcode
                                         // conditions narrow it by intersecting, whatever the rule
                                         // type.
-                                        if (matchingFolders.Count == 0 && conditionLoopCounter == 0)
+                                        if (fileMatches.Count == 0 && conditionLoopCounter == 0)
                                         {
-                                            matchingFolders = conditionMatchingFolders;
+                                            fileMatches = conditionMatches;
                                         }
                                         else
                                         {
-                                            matchingFolders = ShufflerFile.Intersect(matchingFolders, conditionMatchingFolders);
+                                            fileMatches = ShufflerFile.Intersect(fileMatches, conditionMatches);
                                         }
                                     }
                                     else
@@ -733,17 +733,17 @@ namespace FileShuffler
                                         switch (rule.Type.Id)
                                         {
                                             case 2: //PULL and
-                                                if (matchingFolders.Count == 0 && conditionLoopCounter == 0)
+                                                if (fileMatches.Count == 0 && conditionLoopCounter == 0)
                                                 {
-                                                    matchingFolders = conditionMatchingFolders;
+                                                    fileMatches = conditionMatches;
                                                 }
                                                 else
                                                 {
-                                                    matchingFolders = ShufflerFile.Intersect(matchingFolders, conditionMatchingFolders);
+                                                    fileMatches = ShufflerFile.Intersect(fileMatches, conditionMatches);
                                                 }
                                                 break;
                                             case 3: //PULL or
-                                                matchingFolders = ShufflerFile.Merge(matchingFolders, conditionMatchingFolders);
+                                                fileMatches = ShufflerFile.Merge(fileMatches, conditionMatches);
                                                 break;
                                         }
                                     }
@@ -807,7 +807,7 @@ namespace FileShuffler
 
                                     foreach (FileInfo file in files)
                                     {
-                                        matchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                        fileMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                     }
                                 }
                                 else
@@ -815,7 +815,7 @@ namespace FileShuffler
                                     int conditionLoopCounter = 0;
                                     foreach (RuleCondition c in rule.Conditions)
                                     {
-                                        List<ShufflerFile> conditionMatchingFolders = new List<ShufflerFile>();
+                                        List<ShufflerFile> conditionMatches = new List<ShufflerFile>();
                                         string[] conditionMatchingFiles = new string[0];
 
                                         switch (c.Type.Id)
@@ -845,25 +845,25 @@ namespace FileShuffler
                                                             case 1: //contains
                                                                 if (fileNameWithoutExtention.Contains(c.Text.ToLower()))
                                                                 {
-                                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 2: //equal
                                                                 if (fileNameWithoutExtention == c.Text.ToLower())
                                                                 {
-                                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 3: //starts with
                                                                 if (fileNameWithoutExtention.IndexOf(c.Text.ToLower()) == 0)
                                                                 {
-                                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 4: //ends with
                                                                 if (fileNameWithoutExtention.EndsWith(c.Text.ToLower()))
                                                                 {
-                                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                         }
@@ -892,25 +892,25 @@ namespace FileShuffler
                                                             case 1: //contains
                                                                 if (fileNameWithoutExtention.Contains(c.Text.ToLower()))
                                                                 {
-                                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 2: //equal
                                                                 if (fileNameWithoutExtention == c.Text.ToLower())
                                                                 {
-                                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 3: //starts with
                                                                 if (fileNameWithoutExtention.IndexOf(c.Text.ToLower()) == 0)
                                                                 {
-                                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 4: //ends with
                                                                 if (fileNameWithoutExtention.EndsWith(c.Text.ToLower()))
                                                                 {
-                                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                         }
@@ -945,7 +945,7 @@ namespace FileShuffler
 
                                                         if (checkExtension == fileExtension)
                                                         {
-                                                            conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                            conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                         }
                                                     }
                                                 }
@@ -972,7 +972,7 @@ namespace FileShuffler
 
                                                         if (checkExtension == fileExtension)
                                                         {
-                                                            conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                            conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                         }
                                                     }
                                                 }
@@ -1044,7 +1044,7 @@ namespace FileShuffler
 
                                                 foreach (FileInfo file in validFileInfos)
                                                 {
-                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                 }
 
                                                 break;
@@ -1072,7 +1072,7 @@ namespace FileShuffler
                                                             case 1: //contains
                                                                 if (file.FullName.ToLower().Contains(barcode.ToLower()))
                                                                 {
-                                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 2: //equal
@@ -1080,13 +1080,13 @@ namespace FileShuffler
                                                                 // equal to the full path.
                                                                 if (fileNameWithoutExtention == barcode.ToLower() || file.FullName.ToLower() == barcode.ToLower())
                                                                 {
-                                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 3: //starts with
                                                                 if (file.Name.ToLower().StartsWith(barcode.ToLower()))
                                                                 {
-                                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 4: //ends with
@@ -1094,7 +1094,7 @@ namespace FileShuffler
                                                                 // barcode.
                                                                 if (fileNameWithoutExtention.EndsWith(barcode.ToLower()) || file.FullName.ToLower().IndexOf(barcode.ToLower())==0)
                                                                 {
-                                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                         }
@@ -1123,25 +1123,25 @@ namespace FileShuffler
                                                             case 1: //contains
                                                                 if (file.FullName.ToLower().Contains(barcode.ToLower()))
                                                                 {
-                                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 2: //equal
                                                                 if (fileNameWithoutExtention == barcode.ToLower() || file.FullName.ToLower() == barcode.ToLower())
                                                                 {
-                                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 3: //starts with
                                                                 if (file.Name.ToLower().StartsWith(barcode.ToLower()))
                                                                 {
-                                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 4: //ends with
                                                                 if (fileNameWithoutExtention.EndsWith(barcode.ToLower()) || file.FullName.ToLower().IndexOf(barcode.ToLower()) == 0)
                                                                 {
-                                                                    conditionMatchingFolders.Add(new ShufflerFile(file.FullName, "", "", ""));
+                                                                    conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                         }
@@ -1190,7 +1190,7 @@ namespace FileShuffler
                                                             ShufflerFile safile = new ShufflerFile(file.FullName, "", "", "");
                                                             safile.pdfPageCount = pageCount;
                                                             safile.IsPDFSplit = true;
-                                                            conditionMatchingFolders.Add(safile);
+                                                            conditionMatches.Add(safile);
                                                         }
                                                     }
                                                 }
@@ -1219,7 +1219,7 @@ namespace FileShuffler
                                                             ShufflerFile safile = new ShufflerFile(file.FullName, "", "", "");
                                                             safile.pdfPageCount = pageCount;
                                                             safile.IsPDFSplit = true;
-                                                            conditionMatchingFolders.Add(safile);
+                                                            conditionMatches.Add(safile);
                                                         }
                                                     }
                                                 }
@@ -1287,13 +1287,13 @@ namespace FileShuffler
 
                                         if (c.Type.Id == 5)
                                         {
-                                            if (matchingFolders.Count == 0 && conditionLoopCounter == 0)
+                                            if (fileMatches.Count == 0 && conditionLoopCounter == 0)
                                             {
-                                                matchingFolders = conditionMatchingFolders;
+                                                fileMatches = conditionMatches;
                                             }
                                             else
                                             {
-                                                matchingFolders = ShufflerFile.Intersect(matchingFolders, conditionMatchingFolders);
+                                                fileMatches = ShufflerFile.Intersect(fileMatches, conditionMatches);
                                             }
                                         }
                                         else
@@ -1301,17 +1301,17 @@ namespace FileShuffler
                                             switch (rule.Type.Id)
                                             {
                                                 case 2: //PULL and
-                                                    if (matchingFolders.Count == 0 && conditionLoopCounter == 0)
+                                                    if (fileMatches.Count == 0 && conditionLoopCounter == 0)
                                                     {
-                                                        matchingFolders = conditionMatchingFolders;
+                                                        fileMatches = conditionMatches;
                                                     }
                                                     else
                                                     {
-                                                        matchingFolders = ShufflerFile.Intersect(matchingFolders, conditionMatchingFolders);
+                                                        fileMatches = ShufflerFile.Intersect(fileMatches, conditionMatches);
                                                     }
                                                     break;
                                                 case 3: //PULL or
-                                                    matchingFolders = ShufflerFile.Merge(matchingFolders, conditionMatchingFolders);
+                                                    fileMatches = ShufflerFile.Merge(fileMatches, conditionMatches);
                                                     break;
                                             }
                                         }
@@ -1334,7 +1334,7 @@ namespace FileShuffler
                     }
 
                     // A file found in several folders is merged, so it is processed once.
-                    MergedFiles = ShufflerFile.Merge(matchingFolders, MergedFiles);
+                    MergedFiles = ShufflerFile.Merge(fileMatches, MergedFiles);
                 }
 
                 matchingFiles = MergedFiles;
