@@ -1425,10 +1425,10 @@ namespace FileShuffler
                                     folder_in = folder_in.Replace("/", "\\");
                                     if (folder_in[folder_in.Length - 1] != '\\') folder_in += "\\";
 
-                                    bool wasFTP = false;
+                                    bool isRemote = false;
                                     if (sourceFile.Filename.ToLower().StartsWith("https") || sourceFile.Filename.ToLower().StartsWith("http") || sourceFile.Filename.ToLower().StartsWith("ftp") || sourceFile.Filename.ToLower().StartsWith("sftp"))
                                     {
-                                        wasFTP = true;
+                                        isRemote = true;
                                     }
 
                                     string filename = System.IO.Path.GetFileName(sourceFile.Filename);
@@ -1599,7 +1599,7 @@ namespace FileShuffler
                                             string fileName = sourceFile.Filename;
                                             // For remote sources the splitter is given cs.Filename
                                             // and not the remote URL.
-                                            if (wasFTP) fileName = cs.Filename;
+                                            if (isRemote) fileName = cs.Filename;
 
                                             // The arguments are: page count, source, result XML
                                             // path, target folder, and wait seconds. folder_in
@@ -1613,7 +1613,7 @@ namespace FileShuffler
                                             splitProcess.WaitForExit();
 
                                             List<string> pdfFiles = GetPDFSplitFiles(xmlPath);
-                                            ProcessedFile p = new ProcessedFile(rule.Id, fileLog.From, wasFTP, cs.Hash, cs.FileModified);
+                                            ProcessedFile p = new ProcessedFile(rule.Id, fileLog.From, isRemote, cs.Hash, cs.FileModified);
                                             foreach (string file in pdfFiles)
                                             {
                                                 string simpleFilename = Path.GetFileName(file);
@@ -1627,7 +1627,7 @@ namespace FileShuffler
                                             }
                                             // After a split, only type 1 actions delete the local
                                             // source. Remote sources are never deleted.
-                                            if (t.Type.Id == (int)ACTION_TYPES.MOVE && !wasFTP) sourceFilesToDelete.Add(fileLog.From);
+                                            if (t.Type.Id == (int)ACTION_TYPES.MOVE && !isRemote) sourceFilesToDelete.Add(fileLog.From);
                                             p.Log_Id = fileLog.Id;
                                             processedFiles.Add(p);
 
@@ -1662,17 +1662,17 @@ namespace FileShuffler
                                     // which did not exist when it was chosen.
                                     if (t.FileExistsAction == "overwrite" || sourceFile.RenameToFilename != "")
                                     {
-                                        ProcessedFile p = new ProcessedFile(rule.Id, fileLog.From, wasFTP, cs.Hash, cs.FileModified);
+                                        ProcessedFile p = new ProcessedFile(rule.Id, fileLog.From, isRemote, cs.Hash, cs.FileModified);
 
                                         if (fileExists)
                                         {
                                             File.Delete(fileLog.To);
                                             fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File replaced");
                                         }
-                                        else if (t.Type.Id != (int)ACTION_TYPES.COPY && !wasFTP) fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File moved");
+                                        else if (t.Type.Id != (int)ACTION_TYPES.COPY && !isRemote) fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File moved");
                                         else fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File copied");
 
-                                        if (wasFTP)
+                                        if (isRemote)
                                         {
                                             File.Copy(cs.Filename, fileLog.To);
                                         }
@@ -1684,7 +1684,7 @@ namespace FileShuffler
                                         // This test differs from the one in the branch below. Here
                                         // any action type except 2 queues the local source for
                                         // deletion, while below only type 1 does.
-                                        if (t.Type.Id != (int)ACTION_TYPES.COPY && !wasFTP) sourceFilesToDelete.Add(fileLog.From);
+                                        if (t.Type.Id != (int)ACTION_TYPES.COPY && !isRemote) sourceFilesToDelete.Add(fileLog.From);
 
                                         fileLog = Log.Add(fileLog);
                                         transaction_id = fileLog.Transaction_Id;
@@ -1693,9 +1693,9 @@ namespace FileShuffler
                                     }
                                     else if (!fileExists)
                                     {
-                                        ProcessedFile p = new ProcessedFile(rule.Id, fileLog.From, wasFTP, cs.Hash, cs.FileModified);
+                                        ProcessedFile p = new ProcessedFile(rule.Id, fileLog.From, isRemote, cs.Hash, cs.FileModified);
 
-                                        if (wasFTP)
+                                        if (isRemote)
                                         {
                                             File.Copy(cs.Filename, fileLog.To);
                                         }
@@ -1704,7 +1704,7 @@ namespace FileShuffler
                                             File.Copy(fileLog.From, fileLog.To);
                                         }
 
-                                        if (t.Type.Id == (int)ACTION_TYPES.MOVE && !wasFTP)
+                                        if (t.Type.Id == (int)ACTION_TYPES.MOVE && !isRemote)
                                         {
                                             sourceFilesToDelete.Add(fileLog.From);
                                             fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File moved");
@@ -1722,7 +1722,7 @@ namespace FileShuffler
                                         {
                                             case "skip":
                                                 fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File skipped");
-                                                ProcessedFile p = new ProcessedFile(rule.Id, fileLog.From, wasFTP, cs.Hash, cs.FileModified);
+                                                ProcessedFile p = new ProcessedFile(rule.Id, fileLog.From, isRemote, cs.Hash, cs.FileModified);
                                                 fileLog = Log.Add(fileLog);
                                                 transaction_id = fileLog.Transaction_Id;
                                                 p.Log_Id = fileLog.Id;
@@ -1750,8 +1750,8 @@ namespace FileShuffler
                                                     copyCount++;
                                                 }
                                                 fileLog.To = newName;
-                                                ProcessedFile p2 = new ProcessedFile(rule.Id, fileLog.From, wasFTP, cs.Hash, cs.FileModified);
-                                                if (wasFTP)
+                                                ProcessedFile p2 = new ProcessedFile(rule.Id, fileLog.From, isRemote, cs.Hash, cs.FileModified);
+                                                if (isRemote)
                                                 {
                                                     File.Copy(cs.Filename, fileLog.To);
                                                 }
@@ -1760,7 +1760,7 @@ namespace FileShuffler
                                                     File.Copy(fileLog.From, fileLog.To);
                                                 }
 
-                                                if (t.Type.Id == (int)ACTION_TYPES.MOVE && !wasFTP)
+                                                if (t.Type.Id == (int)ACTION_TYPES.MOVE && !isRemote)
                                                 {
                                                     sourceFilesToDelete.Add(fileLog.From);
                                                     fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)File moved");
