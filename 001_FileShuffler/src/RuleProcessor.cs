@@ -705,10 +705,10 @@ namespace FileShuffler
                                                     fileExtension = fileExtension.Substring(1, fileExtension.Length - 1);
                                                     if (fileExtension.ToLower() == "pdf")
                                                     {
-                                                        ShufflerFile safile = new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]);
-                                                        safile.pdfPageCount = pageCount;
-                                                        safile.IsPDFSplit = true;
-                                                        conditionMatches.Add(safile);
+                                                        ShufflerFile splitFile = new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]);
+                                                        splitFile.pdfPageCount = pageCount;
+                                                        splitFile.IsPDFSplit = true;
+                                                        conditionMatches.Add(splitFile);
                                                     }
                                                 }
                                             }
@@ -1187,10 +1187,10 @@ namespace FileShuffler
 
                                                         if ("pdf" == fileExtension)
                                                         {
-                                                            ShufflerFile safile = new ShufflerFile(file.FullName, "", "", "");
-                                                            safile.pdfPageCount = pageCount;
-                                                            safile.IsPDFSplit = true;
-                                                            conditionMatches.Add(safile);
+                                                            ShufflerFile splitFile = new ShufflerFile(file.FullName, "", "", "");
+                                                            splitFile.pdfPageCount = pageCount;
+                                                            splitFile.IsPDFSplit = true;
+                                                            conditionMatches.Add(splitFile);
                                                         }
                                                     }
                                                 }
@@ -1216,10 +1216,10 @@ namespace FileShuffler
 
                                                         if ("pdf" == fileExtension)
                                                         {
-                                                            ShufflerFile safile = new ShufflerFile(file.FullName, "", "", "");
-                                                            safile.pdfPageCount = pageCount;
-                                                            safile.IsPDFSplit = true;
-                                                            conditionMatches.Add(safile);
+                                                            ShufflerFile splitFile = new ShufflerFile(file.FullName, "", "", "");
+                                                            splitFile.pdfPageCount = pageCount;
+                                                            splitFile.IsPDFSplit = true;
+                                                            conditionMatches.Add(splitFile);
                                                         }
                                                     }
                                                 }
@@ -1348,14 +1348,14 @@ namespace FileShuffler
                     // the header after the renamed file.
                     foreach (ShufflerFile sourceFile in matchingFiles)
                     {
-                        string folder_in = t.Folder;
-                        folder_in = folder_in.Replace("/", "\\");
+                        string targetFolder = t.Folder;
+                        targetFolder = targetFolder.Replace("/", "\\");
                         // An empty action folder throws here, and the outer catch then ends the
                         // whole run.
-                        if (folder_in[folder_in.Length - 1] != '\\') folder_in += "\\";
+                        if (targetFolder[targetFolder.Length - 1] != '\\') targetFolder += "\\";
                         string filename = System.IO.Path.GetFileName(sourceFile.Filename);
                         string fileExtension = System.IO.Path.GetExtension(sourceFile.Filename);
-                        string toPath = folder_in + filename;
+                        string toPath = targetFolder + filename;
 
                         if (File.Exists(toPath) && !t.Type.IsHeaderFile())
                         {
@@ -1421,9 +1421,9 @@ namespace FileShuffler
                                     string renamed;
                                     sourceFile.RenameToFilename = renameTo.TryGetValue(Tuple.Create(t, sourceFile), out renamed) ? renamed : "";
                                     totalFilesFound++;
-                                    string folder_in = t.Folder;
-                                    folder_in = folder_in.Replace("/", "\\");
-                                    if (folder_in[folder_in.Length - 1] != '\\') folder_in += "\\";
+                                    string targetFolder = t.Folder;
+                                    targetFolder = targetFolder.Replace("/", "\\");
+                                    if (targetFolder[targetFolder.Length - 1] != '\\') targetFolder += "\\";
 
                                     bool isRemote = false;
                                     if (sourceFile.Filename.ToLower().StartsWith("https") || sourceFile.Filename.ToLower().StartsWith("http") || sourceFile.Filename.ToLower().StartsWith("ftp") || sourceFile.Filename.ToLower().StartsWith("sftp"))
@@ -1434,9 +1434,9 @@ namespace FileShuffler
                                     string filename = System.IO.Path.GetFileName(sourceFile.Filename);
                                     string fileExtension = System.IO.Path.GetExtension(sourceFile.Filename);
 
-                                    if (!Directory.Exists(folder_in))
+                                    if (!Directory.Exists(targetFolder))
                                     {
-                                        Directory.CreateDirectory(folder_in);
+                                        Directory.CreateDirectory(targetFolder);
                                     }
 
                                     fileLog.From = sourceFile.Filename;
@@ -1602,11 +1602,11 @@ namespace FileShuffler
                                             if (isRemote) fileName = cs.Filename;
 
                                             // The arguments are: page count, source, result XML
-                                            // path, target folder, and wait seconds. folder_in
+                                            // path, target folder, and wait seconds. targetFolder
                                             // already ends with a backslash, so another "\\" is
                                             // added before the closing quote. Without it, the
                                             // trailing backslash would escape the quote.
-                                            startInfo.Arguments = "split_pdf " + sourceFile.pdfPageCount + " \"" + fileName + "\" \"" + xmlPath + "\" \"" + folder_in + "\\\" " + waitSecs;
+                                            startInfo.Arguments = "split_pdf " + sourceFile.pdfPageCount + " \"" + fileName + "\" \"" + xmlPath + "\" \"" + targetFolder + "\\\" " + waitSecs;
                                             splitProcess.StartInfo = startInfo;
                                             splitProcess.Start();
 
@@ -1620,7 +1620,7 @@ namespace FileShuffler
                                                 fileLog = new Log(rule.Id);
                                                 fileLog.From = sourceFile.Filename;
                                                 fileLog.Transaction_Id = transaction_id;
-                                                fileLog.To = folder_in + simpleFilename;
+                                                fileLog.To = targetFolder + simpleFilename;
                                                 fileLog.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Create PDF file(split)");
                                                 fileLog = Log.Add(fileLog);
                                                 transaction_id = fileLog.Transaction_Id;
@@ -1654,7 +1654,7 @@ namespace FileShuffler
                                     }
                                     else
                                     {
-                                        fileLog.To = folder_in + filename;
+                                        fileLog.To = targetFolder + filename;
                                     }
                                     bool fileExists = File.Exists(fileLog.To);
                                     // A name chosen in the pre-pass also takes this branch. The
