@@ -566,11 +566,11 @@ namespace FileShuffler
                                                 {
                                                     fileExtension = fileExtension.Substring(1, fileExtension.Length - 1);
 
-                                                    string checkExtentsion = c.Text.ToLower();
-                                                    if (checkExtentsion.EndsWith(".")) { checkExtentsion = checkExtentsion.Substring(0, checkExtentsion.Length - 1); }
-                                                    if (checkExtentsion.StartsWith(".")) { checkExtentsion = checkExtentsion.Substring(1, checkExtentsion.Length - 1); }
+                                                    string checkExtension = c.Text.ToLower();
+                                                    if (checkExtension.EndsWith(".")) { checkExtension = checkExtension.Substring(0, checkExtension.Length - 1); }
+                                                    if (checkExtension.StartsWith(".")) { checkExtension = checkExtension.Substring(1, checkExtension.Length - 1); }
 
-                                                    if (fileExtension.ToLower() == checkExtentsion)
+                                                    if (fileExtension.ToLower() == checkExtension)
                                                     {
                                                         conditionMatches.Add(new ShufflerFile(path + name, username, password, f.SshHostKeyFingerprint, privateKeyFile, modified[list.IndexOf(name)]));
                                                     }
@@ -839,29 +839,29 @@ namespace FileShuffler
 
                                                     foreach (FileInfo file in FILES)
                                                     {
-                                                        string fileNameWithoutExtention = System.IO.Path.GetFileNameWithoutExtension(file.FullName).ToLower();
+                                                        string fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(file.FullName).ToLower();
                                                         switch (c.ConditionType.Id)
                                                         {
                                                             case 1: //contains
-                                                                if (fileNameWithoutExtention.Contains(c.Text.ToLower()))
+                                                                if (fileNameWithoutExtension.Contains(c.Text.ToLower()))
                                                                 {
                                                                     conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 2: //equal
-                                                                if (fileNameWithoutExtention == c.Text.ToLower())
+                                                                if (fileNameWithoutExtension == c.Text.ToLower())
                                                                 {
                                                                     conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 3: //starts with
-                                                                if (fileNameWithoutExtention.IndexOf(c.Text.ToLower()) == 0)
+                                                                if (fileNameWithoutExtension.IndexOf(c.Text.ToLower()) == 0)
                                                                 {
                                                                     conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 4: //ends with
-                                                                if (fileNameWithoutExtention.EndsWith(c.Text.ToLower()))
+                                                                if (fileNameWithoutExtension.EndsWith(c.Text.ToLower()))
                                                                 {
                                                                     conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
@@ -886,29 +886,29 @@ namespace FileShuffler
                                                     }
                                                     foreach (FileInfo file in FILES)
                                                     {
-                                                        string fileNameWithoutExtention = System.IO.Path.GetFileNameWithoutExtension(file.FullName).ToLower();
+                                                        string fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(file.FullName).ToLower();
                                                         switch (c.ConditionType.Id)
                                                         {
                                                             case 1: //contains
-                                                                if (fileNameWithoutExtention.Contains(c.Text.ToLower()))
+                                                                if (fileNameWithoutExtension.Contains(c.Text.ToLower()))
                                                                 {
                                                                     conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 2: //equal
-                                                                if (fileNameWithoutExtention == c.Text.ToLower())
+                                                                if (fileNameWithoutExtension == c.Text.ToLower())
                                                                 {
                                                                     conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 3: //starts with
-                                                                if (fileNameWithoutExtention.IndexOf(c.Text.ToLower()) == 0)
+                                                                if (fileNameWithoutExtension.IndexOf(c.Text.ToLower()) == 0)
                                                                 {
                                                                     conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
                                                                 break;
                                                             case 4: //ends with
-                                                                if (fileNameWithoutExtention.EndsWith(c.Text.ToLower()))
+                                                                if (fileNameWithoutExtension.EndsWith(c.Text.ToLower()))
                                                                 {
                                                                     conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
@@ -1066,7 +1066,7 @@ namespace FileShuffler
                                                     }
                                                     foreach (FileInfo file in FILES)
                                                     {
-                                                        string fileNameWithoutExtention = System.IO.Path.GetFileNameWithoutExtension(file.FullName).ToLower();
+                                                        string fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(file.FullName).ToLower();
                                                         switch (c.ConditionType.Id)
                                                         {
                                                             case 1: //contains
@@ -1078,7 +1078,7 @@ namespace FileShuffler
                                                             case 2: //equal
                                                                 // Besides the bare name, this also matches a barcode
                                                                 // equal to the full path.
-                                                                if (fileNameWithoutExtention == barcode.ToLower() || file.FullName.ToLower() == barcode.ToLower())
+                                                                if (fileNameWithoutExtension == barcode.ToLower() || file.FullName.ToLower() == barcode.ToLower())
                                                                 {
                                                                     conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
@@ -1092,7 +1092,7 @@ namespace FileShuffler
                                                             case 4: //ends with
                                                                 // This also accepts a full path that starts with the
                                                                 // barcode.
-                                                                if (fileNameWithoutExtention.EndsWith(barcode.ToLower()) || file.FullName.ToLower().IndexOf(barcode.ToLower())==0)
+                                                                if (fileNameWithoutExtension.EndsWith(barcode.ToLower()) || file.FullName.ToLower().IndexOf(barcode.ToLower())==0)
                                                                 {
                                                                     conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
@@ -1117,7 +1117,7 @@ namespace FileShuffler
                                                     }
                                                     foreach (FileInfo file in FILES)
                                                     {
-                                                        string fileNameWithoutExtention = System.IO.Path.GetFileNameWithoutExtension(file.FullName).ToLower();
+                                                        string fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(file.FullName).ToLower();
                                                         switch (c.ConditionType.Id)
                                                         {
                                                             case 1: //contains
@@ -1127,7 +1127,7 @@ namespace FileShuffler
                                                                 }
                                                                 break;
                                                             case 2: //equal
-                                                                if (fileNameWithoutExtention == barcode.ToLower() || file.FullName.ToLower() == barcode.ToLower())
+                                                                if (fileNameWithoutExtension == barcode.ToLower() || file.FullName.ToLower() == barcode.ToLower())
                                                                 {
                                                                     conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
@@ -1139,7 +1139,7 @@ namespace FileShuffler
                                                                 }
                                                                 break;
                                                             case 4: //ends with
-                                                                if (fileNameWithoutExtention.EndsWith(barcode.ToLower()) || file.FullName.ToLower().IndexOf(barcode.ToLower()) == 0)
+                                                                if (fileNameWithoutExtension.EndsWith(barcode.ToLower()) || file.FullName.ToLower().IndexOf(barcode.ToLower()) == 0)
                                                                 {
                                                                     conditionMatches.Add(new ShufflerFile(file.FullName, "", "", ""));
                                                                 }
@@ -1241,29 +1241,29 @@ namespace FileShuffler
                                                 }
                                                 foreach (FileInfo file in folderFiles)
                                                 {
-                                                    string fileNameWithoutExtention = System.IO.Path.GetFileNameWithoutExtension(file.FullName).ToLower();
+                                                    string fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(file.FullName).ToLower();
                                                     switch (c.ConditionType.Id)
                                                     {
                                                         case 1: //contains
-                                                            if (fileNameWithoutExtention.Contains(c.Text.ToLower()))
+                                                            if (fileNameWithoutExtension.Contains(c.Text.ToLower()))
                                                             {
                                                                 matchingFile = file.FullName;
                                                             }
                                                             break;
                                                         case 2: //equal
-                                                            if (fileNameWithoutExtention == c.Text.ToLower())
+                                                            if (fileNameWithoutExtension == c.Text.ToLower())
                                                             {
                                                                 matchingFile = file.FullName;
                                                             }
                                                             break;
                                                         case 3: //starts with
-                                                            if (fileNameWithoutExtention.IndexOf(c.Text.ToLower()) == 0)
+                                                            if (fileNameWithoutExtension.IndexOf(c.Text.ToLower()) == 0)
                                                             {
                                                                 matchingFile = file.FullName;
                                                             }
                                                             break;
                                                         case 4: //ends with
-                                                            if (fileNameWithoutExtention.EndsWith(c.Text.ToLower()))
+                                                            if (fileNameWithoutExtension.EndsWith(c.Text.ToLower()))
                                                             {
                                                                 matchingFile = file.FullName;
                                                             }
