@@ -21,7 +21,7 @@ namespace CustomHelix.Controls
         /// Relative path, so it resolves against the working directory. Reading and writing both
         /// use it, and one value is stored per line in the order written by reloadShape.
         /// </summary>
-        String filePtahName = "Custom3D\\Saves\\BoxParam.bin";
+        String filePathName = "Custom3D\\Saves\\BoxParam.bin";
 
         public BoxControl(MainWindow mainWin)
         {
@@ -75,9 +75,9 @@ namespace CustomHelix.Controls
             // Lines are read by index, so a saved file must have at least five lines in the order
             // written by reloadShape. Restoring happens before any handler is attached, so setting
             // the text does not trigger a rebuild per field.
-            if (File.Exists(this.filePtahName))
+            if (File.Exists(this.filePathName))
             {
-                String[] paramValues = File.ReadAllLines(this.filePtahName);
+                String[] paramValues = File.ReadAllLines(this.filePathName);
                 ((TextBox)this.FindName("width")).Text = paramValues[0];
                 ((TextBox)this.FindName("length")).Text = paramValues[1];
                 ((TextBox)this.FindName("height")).Text = paramValues[2];
@@ -112,7 +112,7 @@ namespace CustomHelix.Controls
 
             if (sendToSignLab)
             {
-                StreamWriter file = new StreamWriter(this.filePtahName);
+                StreamWriter file = new StreamWriter(this.filePathName);
                 file.WriteLine(width);
                 file.WriteLine(length);
                 file.WriteLine(height);

@@ -13,7 +13,7 @@ namespace CustomHelix.Controls
     public partial class OpenConeControl : UserControl
     {
         MainWindow mWin;
-        String filePtahName = "Custom3D\\Saves\\OpenConeParam.bin";
+        String filePathName = "Custom3D\\Saves\\OpenConeParam.bin";
 
         public OpenConeControl(MainWindow mainWin)
         {
@@ -65,12 +65,12 @@ namespace CustomHelix.Controls
 
         private void initializeShape()
         {
-            if (File.Exists(this.filePtahName))
+            if (File.Exists(this.filePathName))
             {
                 // Indexes 4 and 5 read topAngle and then baseAngle, which matches the write order
                 // in reloadShape. The other fields read their own positions. There must be at
                 // least ten lines.
-                String[] paramValues = File.ReadAllLines(this.filePtahName);
+                String[] paramValues = File.ReadAllLines(this.filePathName);
                 ((TextBox)this.FindName("resolution")).Text = paramValues[0];
                 ((TextBox)this.FindName("baseWidth")).Text = paramValues[1];
                 ((TextBox)this.FindName("topWidth")).Text = paramValues[2];
@@ -127,7 +127,7 @@ namespace CustomHelix.Controls
             // same positions.
             if (sendToSignLab)
             {
-                StreamWriter file = new StreamWriter(this.filePtahName);
+                StreamWriter file = new StreamWriter(this.filePathName);
                 file.WriteLine(resolution);
                 file.WriteLine(baseWidth);
                 file.WriteLine(topWidth);

@@ -13,7 +13,7 @@ namespace CustomHelix.Controls
     public partial class TubeCutControl : UserControl
     {
         MainWindow mWin;
-        String filePtahName = "Custom3D\\Saves\\TubeCutParam.bin";
+        String filePathName = "Custom3D\\Saves\\TubeCutParam.bin";
 
         public TubeCutControl(MainWindow mainWin)
         {
@@ -79,12 +79,12 @@ namespace CustomHelix.Controls
 
         private void initializeShape()
         {
-            if (File.Exists(this.filePtahName))
+            if (File.Exists(this.filePathName))
             {
                 // There must be at least seven lines, in the write order used by reloadShape.
                 // Restoring happens before the checkbox handlers are attached, so a restored flat
                 // state gets its labels and read-only flag once they are.
-                String[] paramValues = File.ReadAllLines(this.filePtahName);
+                String[] paramValues = File.ReadAllLines(this.filePathName);
                 ((TextBox)this.FindName("cutTubeDiameter")).Text = paramValues[0];
                 ((TextBox)this.FindName("cutTubeWallDepth")).Text = paramValues[1];
                 ((TextBox)this.FindName("angleOfIntersection")).Text = paramValues[2];
@@ -126,7 +126,7 @@ namespace CustomHelix.Controls
             // The seven lines are written in the order initializeShape reads them back.
             if (sendToSignLab)
             {
-                StreamWriter file = new StreamWriter(this.filePtahName);
+                StreamWriter file = new StreamWriter(this.filePathName);
                 file.WriteLine(tDiameter);
                 file.WriteLine(wallDepth);
                 file.WriteLine(angleOfIntersection);
