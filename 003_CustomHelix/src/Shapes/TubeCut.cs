@@ -88,7 +88,7 @@ namespace CustomHelix.Shapes
             return finalYMax;
         }
         /*
-          This fucntion creates the cylindrical rectangular tube
+          This function creates the cylindrical rectangular tube
          */
         public GeometryModel3D createRecTube(double cTDiameter, double cTWallDepth, double angleOfInt, double rTDiameter, bool intSurface, bool viewRT, bool viewCT)
         {
