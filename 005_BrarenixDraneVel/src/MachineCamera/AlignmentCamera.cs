@@ -102,7 +102,7 @@ namespace Brarenix.DraneVel.MachineCamera
 		#region Initialization
 		public void Initialize(string[] args)
 		{
-			int nScreenWidth = 0, nScreenHeight = 0;
+			int nClientWidth = 0, nClientHeight = 0;
 			int[] coordinates;
 
 			// Slots 0–3 hold the four anchors and slots 4 and up hold the numbered targets, up to
@@ -244,15 +244,15 @@ namespace Brarenix.DraneVel.MachineCamera
 				videoBtn.Hide();
 			}
 
-			nScreenWidth = int.Parse(args[_CLIENT_WIDTH]);
-			nScreenHeight = int.Parse(args[_CLIENT_HEIGHT]);
+			nClientWidth = int.Parse(args[_CLIENT_WIDTH]);
+			nClientHeight = int.Parse(args[_CLIENT_HEIGHT]);
 			coordinates = args[_WINDOW_POS].Split(',').Select(s => (int)Convert.ToDouble(s, nfi)).ToArray();
 
 			// A zero client width or height means no saved layout, and the window is maximised
 			// instead. The position is applied only when it parses to exactly two numbers.
-			if (nScreenWidth != 0 && nScreenHeight != 0)
+			if (nClientWidth != 0 && nClientHeight != 0)
 			{
-				this.SetClientSizeCore(nScreenWidth, nScreenHeight);
+				this.SetClientSizeCore(nClientWidth, nClientHeight);
 				this.StartPosition = FormStartPosition.Manual;
 				if (coordinates.Length == 2) this.Location = new Point(coordinates[0], coordinates[1]);
 			}
@@ -304,9 +304,9 @@ namespace Brarenix.DraneVel.MachineCamera
 			// The combo box change handler runs ChangeAccuracyLevel, which sets the point count
 			// and rebuilds the overlay. Suppressing redraw here skips shape detection and
 			// repainting before the saved points are loaded.
-			this.bSurpressRedraw = true;
+			this.bSuppressRedraw = true;
 			accuracyCombo.SelectedIndex = m_nAccuracyLevel;
-			this.bSurpressRedraw = false;
+			this.bSuppressRedraw = false;
 
 			// Anchors first, then offsets, then the targets. Loading the targets also sets
 			// m_nCurrentPlacementPoint, which the later paint logic depends on.
@@ -382,11 +382,11 @@ namespace Brarenix.DraneVel.MachineCamera
 			{
 				if (bCameraPoints)
 				{
-					int[] loadExtendendPoints = strLoadPoints.Split(',').Select(s => (int)Convert.ToDouble(s, nfi)).ToArray();
+					int[] loadExtendedPoints = strLoadPoints.Split(',').Select(s => (int)Convert.ToDouble(s, nfi)).ToArray();
 
-					for (int i = 0; i < loadExtendendPoints.Length; i += 2)
+					for (int i = 0; i < loadExtendedPoints.Length; i += 2)
 					{
-						m_rcCornerPoints[4 + i / 2].Location = new Point(loadExtendendPoints[i], loadExtendendPoints[i + 1]);
+						m_rcCornerPoints[4 + i / 2].Location = new Point(loadExtendedPoints[i], loadExtendedPoints[i + 1]);
 						// A target still at (0,0) counts as unplaced. The placement counter ends
 						// one past the last target that has a position, so those targets count as
 						// already placed.
@@ -759,7 +759,7 @@ namespace Brarenix.DraneVel.MachineCamera
 		    {
 				if (bReferencePosition)
 				{
-					PointF pbAdjusted = (PointF)PbAnchor.Location;
+					PointF pbAdjusted = PbAnchor.Location;
 					pbAdjusted.X -= m_nXPadding;
 					pbAdjusted.Y -= (m_nXPadding * 2) + uiGroup.Height;
 					pbAdjusted.X += m_nCornerHalfWidth;
@@ -915,14 +915,14 @@ namespace Brarenix.DraneVel.MachineCamera
 
 			if (this.WindowState != FormWindowState.Minimized)
 			{
-				// m_bSupressResize skips exactly one resize and is then cleared.
-				if (!m_bSupressResize)
+				// m_bSuppressResize skips exactly one resize and is then cleared.
+				if (!m_bSuppressResize)
 				{
 					ResizeControls();
 					return;
 				}
 
-				m_bSupressResize = false;
+				m_bSuppressResize = false;
 			}
 		}
 		/// <summary>
@@ -1623,7 +1623,7 @@ namespace Brarenix.DraneVel.MachineCamera
 		/// </summary>
 		public void RepositionCorner(ref Rectangle rcCalibrate, Rectangle rcCorner, Rectangle rcOppositeCorner)
 		{
-			float fCornerHalfWidth = rcCorner.Width;
+			float fCornerWidth = rcCorner.Width;
 			System.Numerics.Vector2 vDifference = new System.Numerics.Vector2(rcOppositeCorner.Location.X - rcCorner.Location.X, rcOppositeCorner.Location.Y - rcCorner.Location.Y);
 			if (vDifference.X == 0 && vDifference.Y == 0)
 			{
@@ -1631,7 +1631,7 @@ namespace Brarenix.DraneVel.MachineCamera
 			}
 
 			vDifference = System.Numerics.Vector2.Normalize(vDifference);
-			vDifference = System.Numerics.Vector2.Multiply(vDifference, fCornerHalfWidth);
+			vDifference = System.Numerics.Vector2.Multiply(vDifference, fCornerWidth);
 
 			rcCalibrate.Location = new Point(rcCorner.Location.X + (int)vDifference.X, rcCorner.Location.Y + (int)vDifference.Y);
 		}
@@ -1833,7 +1833,7 @@ namespace Brarenix.DraneVel.MachineCamera
 			ChangeAccuracyLevel(accuracyCombo.SelectedIndex);
 			//update image and ui
 			photoBtn.Focus();
-			if (!bSurpressRedraw)
+			if (!bSuppressRedraw)
 			{
 				PreformShapeDetection();
 
@@ -2298,7 +2298,7 @@ namespace Brarenix.DraneVel.MachineCamera
 
 		/// <summary> Sync window redraw</summary>
 		private bool
-			m_bSupressResize = false, bSurpressRedraw = false;
+			m_bSuppressResize = false, bSuppressRedraw = false;
 
 		/// <summary> Redraw flag</summary>
 		private bool
