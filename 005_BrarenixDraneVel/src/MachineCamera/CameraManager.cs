@@ -48,9 +48,9 @@ namespace Brarenix.DraneVel.MachineCamera
                         evt.SetOutData(s);
                         return true;
                     case "AlignmentCamera":
-                        string mfg_system = AlignmentCamera.Run(inData[1]);
+                        string alignmentResult = AlignmentCamera.Run(inData[1]);
                         StringCollection m = new StringCollection();
-                        m.Add(mfg_system);
+                        m.Add(alignmentResult);
                         evt.SetOutData(m);
                         return true;
                     default:
