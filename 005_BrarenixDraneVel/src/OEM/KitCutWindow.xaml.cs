@@ -381,13 +381,13 @@ break;
             {
                 using (MemoryStream stm = new MemoryStream())
                 {
-                    XmlWriterSettings set = new XmlWriterSettings();
-                    set.Encoding = Encoding.UTF8;
-                    set.OmitXmlDeclaration = false;
+                    XmlWriterSettings settings = new XmlWriterSettings();
+                    settings.Encoding = Encoding.UTF8;
+                    settings.OmitXmlDeclaration = false;
                     // CloseOutput is false so the memory stream survives the writer's disposal and
                     // can be sent afterwards.
-                    set.CloseOutput = false;
-                    using (XmlWriter doc_writer = XmlWriter.Create(stm, set))
+                    settings.CloseOutput = false;
+                    using (XmlWriter doc_writer = XmlWriter.Create(stm, settings))
                     {
                         //write the xml
                         doc_writer.WriteStartDocument();
@@ -529,13 +529,13 @@ break;
                                 }
 
                                 // T_RETURN is matched at any depth by its unqualified name.
-                                XmlNode T_clip = outputDoc.SelectSingleNode("//T_RETURN");
-                                if (T_clip != null)
+                                XmlNode returnTable = outputDoc.SelectSingleNode("//T_RETURN");
+                                if (returnTable != null)
                                 {
                                     // Items with TYPE 'E' are reported as errors and those with
                                     // TYPE 'S' as successes. Items of any other TYPE are not
                                     // shown.
-                                    XmlNodeList errs = T_clip.SelectNodes("item[TYPE='E']");
+                                    XmlNodeList errs = returnTable.SelectNodes("item[TYPE='E']");
                                     if (errs.Count > 0)
                                     {
                                         contains_errors = true;
@@ -543,27 +543,27 @@ break;
                                         {
                                             // An item without a MESSAGE child throws here, and the
                                             // outer catch reports it as a posting error.
-                                            string _err = err.SelectSingleNode("MESSAGE").InnerText;
+                                            string errorMessage = err.SelectSingleNode("MESSAGE").InnerText;
                                             if (sb_errors.ToString() != "")
                                             {
                                                 sb_errors.Append("\n");
                                             }
                                             sb_errors.Append(" - ");
-                                            sb_errors.Append(_err);
+                                            sb_errors.Append(errorMessage);
                                         }
                                     }
-                                    XmlNodeList successes = T_clip.SelectNodes("item[TYPE='S']");
+                                    XmlNodeList successes = returnTable.SelectNodes("item[TYPE='S']");
                                     if (successes.Count > 0)
                                     {
                                         foreach (XmlNode success in successes)
                                         {
-                                            string _err = success.SelectSingleNode("MESSAGE").InnerText;
+                                            string successMessage = success.SelectSingleNode("MESSAGE").InnerText;
                                             if (sb_success.ToString() != "")
                                             {
                                                 sb_success.Append("\n");
                                             }
                                             sb_success.Append(" - ");
-                                            sb_success.Append(_err);
+                                            sb_success.Append(successMessage);
                                         }
                                     }
                                 }
