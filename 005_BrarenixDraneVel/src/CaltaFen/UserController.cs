@@ -387,11 +387,11 @@ namespace Brarenix.DraneVel.CaltaFen
                 }
 
 
-                using (SQLiteCommand commad = new SQLiteCommand(query, connection))
+                using (SQLiteCommand command = new SQLiteCommand(query, connection))
                 {
 
 
-                    using (SQLiteDataReader reader = commad.ExecuteReader())
+                    using (SQLiteDataReader reader = command.ExecuteReader())
                     {
                         while (reader.Read())
                         {
