@@ -52,14 +52,14 @@ namespace Brarenix.DraneVel.CaltaFen.users
 				cmdGetRole.Transaction = transaction;
 				cmdGetRole.CommandText = sqlGetRole;
 				cmdGetRole.Parameters.Add(new SQLiteParameter("@remote_role_id", rolePermission.Remote_Role_Id));
-				SQLiteDataReader dataReaderGetRole = cmdGetRole.ExecuteReader();
+				SQLiteDataReader reader = cmdGetRole.ExecuteReader();
 				// If several roles share the remote id, the last row read wins; with no rows
 				// roleId stays -1.
-				while (dataReaderGetRole.Read())
+				while (reader.Read())
 				{
-					if (!dataReaderGetRole.IsDBNull(dataReaderGetRole.GetOrdinal("id")))
+					if (!reader.IsDBNull(reader.GetOrdinal("id")))
 					{
-						roleId = dataReaderGetRole.GetInt32(dataReaderGetRole.GetOrdinal("id"));
+						roleId = reader.GetInt32(reader.GetOrdinal("id"));
 					}
 				}
 				cmdGetRole.Dispose();
@@ -81,12 +81,12 @@ namespace Brarenix.DraneVel.CaltaFen.users
 				cmdGetPermission.Parameters.Add(new SQLiteParameter("@remote_permission_id", rolePermission.Remote_Permission_Id));
 				// The reader variable is reused for each query; each reader closes when its
 				// command is disposed.
-				dataReaderGetRole = cmdGetPermission.ExecuteReader();
-				while (dataReaderGetRole.Read())
+				reader = cmdGetPermission.ExecuteReader();
+				while (reader.Read())
 				{
-					if (!dataReaderGetRole.IsDBNull(dataReaderGetRole.GetOrdinal("id")))
+					if (!reader.IsDBNull(reader.GetOrdinal("id")))
 					{
-						permissionId = dataReaderGetRole.GetInt32(dataReaderGetRole.GetOrdinal("id"));
+						permissionId = reader.GetInt32(reader.GetOrdinal("id"));
 					}
 				}
 				cmdGetPermission.Dispose();
@@ -105,12 +105,12 @@ namespace Brarenix.DraneVel.CaltaFen.users
 
 				cmdcheck.Parameters.Add(new SQLiteParameter("@role_id", roleId));
 				cmdcheck.Parameters.Add(new SQLiteParameter("@permission_id", permissionId));
-				dataReaderGetRole = cmdcheck.ExecuteReader();
-				while (dataReaderGetRole.Read())
+				reader = cmdcheck.ExecuteReader();
+				while (reader.Read())
 				{
-					if (!dataReaderGetRole.IsDBNull(dataReaderGetRole.GetOrdinal("id")))
+					if (!reader.IsDBNull(reader.GetOrdinal("id")))
 					{
-						id = dataReaderGetRole.GetInt32(dataReaderGetRole.GetOrdinal("id"));
+						id = reader.GetInt32(reader.GetOrdinal("id"));
 					}
 				}
 				cmdcheck.Dispose();
