@@ -212,7 +212,7 @@ namespace Brarenix.DraneVel.CaltaFen
 
         public List<Country> GetAll(string password)
         {
-            List<Country> categories = new List<Country>();
+            List<Country> countries = new List<Country>();
             SQLiteConnection conn = Connection.GetCustomerConnection(password);
             conn.Open();
             // Results are sorted by name for display, not by id.
@@ -222,16 +222,16 @@ namespace Brarenix.DraneVel.CaltaFen
                 {
                     while (reader.Read())
                     {
-                        Country Country = new Country(
+                        Country country = new Country(
                             reader.GetInt32(reader.GetOrdinal("id")),
                             reader.GetString(reader.GetOrdinal("name")));
 
-                        categories.Add(Country);
+                        countries.Add(country);
                     }
                 }
             }
             conn.Close();
-            return categories;
+            return countries;
         }
 
         public Boolean Update(Country country, string password)
