@@ -48,16 +48,16 @@ namespace Brarenix.DraneVel.CaltaFen
                 // Only pin is URL-encoded. msn and part_number go into the path as they are.
                 string from_url = @"" + server + "/download_file_for_signlab_v2/" + msn + "/" + WebUtility.UrlEncode(pin) + "/" + part_number + "/preview";
                 
-                string dir_to_path = System.IO.Path.GetTempPath() + preview_file_name;
+                string preview_path = System.IO.Path.GetTempPath() + preview_file_name;
                 // Rejects filenames that would resolve outside the temp folder, such as ones
                 // containing "..\" or rooted paths, as well as a name that resolves to the folder
                 // itself.
-                if (!IsInsideFolder(System.IO.Path.GetTempPath(), dir_to_path))
+                if (!IsInsideFolder(System.IO.Path.GetTempPath(), preview_path))
                 {
                     return "";
                 }
-                StartImageDownload(from_url, dir_to_path);
-                return dir_to_path;
+                StartImageDownload(from_url, preview_path);
+                return preview_path;
             }
             return "";
         }
