@@ -68,10 +68,10 @@ namespace Brarenix.DraneVel.CaltaFen
 
                     // The server is notified only after the commit, so a failed request cannot
                     // undo the stored libraries and logs (nor be hidden by a rollback of it).
-                    HttpWebRequest request_returnsfunction = (HttpWebRequest)WebRequest.Create(server + "/export_vehicles_successfull/");
-                    request_returnsfunction.ContentType = "application/json";
-                    request_returnsfunction.Method = "POST";
-                    using (var streamWriter = new StreamWriter(request_returnsfunction.GetRequestStream()))
+                    HttpWebRequest confirm_request = (HttpWebRequest)WebRequest.Create(server + "/export_vehicles_successfull/");
+                    confirm_request.ContentType = "application/json";
+                    confirm_request.Method = "POST";
+                    using (var streamWriter = new StreamWriter(confirm_request.GetRequestStream()))
                     {
                         List<KeyValuePair<string, string>> params_ = new List<KeyValuePair<string, string>>();
                         params_.Add(new KeyValuePair<string, string>("machine_sn", msn));
@@ -88,7 +88,7 @@ namespace Brarenix.DraneVel.CaltaFen
                         streamWriter.Close();
                     }
 
-                    var httpResponse = (HttpWebResponse)request_returnsfunction.GetResponse();
+                    var httpResponse = (HttpWebResponse)confirm_request.GetResponse();
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                     {
                         var result = streamReader.ReadToEnd();
