@@ -164,17 +164,17 @@ namespace Brarenix.DraneVel.CaltaFen.users
                 // cut data is recorded.
                 if (type == "local_db")
                 {
-                    User tu2 = u.GetByUser(username, pin);
+                    User logged_in_user = u.GetByUser(username, pin);
                     Boolean is_admin = false;
-                    if (tu2.Role == "Admin")
+                    if (logged_in_user.Role == "Admin")
                     {
                         is_admin = true;
                     }
                     Close();
-                    OpenDatabaseWindow(tu2, is_admin);
+                    OpenDatabaseWindow(logged_in_user, is_admin);
                 }
                 else {
-                User tu = u.GetByUser(username, pin);
+                User logged_in_user = u.GetByUser(username, pin);
                     Boolean hasError = false;
                     CacheLog cacheLog = new CacheLog();
                     Vehicle vehicle = new Vehicle();
@@ -182,7 +182,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
                     sb.Append(": ");
                     // The "Cut: ..." text built in sb and the vehicle are filled in but never
                     // passed to SetCacheLog.
-                    cacheLog.User_Remote_id = tu.Remote_Id;
+                    cacheLog.User_Remote_id = logged_in_user.Remote_Id;
 
                     if (tcManager.Tracking_Reporting() == 1)
                     {
@@ -534,14 +534,15 @@ namespace Brarenix.DraneVel.CaltaFen.users
 
         private void Scan_film_LostFocus(object sender, RoutedEventArgs e)
         {
-            String vin = Scan_film.Text.Trim();
-            if (vin != "")
+            String scanned_code = Scan_film.Text.Trim();
+            if (scanned_code != "")
             {
                 is_scanning = true;
                 Boolean found = false;
-                Boolean vinSearch = true;
-                // Substring(0, 1) is safe here because vin is not empty after the check above.
-                String firstChar = vin.Substring(0, 1);
+                Boolean material_search = true;
+                // Substring(0, 1) is safe here because scanned_code is not empty after the check
+                // above.
+                String firstChar = scanned_code.Substring(0, 1);
                 int n;
                 bool isNumeric = int.TryParse(firstChar, out n);
                 String lot_number = "";
@@ -551,20 +552,20 @@ namespace Brarenix.DraneVel.CaltaFen.users
                 // material number as it stands.
                 if (firstChar == "P")
                 {
-                    Scan_film.Text = vin.Substring(1);
+                    Scan_film.Text = scanned_code.Substring(1);
                 }
-                else if (isNumeric && vin.Length < 11)
+                else if (isNumeric && scanned_code.Length < 11)
                 {
-                    Scan_film.Text = vin;
+                    Scan_film.Text = scanned_code;
                 }
                 else
                 {
 
-                    vinSearch = false;
+                    material_search = false;
                     // Other codes: the first character is dropped and the rest is split into lot
                     // and box. With spaces, the first part is the lot and the last nonempty part
                     // is the box.
-                    String[] v = vin.Substring(1).Split(' ');
+                    String[] v = scanned_code.Substring(1).Split(' ');
                     if (v.Length > 1)
                     {
                         lot_number = v[0];
@@ -579,7 +580,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
                     }
                     else
                     {
-                        String vp = vin.Substring(1);
+                        String vp = scanned_code.Substring(1);
                         // Without spaces, the first 10 characters are the lot and the rest is the
                         // box; for "X1234567890AB", lot "1234567890" and box "AB".
                         lot_number = vp.Length >= 10 ? vp.Substring(0, 10) : vp;
@@ -592,7 +593,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
                 {
                     if (!fi.Is_locked)
                     {
-                        if (vinSearch)
+                        if (material_search)
                         {
                             if (fi.Material_number == Scan_film.Text)
                             {
