@@ -204,25 +204,25 @@ namespace Brarenix.DraneVel.CaltaFen
 
                             // Ok, If start is a number AND end is a number or blank generate a range
                             int start_num_year;
-                            bool True_start = Int32.TryParse(start_year, out start_num_year);
+                            bool start_is_numeric = Int32.TryParse(start_year, out start_num_year);
                             int end_num_year;
-                            bool True_end = false;
+                            bool end_is_numeric = false;
                             // A blank end means the vehicle is still current, so the range runs up
                             // to the year on the local clock.
                             if (end_year == "")
                             {
                                 end_num_year = Convert.ToInt32(current_year);
-                                True_end = true;
+                                end_is_numeric = true;
                             }
                             else
                             {
-                                True_end = Int32.TryParse(end_year, out end_num_year);
+                                end_is_numeric = Int32.TryParse(end_year, out end_num_year);
                             }
 
                             // Both ends numeric expand to every year between them. For example,
                             // start 5 and end 7 add 5, 6 and 7. A start after the end adds
                             // nothing.
-                            if (True_start & True_end)   // if both dates are all numeric (0-9)
+                            if (start_is_numeric & end_is_numeric)   // if both dates are all numeric (0-9)
                             {
                                 
                                 for (int i = start_num_year; i <= end_num_year; i++)
