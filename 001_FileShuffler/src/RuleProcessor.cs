@@ -191,7 +191,6 @@ namespace FileShuffler
                                 {
                                     Rule.Deactivate(folder.Rule_id);
                                     Log.Add(new Log { From = folder.Path, Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Error accessing sftp") + ". " + ex.Message });
-                                    Folder.UpdateFingerprint(folder.Id, "");
                                     Application.Current.Dispatcher.Invoke(delegate {
                                         mainWin.ReloadRules();
                                     });
@@ -241,7 +240,6 @@ namespace FileShuffler
                     Log l = new Log();
                     l.From = folder.Path;
                     l.Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Error reading from folder") + ". " + ex.Message;
-                    Folder.UpdateFingerprint(folder.Id, "");
                     Log.Add(l);
                 }
 
@@ -467,7 +465,6 @@ namespace FileShuffler
                                         {
                                             Rule.Deactivate(f.Rule_id);
                                             Log.Add(new Log { From = f.Path, Note = Brarenix.Localize.LocalizationManager.Localize("(*v*)Error creating connection") + ". " + ex.Message });
-                                            Folder.UpdateFingerprint(f.Id, "");
                                             Application.Current.Dispatcher.Invoke(delegate {
                                                 mainWin.ReloadRules();
                                             });
