@@ -37,6 +37,11 @@ namespace Enterprise.Tests.DraneVel
             Assert.Equal(2.5, back.Width);
             Assert.Equal(new[] { "a", "b" }, back.Tags);
             Assert.Equal(7, back.Order);
+
+            // Data naming a type that the list or the root cannot hold is refused, not created
+            string xml = serializer.Serialize(layer);
+            Assert.Throws<System.Exception>(() => serializer.Deserialize(xml.Replace(">System.String<", ">System.Text.StringBuilder<")));
+            Assert.Throws<System.Exception>(() => serializer.Deserialize(xml.Replace("<Layer>", "<Layer a=\"0\" t=\"0\">")));
         }
 
         [Fact]

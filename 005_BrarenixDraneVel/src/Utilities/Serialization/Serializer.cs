@@ -558,6 +558,10 @@ public class Serializer<T> where T : class, new()
         Type actualType = DeserializeType(element);
         if (actualType != null)
         {
+            if (!t.IsAssignableFrom(actualType))
+            {
+                throw new Exception(string.Format("Type {0} is not a {1}", actualType, t));
+            }
             final = CreateInstance(actualType);
         }
         else
@@ -614,6 +618,10 @@ public class Serializer<T> where T : class, new()
 
         if (bIsDictionary && bSerializeBaseCollection)
         {
+            // Keys and values must fit the dictionary's key and value types, where it has them
+            Type dictionaryType = t.GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IDictionary<,>));
+            Type[] keyValueTypes = dictionaryType != null ? dictionaryType.GetGenericArguments() : new[] { typeof(object), typeof(object) };
+
             // A key/value pair was stored in a parent called 'item'.
             // Its children are 'key' and 'value'.
             foreach (SerializingElement el in element.Elements("item"))
@@ -621,17 +629,21 @@ public class Serializer<T> where T : class, new()
                 SerializingElement keyEl = el.Element("key");
                 SerializingElement valueEl = el.Element("value");
 
-                object keyVal = DeserializeListObject(keyEl);
-                object valueVal = DeserializeListObject(valueEl);
+                object keyVal = DeserializeListObject(keyEl, keyValueTypes[0]);
+                object valueVal = DeserializeListObject(valueEl, keyValueTypes[1]);
 
                 (toDeserialize as IDictionary).Add(keyVal, valueVal);
             }
         }
         else if (bIsCollection && bSerializeBaseCollection)
         {
+            // Items must fit the collection's element type, where it has one
+            Type enumerableType = t.GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>));
+            Type itemType = enumerableType != null ? enumerableType.GetGenericArguments()[0] : typeof(object);
+
             foreach (SerializingElement el in element.Elements("item"))
             {
-                object o = DeserializeListObject(el);
+                object o = DeserializeListObject(el, itemType);
 
                 // We cannot add null objects, for obvious reasons
                 if (o != null)
@@ -682,13 +694,18 @@ public class Serializer<T> where T : class, new()
     /// Deserializes a single object in a list
     /// </summary>
     /// <param name="element">SerializingElement to deserialize</param>
+    /// <param name="itemType">Type the collection holds; the object's actual type must be assignable to it</param>
     /// <returns>Object deserialized</returns>
-    protected object DeserializeListObject(SerializingElement element)
+    protected object DeserializeListObject(SerializingElement element, Type itemType)
     {
         // Deserialize a list object by acquiring the actual
         // object type and then deserializing that object type
         // and returning the actual created object
         Type t = DeserializeType(element);
+        if (!itemType.IsAssignableFrom(t))
+        {
+            throw new Exception(string.Format("Type {0} is not a {1}", t, itemType));
+        }
 
         // Go ahead and deserialize the item
         return DeserializeObject(element, t);
@@ -750,6 +767,10 @@ public class Serializer<T> where T : class, new()
                         if (propertyElement.Attribute("type") != null)
                         {
                             itemType = Assembly.Load(propertyElement.Attribute("assembly").Value).GetType(propertyElement.Attribute("type").Value);
+                            if (!pi.PropertyType.IsAssignableFrom(itemType))
+                            {
+                                throw new Exception(string.Format("Type {0} is not a {1}", itemType, pi.PropertyType));
+                            }
                         }
 
                         // This calls the actual setter function
