@@ -38,6 +38,9 @@ namespace Enterprise.Tests.DraneVel
             Assert.Equal(new[] { "a", "b" }, back.Tags);
             Assert.Equal(7, back.Order);
 
+            // A collection that is not a list, such as a queue, is written item by item too
+            Assert.Contains(">b</item>", new Serializer<Queue<string>>().Serialize(new Queue<string>(new[] { "a", "b" })));
+
             // Data naming a type that the list or the root cannot hold is refused, not created
             string xml = serializer.Serialize(layer);
             Assert.Throws<System.Exception>(() => serializer.Deserialize(xml.Replace(">System.String<", ">System.Text.StringBuilder<")));

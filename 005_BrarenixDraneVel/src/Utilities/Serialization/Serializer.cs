@@ -181,9 +181,9 @@ public class Serializer<T> where T : class, new()
         }
         else if (bIsCollection && bSerializeBaseCollection)
         {
-            if ((toSerialize as System.Collections.IList).Count != 0)
+            if ((toSerialize as System.Collections.ICollection).Count != 0)
             {
-                foreach (object o in toSerialize as IList)
+                foreach (object o in toSerialize as ICollection)
                 {
                     SerializingElement item = new SerializingElement("item");
                     SerializeListObject(item, o);
