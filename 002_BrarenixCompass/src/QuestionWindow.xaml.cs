@@ -29,14 +29,16 @@ namespace Brarenix.Compass {
         }
 
         /// <summary>
-        /// A popup whose status text is not an http or https address is downloaded straight into
-        /// the result file and cancelled instead of opening a window.
+        /// A popup whose status text is an address other than http or https is downloaded straight
+        /// into the result file and cancelled instead of opening a window.
         /// </summary>
         private void WebBrowser_NewWindow(object sender, System.ComponentModel.CancelEventArgs e) {
             System.Windows.Forms.WebBrowser wb = (System.Windows.Forms.WebBrowser)sender;
-            if (wb.StatusText.ToString().ToLower().IndexOf("http:") == -1 && wb.StatusText.ToString().ToLower().IndexOf("https:") == -1) {
+            Uri target;
+            if (wb.StatusText.ToString().ToLower().IndexOf("http:") == -1 && wb.StatusText.ToString().ToLower().IndexOf("https:") == -1
+                && Uri.TryCreate(wb.StatusText.ToString(), UriKind.Absolute, out target)) {
                 System.Net.WebClient client = new System.Net.WebClient();
-                client.DownloadFile(new Uri(wb.StatusText.ToString()), result_file);
+                client.DownloadFile(target, result_file);
                 e.Cancel = true;
                 client.Dispose();
                 this.Close();
