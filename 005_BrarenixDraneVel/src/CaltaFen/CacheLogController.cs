@@ -221,10 +221,10 @@ namespace Brarenix.DraneVel.CaltaFen
         }
 
         /// <summary>
-        /// Flags every row that is still unsent as sent. This runs as one UPDATE in a transaction.
-        /// Running it again when nothing is pending changes no rows.
+        /// Flags every row that is still unsent, up to id last_id, as sent. This runs as one UPDATE
+        /// in a transaction. Running it again when nothing is pending changes no rows.
         /// </summary>
-        public bool MarkAllPushed(String password)
+        public bool MarkAllPushed(String password, int last_id)
         {
             Boolean result = true;
             SQLiteTransaction myTrans = null;
@@ -239,9 +239,10 @@ namespace Brarenix.DraneVel.CaltaFen
                     using (SQLiteCommand cmd = new SQLiteCommand())
                     {
                         cmd.Transaction = myTrans;
-                        // This covers every row with is_pushed = 0 at the moment it runs,
-                        // including rows added after GetLogsToPush read the table.
-                        cmd.CommandText = "update cache_activity_log SET is_pushed = 1 WHERE is_pushed = 0";
+                        // Ids only grow (AUTOINCREMENT), so rows added after GetLogsToPush read
+                        // the table are above last_id and stay unsent.
+                        cmd.CommandText = "update cache_activity_log SET is_pushed = 1 WHERE is_pushed = 0 AND id <= @last_id";
+                        cmd.Parameters.Add(new SQLiteParameter("@last_id", last_id));
                         cmd.ExecuteNonQuery();
                         cmd.Dispose();
                     }
@@ -796,7 +797,8 @@ namespace Brarenix.DraneVel.CaltaFen
 
         /// <summary>
         /// Builds the upload payload from every row with is_pushed = 0, including the non-cut rows.
-        /// The password is copied into Pin on each log, so it becomes part of the serialized JSON.
+        /// The password is copied into Pin and the row id into Id on each log, so both become part
+        /// of the serialized JSON.
         /// </summary>
         public List<CacheLog> GetLogsToPush(String password)
         {
@@ -823,6 +825,7 @@ namespace Brarenix.DraneVel.CaltaFen
                             CacheLog log = new CacheLog();
                             log.IP = Connection.GetLocalIPAddress();
 
+                            log.Id = myReader.GetInt32(myReader.GetOrdinal("id"));
                             log.Machine_sn = myReader.GetString(myReader.GetOrdinal("machine_sn"));
                             log.Pin = password;
                             log.Activity = myReader.GetString(myReader.GetOrdinal("activity"));
@@ -1180,8 +1183,8 @@ namespace Brarenix.DraneVel.CaltaFen
                     if (result)
                     {
                         // The same password that read the logs must be used here, so the same
-                        // database file is updated.
-                        MarkAllPushed(password);
+                        // database file is updated; only the rows read above are marked.
+                        MarkAllPushed(password, logs.Max(l => l.Id));
                     }
                 }
             }

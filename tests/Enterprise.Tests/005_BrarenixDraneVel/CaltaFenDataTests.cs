@@ -142,8 +142,10 @@ namespace Enterprise.Tests.CaltaFen
             Assert.Equal(new[] { "VIN42" }, logs.GetAllVINs(Pin));
             Assert.Equal(new[] { "ORD7" }, logs.GetAllOrderNumbers(Pin));
 
-            logs.MarkAllPushed(Pin);
-            Assert.Empty(logs.GetLogsToPush(Pin));
+            // A log added after the read is not marked with the ones read.
+            logs.AddLog(new CacheLog { Type = "tvechicle_update", Machine_sn = "MSN1", Activity = "added meanwhile" }, Pin);
+            logs.MarkAllPushed(Pin, back.Id);
+            Assert.Equal("added meanwhile", Assert.Single(logs.GetLogsToPush(Pin)).Activity);
         }
 
         [Fact]
