@@ -135,6 +135,8 @@ namespace Brarenix.DraneVel.CaltaFen
                         {
                             Console.WriteLine(e.Message);
                         }
+                        // Every failure, including the duplicate checks above, returns false.
+                        return false;
                     }
                     finally
                     {
@@ -143,8 +145,6 @@ namespace Brarenix.DraneVel.CaltaFen
                 }
             }
 
-            // True is returned even when the insert failed, because every exception, including the
-            // duplicate checks above, is caught and written to the console.
             return true;
         }
 

@@ -83,9 +83,9 @@ namespace Enterprise.Tests.CaltaFen
         {
             var users = new UserController();
             users.Add(new User { Username = "Admin", Password = "root", First_name = "Ann", Last_name = "Zed", Role = "Admin" }, Pin);
-            users.Add(new User { Username = "jdoe ", Password = " pw1 ", First_name = "John", Last_name = "Doe", Role = "User", Email = "j@d.example" }, Pin);
-            // A second account with a taken username is not stored.
-            users.Add(new User { Username = "jdoe", Password = "other", First_name = "Jim", Last_name = "Dean" }, Pin);
+            Assert.True(users.Add(new User { Username = "jdoe ", Password = " pw1 ", First_name = "John", Last_name = "Doe", Role = "User", Email = "j@d.example" }, Pin));
+            // A second account with a taken username is not stored, and Add says so.
+            Assert.False(users.Add(new User { Username = "jdoe", Password = "other", First_name = "Jim", Last_name = "Dean" }, Pin));
 
             Assert.True(users.Login("jdoe", "pw1", Pin, "MSN", "http://127.0.0.1"));
             Assert.False(users.Login("jdoe", "other", Pin, "MSN", "http://127.0.0.1"));
