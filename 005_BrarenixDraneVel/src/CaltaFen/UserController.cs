@@ -474,7 +474,7 @@ namespace Brarenix.DraneVel.CaltaFen
                                 user.Phone = reader.GetString(reader.GetOrdinal("phone"));
                                 user.Username = reader.GetString(reader.GetOrdinal("username"));
                                 user.Id = reader.GetInt16(reader.GetOrdinal("id"));
-                                user.Remote_Id = reader.GetInt16(reader.GetOrdinal("remote_id"));
+                                user.Remote_Id = reader.GetInt32(reader.GetOrdinal("remote_id"));
 
                                 if (!reader.IsDBNull(reader.GetOrdinal("role_name")))
                                 {

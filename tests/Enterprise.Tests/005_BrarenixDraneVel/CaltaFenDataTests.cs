@@ -96,6 +96,8 @@ namespace Enterprise.Tests.CaltaFen
                 string stored = (string)new SQLiteCommand("select password from users where username = 'jdoe'", conn).ExecuteScalar();
                 Assert.Equal(40, stored.Length);
                 Assert.NotEqual(" pw1 ", stored);
+                // An account synced from the server keeps its server id.
+                new SQLiteCommand("update users set remote_id = 40000 where username = 'jdoe'", conn).ExecuteNonQuery();
             }
 
             Assert.Equal(new[] { "jdoe" }, users.GetAll(Pin, false).Select(u => u.Username));
@@ -104,6 +106,7 @@ namespace Enterprise.Tests.CaltaFen
             User john = users.GetByUser("jdoe", Pin);
             Assert.Equal("User", john.Role);
             Assert.Equal("j@d.example", john.Email);
+            Assert.Equal(40000, john.Remote_Id);
 
             // Id 1 (the first account) cannot be deleted; others are hidden from the list.
             Assert.False(users.Delete(1, Pin));
