@@ -286,7 +286,9 @@ namespace Enterprise.Tests.CaltaFen
             category.Name = "Wrap Film";
             Assert.True(new FilmCategoryController().Update(category, Pin));
             Assert.Equal("Wrap Film", new FilmCategoryController().GetByBrand("3M", Pin).Single().Name);
-            new FilmNameController().Add(new FilmName { Film_category_id = category.Id, Name = "Matte Grey" }, Pin);
+            Assert.True(new FilmNameController().Add(new FilmName { Film_category_id = category.Id, Name = "Matte Grey" }, Pin));
+            // An entry left without a name is not stored, and Add says so.
+            Assert.False(new FilmNameController().Add(new FilmName { Film_category_id = category.Id }, Pin));
             Assert.Equal(new[] { "Gloss Black", "Matte Grey" }, new FilmNameController().GetByCategory("Wrap Film", "3M", Pin).Select(n => n.Name));
             brand.Name = "3M Co";
             Assert.True(new BrandController().Update(brand, Pin));

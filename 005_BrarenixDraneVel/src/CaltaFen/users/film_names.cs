@@ -137,7 +137,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
         #region "Add/Update Film_Name"
         /// <summary>
         /// The new id is max(id)+1, and 1 on an empty table, which is a NULL max. Errors are only
-        /// written to the console, and true is returned either way.
+        /// written to the console and give false; true once the row is written.
         /// </summary>
         public bool Add(FilmName filmName, string db_password)
         {
@@ -173,6 +173,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
 
                         cmd.ExecuteNonQuery();
                         cmd.Dispose();
+                        return true;
                     }
                     catch (Exception e)
                     {
@@ -185,7 +186,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
                     }
                 }
             }
-            return true;
+            return false;
         }
         #endregion
 
