@@ -289,6 +289,7 @@ namespace Enterprise.Tests.CaltaFen
             Assert.True(new FilmNameController().Add(new FilmName { Film_category_id = category.Id, Name = "Matte Grey" }, Pin));
             // An entry left without a name is not stored, and Add says so.
             Assert.False(new FilmNameController().Add(new FilmName { Film_category_id = category.Id }, Pin));
+            Assert.False(new FilmCategoryController().Add(new FilmCategory { Brand_id = brand.Id }, Pin));
             Assert.Equal(new[] { "Gloss Black", "Matte Grey" }, new FilmNameController().GetByCategory("Wrap Film", "3M", Pin).Select(n => n.Name));
             brand.Name = "3M Co";
             Assert.True(new BrandController().Update(brand, Pin));

@@ -150,8 +150,8 @@ namespace Brarenix.DraneVel.CaltaFen.users
         #region "Add/Update Film_Category"
         /// <summary>
         /// Inserts a locally made type whose id is max(id)+1; for example, with ids 1, 2 and 7 the
-        /// new row gets 8. Any error is only written to the console, and true is returned either
-        /// way.
+        /// new row gets 8. Any error is only written to the console and gives false; true once the
+        /// row is written.
         /// </summary>
         public bool Add(FilmCategory filmCateory, string db_password)
         {
@@ -186,6 +186,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
 
                         cmd.ExecuteNonQuery();
                         cmd.Dispose();
+                        return true;
                     }
                     catch (Exception e)
                     {
@@ -198,7 +199,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
                     }
                 }
             }
-            return true;
+            return false;
         }
         #endregion
 
