@@ -490,7 +490,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
             }
 
             string category = "";
-            if (FilmCategoryList.Items.Count > 0)
+            if ((FilmCategoryList.Items.Count > 0) && (FilmCategoryList.SelectedItem != null))
             {
                 category = FilmCategoryList.SelectedItem.ToString();
             }
@@ -533,7 +533,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
             }
 
             string category = "";
-            if (FilmCategoryList.Items.Count > 0)
+            if ((FilmCategoryList.Items.Count > 0) && (FilmCategoryList.SelectedItem != null))
             {
                 category = FilmCategoryList.SelectedItem.ToString();
             }
@@ -586,7 +586,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
             }
 
             string category = "";
-            if (FilmCategoryList.Items.Count > 0)
+            if ((FilmCategoryList.Items.Count > 0) && (FilmCategoryList.SelectedItem != null))
             {
                 category = FilmCategoryList.SelectedItem.ToString();
             }
@@ -646,7 +646,7 @@ namespace Brarenix.DraneVel.CaltaFen.users
             }
 
             string category = "";
-            if (FilmCategoryList.Items.Count > 0)
+            if ((FilmCategoryList.Items.Count > 0) && (FilmCategoryList.SelectedItem != null))
             {
                 category = FilmCategoryList.SelectedItem.ToString();
             }
