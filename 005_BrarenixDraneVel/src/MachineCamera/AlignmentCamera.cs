@@ -1966,6 +1966,7 @@ namespace Brarenix.DraneVel.MachineCamera
 					if (m_image == null)
 					{
 						m_bStreamWait = false;
+						m_bStreamSkipCameraCapture = false;
 						return;
 
 					}
