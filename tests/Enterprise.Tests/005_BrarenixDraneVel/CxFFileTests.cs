@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Xml;
 using PSQueueNet.CxFColors;
 using Xunit;
 
@@ -43,6 +44,34 @@ namespace Enterprise.Tests.BrarenixDraneVel
             finally
             {
                 File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void AnExportedColourReadsBackTheSame()
+        {
+            string path = WriteCxF(
+                "<cc:Object ObjectType=\"Standard\" Name=\"Orange\" Id=\"3\"><cc:DeviceColorValues><cc:ColorCMYKPlusN>" +
+                "<cc:Cyan>0</cc:Cyan><cc:Magenta>60.5</cc:Magenta><cc:Yellow>100</cc:Yellow><cc:Black>0</cc:Black>" +
+                "<cc:SpotColor><cc:Name>PANTONE 021 C</cc:Name><cc:Percentage>100</cc:Percentage></cc:SpotColor>" +
+                "</cc:ColorCMYKPlusN></cc:DeviceColorValues></cc:Object>");
+            string exported = WriteCxF("");
+            try
+            {
+                CxFColorObject color = new CxFFile(path).m_CxFColors.Single();
+                XmlDocument doc = new XmlDocument();
+                doc.Load(exported);
+                int nXCID = 0;
+                color.AppendCxFObjectNode(doc.DocumentElement.FirstChild.FirstChild, ref nXCID);
+                doc.Save(exported);
+
+                Assert.Equal(5, color.ColorValuesCMYKN.Count);
+                Assert.Equal(color, new CxFFile(exported).m_CxFColors.Single());
+            }
+            finally
+            {
+                File.Delete(path);
+                File.Delete(exported);
             }
         }
 

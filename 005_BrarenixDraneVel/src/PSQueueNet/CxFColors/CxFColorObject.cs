@@ -332,7 +332,7 @@ namespace PSQueueNet.CxFColors
 			 * ...
 			 * </cc:DeviceColorValues>
 			 */
-            if (ColorValuesRGB.Count == 3 || ColorValuesCMYK.Count == 4)
+            if (ColorValuesRGB.Count == 3 || ColorValuesCMYK.Count == 4 || ColorValuesCMYKN.Count > 4)
             {
                 XmlElement DeviceColorValuesNode = ownerDoc.CreateElement("cc", "DeviceColorValues", CxFColorObject.namespaceURI);
 
@@ -360,6 +360,28 @@ namespace PSQueueNet.CxFColors
                     XmlElement ColorCMYKNode = ownerDoc.CreateElement("cc", "ColorCMYK", CxFColorObject.namespaceURI);
                     CreateColorValuesNodes(ref ColorCMYKNode, ref ColorValuesCMYK);
                     DeviceColorValuesNode.AppendChild(ColorCMYKNode);
+                }
+
+                /*
+				 * Add the ColorCMYKPlusN Node where appropriate: the four CMYK values, then each spot colour
+				 * <cc:ColorCMYKPlusN>
+				 * ...
+				 * <cc:SpotColor><cc:Name>...</cc:Name><cc:Percentage>...</cc:Percentage></cc:SpotColor>
+				 * </cc:ColorCMYKPlusN>
+				 */
+                if (ColorValuesCMYKN.Count > 4)
+                {
+                    XmlElement ColorCMYKNNode = ownerDoc.CreateElement("cc", "ColorCMYKPlusN", CxFColorObject.namespaceURI);
+                    List<Tuple<string, decimal>> ColorValuesProcess = ColorValuesCMYKN.GetRange(0, 4);
+                    CreateColorValuesNodes(ref ColorCMYKNNode, ref ColorValuesProcess);
+                    for (int nIndex = 4; nIndex < ColorValuesCMYKN.Count; nIndex++)
+                    {
+                        XmlElement SpotColorNode = ownerDoc.CreateElement("cc", "SpotColor", CxFColorObject.namespaceURI);
+                        SpotColorNode.AppendChild(ownerDoc.CreateElement("cc", "Name", CxFColorObject.namespaceURI)).InnerText = ColorValuesCMYKN[nIndex].Item1;
+                        SpotColorNode.AppendChild(ownerDoc.CreateElement("cc", "Percentage", CxFColorObject.namespaceURI)).InnerText = ColorValuesCMYKN[nIndex].Item2.ToString(new CultureInfo("en-US"));
+                        ColorCMYKNNode.AppendChild(SpotColorNode);
+                    }
+                    DeviceColorValuesNode.AppendChild(ColorCMYKNNode);
                 }
 
                 NewObjectNode.AppendChild(DeviceColorValuesNode);
