@@ -352,9 +352,9 @@ namespace Brarenix.DraneVel.Forms
 
 				File_Out = m_szHotFolder;
 				File_Out += "\\";
-				// The queue name must have at least five characters, or Substring throws. Queue
-				// Proof01 gives Proof.ps.
-				File_Out += m_szQName.Substring(0,5);
+				// At most the first five characters of the queue name: queue Proof01 gives
+				// Proof.ps, queue Q1 gives Q1.ps.
+				File_Out += m_szQName.Substring(0,Math.Min(5,m_szQName.Length));
 				File_Out += ".ps";
 
 				// Each job replaces the previous file for the same queue.

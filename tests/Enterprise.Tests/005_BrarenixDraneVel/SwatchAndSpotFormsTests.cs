@@ -65,6 +65,20 @@ namespace Enterprise.Tests.BrarenixDraneVel
                 Assert.Contains("/MyTint 0.4 def", job);
                 Assert.Contains("/PrintNoBlack {", job);
                 Assert.EndsWith("/MyBlack 1 def" + Environment.NewLine + "PrintNoBlack" + Environment.NewLine + "\u0004" + Environment.NewLine, job);
+
+                // A queue name shorter than five characters names the file in full.
+                using (CreateSwatchDialog dialog = new CreateSwatchDialog())
+                {
+                    dialog.m_szQName = "Q1";
+                    dialog.m_szHotFolder = hotFolder;
+                    dialog.Show();
+                    dialog.Spot1ComboBox.Text = "Warm Red";
+                    dialog.Cmyk1SpotRadioButton.Checked = true;
+                    dialog.Tint1TextBox.Text = "40";
+                    dialog.CreateButton.PerformClick();
+                    dialog.Close();
+                }
+                Assert.Contains("/Primary1 (Warm Red) def", File.ReadAllText(Path.Combine(hotFolder, "Q1.ps")));
             }
             finally
             {
