@@ -603,6 +603,7 @@ break;
                                 outputDoc.Load(ex.Response.GetResponseStream());
                                 ex.Response.Close();
                                 KitCutWindow.ProcessSOAPFault(outputDoc);
+                                return;
                             }
                             catch
                             {
