@@ -204,13 +204,13 @@ namespace Brarenix.DraneVel.CaltaFen.vehicles {
             var result = ExecuteInternal(owner, label, operation, null);
 
             // Cancellation is checked before failure, so a cancelled run never goes to
-            // failureOperation; if the callback for its outcome is null, the code falls through to
-            // successOperation.
+            // failureOperation; successOperation runs only for a run that neither was cancelled
+            // nor failed.
             if (result.Cancelled && cancelledOperation != null) {
                 cancelledOperation(result);
             } else if (result.OperationFailed && failureOperation != null) {
                 failureOperation(result);
-            } else if (successOperation != null) {
+            } else if (!result.Cancelled && !result.OperationFailed && successOperation != null) {
                 successOperation(result);
             }
         }
