@@ -24,6 +24,7 @@ namespace Brarenix.DraneVel.CaltaFen.vehicles {
             ProgressBar1.IsIndeterminate = false;
             ProgressBar1.Minimum = 0;
             ProgressBar1.Value = 0;
+            MaxCount = 100;
         }
 
         private void Window_Closing(object sender, CancelEventArgs e) {
@@ -287,10 +288,9 @@ namespace Brarenix.DraneVel.CaltaFen.vehicles {
                 return (true);
             }
 
-            // MaxCount is static, so the new count is shared by every dialog and persists into
-            // later runs until it is set again; a count of zero makes the step in ProgressChanged
-            // infinite.
-            MaxCount = count;
+            // MaxCount is static and shared by every dialog; each new dialog sets it back to 100.
+            // A count of zero is taken as one, so the step in ProgressChanged stays finite.
+            MaxCount = Math.Max(count, 1);
 
             if (worker.WorkerReportsProgress)
             {
