@@ -119,6 +119,13 @@ namespace Brarenix.DraneVel.CaltaFen.vehicles {
                     // bar unchanged.
                     if (!_worker.CancellationPending)
                     {
+                        // The "SetMax" marker from Report(worker, max) sets the count of reports
+                        // that fill the bar, as UpdateMaxCount does, and is not shown.
+                        if ((e.UserState as string) == "SetMax")
+                        {
+                            MaxCount = Math.Max(e.ProgressPercentage, 1);
+                            return;
+                        }
                         // A report with a non-string UserState clears the text rather than keeping
                         // the previous message.
                         TextBlock1.Text = (e.UserState as string) ?? string.Empty;
@@ -238,8 +245,8 @@ namespace Brarenix.DraneVel.CaltaFen.vehicles {
 
         internal static void Report(BackgroundWorker worker, int max) {
             if (worker.WorkerReportsProgress) {
-                // The "SetMax" marker is passed as UserState; the ProgressChanged handler shows it
-                // as the status text and steps the bar like any other report.
+                // The "SetMax" marker is passed as UserState; the ProgressChanged handler takes
+                // max as the count of reports that fill the bar.
                 worker.ReportProgress(max, "SetMax");
             }
         }
