@@ -210,6 +210,10 @@ namespace Brarenix.DraneVel.CaltaFen.vehicles {
             Action<DownloadDialogResult> successOperation, Action<DownloadDialogResult> failureOperation = null,
             Action<DownloadDialogResult> cancelledOperation = null) {
             var result = ExecuteInternal(owner, label, operation, null);
+            // A dialog closed before its work ended has no result, and no callback runs.
+            if (result == null) {
+                return;
+            }
 
             // Cancellation is checked before failure, so a cancelled run never goes to
             // failureOperation; successOperation runs only for a run that neither was cancelled
