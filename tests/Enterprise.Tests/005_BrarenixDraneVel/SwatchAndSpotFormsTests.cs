@@ -46,10 +46,12 @@ namespace Enterprise.Tests.BrarenixDraneVel
             using (new HostData())
             try
             {
+                // A queue name shorter than five characters names the file in full.
+                foreach (string queue in new[] { "Proof01", "Q1" })
                 using (CreateSwatchDialog dialog = new CreateSwatchDialog())
                 {
-                    dialog.m_szQName = "Proof01";
-                    dialog.m_szQueueName = "Proof01";
+                    dialog.m_szQName = queue;
+                    dialog.m_szQueueName = queue;
                     dialog.m_szHotFolder = hotFolder;
                     dialog.Show();
                     dialog.Spot1ComboBox.Text = "Warm Red";
@@ -66,18 +68,6 @@ namespace Enterprise.Tests.BrarenixDraneVel
                 Assert.Contains("/PrintNoBlack {", job);
                 Assert.EndsWith("/MyBlack 1 def" + Environment.NewLine + "PrintNoBlack" + Environment.NewLine + "\u0004" + Environment.NewLine, job);
 
-                // A queue name shorter than five characters names the file in full.
-                using (CreateSwatchDialog dialog = new CreateSwatchDialog())
-                {
-                    dialog.m_szQName = "Q1";
-                    dialog.m_szHotFolder = hotFolder;
-                    dialog.Show();
-                    dialog.Spot1ComboBox.Text = "Warm Red";
-                    dialog.Cmyk1SpotRadioButton.Checked = true;
-                    dialog.Tint1TextBox.Text = "40";
-                    dialog.CreateButton.PerformClick();
-                    dialog.Close();
-                }
                 Assert.Contains("/Primary1 (Warm Red) def", File.ReadAllText(Path.Combine(hotFolder, "Q1.ps")));
             }
             finally
