@@ -378,7 +378,8 @@ namespace PSQueueNet.CxFColors
                     {
                         XmlElement SpotColorNode = ownerDoc.CreateElement("cc", "SpotColor", CxFColorObject.namespaceURI);
                         SpotColorNode.AppendChild(ownerDoc.CreateElement("cc", "Name", CxFColorObject.namespaceURI)).InnerText = ColorValuesCMYKN[nIndex].Item1;
-                        SpotColorNode.AppendChild(ownerDoc.CreateElement("cc", "Percentage", CxFColorObject.namespaceURI)).InnerText = ColorValuesCMYKN[nIndex].Item2.ToString(new CultureInfo("en-US"));
+                        List<Tuple<string, decimal>> SpotPercentage = new List<Tuple<string, decimal>> { Tuple.Create("Percentage", ColorValuesCMYKN[nIndex].Item2) };
+                        CreateColorValuesNodes(ref SpotColorNode, ref SpotPercentage);
                         ColorCMYKNNode.AppendChild(SpotColorNode);
                     }
                     DeviceColorValuesNode.AppendChild(ColorCMYKNNode);
