@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Threading;
+using System.Xml;
 using Brarenix.DraneVel.Utilities.Serialization;
 using DraneVel.Utilities;
 using Xunit;
@@ -41,6 +43,10 @@ namespace Enterprise.Tests.DraneVel
             // A collection that is not a list, such as a queue, is written item by item too
             Assert.Contains(">b</item>", new Serializer<Queue<string>>().Serialize(new Queue<string>(new[] { "a", "b" })));
 
+            // A null value is written without a type and read back as null
+            var notes = new Serializer<Dictionary<string, string>>();
+            Assert.Null(notes.Deserialize(notes.Serialize(new Dictionary<string, string> { { "k", null } }))["k"]);
+
             // Data naming a type that the list or the root cannot hold is refused, not created
             string xml = serializer.Serialize(layer);
             Assert.Throws<System.Exception>(() => serializer.Deserialize(xml.Replace(">System.String<", ">System.Text.StringBuilder<")));
@@ -58,6 +64,26 @@ namespace Enterprise.Tests.DraneVel
 
             Assert.Equal(2.5, back.Width);
             Assert.Equal(0, back.Order);
+        }
+
+        public class UnwritableSettings : IXmlStringSerializer
+        {
+            public void ReadXml(XmlNode node) { }
+            public XmlElement WriteXml(XmlDocument xdoc, string tag) { throw new IOException("disk full"); }
+        }
+
+        [Fact]
+        public void AFailedSaveLeavesTheSavedFileAsItWas()
+        {
+            string path = Path.GetTempFileName();
+            XmlStringSerializerHelper.SerializeFile(new XmlStringCollection { "x" }, path, false);
+
+            XmlStringSerializerHelper.SerializeFile(new UnwritableSettings(), path, false);
+
+            var back = new XmlStringCollection();
+            XmlStringSerializerHelper.SerializeFile(back, path, true);
+            Assert.Equal(new[] { "x" }, back);
+            File.Delete(path);
         }
 
         [Fact]

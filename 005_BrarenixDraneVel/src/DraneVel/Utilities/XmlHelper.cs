@@ -95,7 +95,7 @@ namespace DraneVel.Utilities
 
         /// <summary>
         /// On save, an XML declaration is written first and the serialized text is appended raw
-        /// without being parsed again. If the save failed, the file holds only the declaration.
+        /// without being parsed again. If the save failed, the file is left as it was.
         /// </summary>
         public static void SerializeFile(IXmlStringSerializer o, string filepath, bool loading)
         {
@@ -106,7 +106,7 @@ namespace DraneVel.Utilities
             }
             Serialize(o, ref xmlstring, loading);
 
-            if (loading == false) // Write the file
+            if (loading == false && xmlstring.Length != 0) // Write the file
             {
                 XmlWriter writer = XmlWriter.Create(filepath);
                 writer.WriteStartDocument();

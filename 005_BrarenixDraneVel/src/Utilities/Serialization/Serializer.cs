@@ -221,7 +221,11 @@ public class Serializer<T> where T : class, new()
         // Sometimes the collection-element isn't of the same
         // type as what we've written, so to be safe we'll 
         // store the type for each individual list element
-        // in the collection
+        // in the collection. A null item is written without a type, and read back as null
+        if (listItem == null)
+        {
+            return;
+        }
         SerializeType(item, listItem.GetType());
 
         // Go ahead and serialize the item
@@ -702,6 +706,10 @@ public class Serializer<T> where T : class, new()
         // object type and then deserializing that object type
         // and returning the actual created object
         Type t = DeserializeType(element);
+        if (t == null)
+        {
+            return null;
+        }
         if (!itemType.IsAssignableFrom(t))
         {
             throw new Exception(string.Format("Type {0} is not a {1}", t, itemType));
