@@ -2037,8 +2037,14 @@ namespace Brarenix.DraneVel.MachineCamera
 			}
 		}
 
+		/// <summary>
+		/// Runs until the stream is aborted; while it runs, StopThread ends this stream and releases
+		/// its camera.
+		/// </summary>
 		public void StreamThread()
 		{
+			mainForm = this;
+			threadRunning = true;
 			do
 			{
 			} while (!m_bAbort);
