@@ -2,6 +2,7 @@ using System;
 using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
@@ -33,9 +34,15 @@ namespace Enterprise.Tests.CaltaFen
         {
             string listener = Path.Combine(Config, ".mono", "httplistener");
             Directory.CreateDirectory(listener);
-            OpenSsl("req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=127.0.0.1 -keyout \"" + Config + "/key.pem\" -out \"" + Config + "/cert.pem\"");
-            OpenSsl("x509 -in \"" + Config + "/cert.pem\" -outform DER -out \"" + listener + "/443.cer\"");
-            OpenSsl("rsa -in \"" + Config + "/key.pem\" -outform PVK -pvk-none -out \"" + listener + "/443.pvk\"");
+            do
+            {
+                OpenSsl("req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=127.0.0.1 -keyout \"" + Config + "/key.pem\" -out \"" + Config + "/cert.pem\"");
+                OpenSsl("x509 -in \"" + Config + "/cert.pem\" -outform DER -out \"" + listener + "/443.cer\"");
+                OpenSsl("rsa -in \"" + Config + "/key.pem\" -outform PVK -pvk-none -out \"" + listener + "/443.pvk\"");
+            }
+            // Mono's TLS may fail the handshake when the private exponent is a byte shorter than the
+            // modulus, which leaves the .pvk's last byte zero; such a key is made again.
+            while (File.ReadAllBytes(Path.Combine(listener, "443.pvk")).Last() == 0);
             Certificate = new X509Certificate2(Path.Combine(listener, "443.cer"));
         }
 
